@@ -1,0 +1,13 @@
+using UnityEngine;
+
+
+namespace LORBEVIA
+{
+	public enum ConnectionState
+	{
+		Idle,
+		Request,
+		Success,
+		Error,
+	}
+}

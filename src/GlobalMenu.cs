@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace LORBEVIA
+{
+	public class GlobalMenu : MonoBehaviour
+	{
+		private void Start()
+		{
+			SingletonMonoBehaviour<BootPurchaser>.Instance.WakeupPurchaser();
+		}
+
+		private void Update()
+		{
+		}
+	}
+}
