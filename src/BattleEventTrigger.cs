@@ -42,7 +42,7 @@ namespace LORBEVIA
         {
             if (battleManager.IsFeverTime)
             {
-                if (trigger != EnemySerifData.TriggerType.Debut
+                if (trigger != EnemySerifData.TriggerType.OnAppearance
                     && trigger != EnemySerifData.TriggerType.OnDead)
                 {
                     return false;
@@ -91,7 +91,7 @@ namespace LORBEVIA
                 backPanel.SetActive(true);
 
             // 戦闘を止める
-            battleManager.SetCondition(isContinueBattle ? BattleManager.Condition.Battle : BattleManager.Condition.Wait, isForce: false);
+            battleManager.SetCondition(isContinueBattle ? BattleManager.Condition.Battle : BattleManager.Condition.Wait, isJudgeCondition: false);
 
             float wait = viewInterval + data.viewTime;
 
@@ -125,7 +125,7 @@ namespace LORBEVIA
 
             // 背景パネルリセット
             backPanel.SetActive(false);
-            battleManager.SetCondition(BattleManager.Condition.Battle, isForce: true);
+            battleManager.SetCondition(BattleManager.Condition.Battle, isJudgeCondition: true);
 
             if (callback != null)
                 callback.Invoke();

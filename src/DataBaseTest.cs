@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA
 {
@@ -61,7 +61,7 @@ namespace LORBEVIA
         [SerializeField]
         private List<ItemData> items = null;	//アイテムデータ配列
         [SerializeField]
-        private List<StageData> stages = null;	//ステージデータ配列
+        private List<ServerDataBaseFormat.StageData> stages = null;	//ステージデータ配列
 
         // お知らせ
         [SerializeField]
@@ -178,7 +178,7 @@ namespace LORBEVIA
                 dataText.text += "所持数 : " + item.count + "\n";
             }
             dataText.text += "ステージ状況配列 : " + stages.Count + "\n";
-            foreach (StageData stage in stages)
+            foreach (ServerDataBaseFormat.StageData stage in stages)
             {
                 dataText.text += "エリアID : " + stage.area_id + " / ";
                 dataText.text += "ステージID : " + stage.stage_id + " / ";

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA {
     public class GachaResultProductManager : MonoBehaviour {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA {
     public class GachaTableViewer : MonoBehaviour {

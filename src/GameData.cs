@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA
 {

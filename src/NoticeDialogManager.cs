@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA
 {

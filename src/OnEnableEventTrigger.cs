@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using PPSFramework;
 
 namespace LORBEVIA
 {

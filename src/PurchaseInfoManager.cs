@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA
 {

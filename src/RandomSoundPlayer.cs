@@ -26,7 +26,7 @@ namespace LORBEVIA
             // SEPlayerがなければ終了
             if( SingletonMonoBehaviour<SEPlayer>.IsNullInstance ) return;
 
-            if( soundTag == SEPlayer.Tag.DEFAULT ) {
+            if( soundTag == SEPlayer.Tag.SE ) {
                 SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot( _fileName );
             }
             else {

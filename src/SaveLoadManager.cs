@@ -2,7 +2,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 using System.Collections.Generic;
 
 namespace LORBEVIA

@@ -19,6 +19,11 @@ namespace LORBEVIA
 
         private static string ServerAddress = "https://{0}/";
 
+        public enum ResultCode
+        {
+            Success = 1,
+        }
+
         public delegate void OnComplete(string resultCode, string msg, string json);
         public delegate void OnCompleteFailure(string errorMsg);
 

@@ -193,7 +193,7 @@ namespace LORBEVIA
         {
             // Counts that are not set below keep whatever value the RewardData constructor gives
             // them.
-            var result = new RewardData(rewardType);
+            var result = new RewardData(rewardType, 0, 0);
 
             // Only the ITEM_GOLD and ITEM_RESUME IDs are read, and any other item ID is skipped.
             // Counts are assigned, not summed, so if ITEM_GOLD appears with 5 and then with 3,

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;

@@ -43,7 +43,7 @@ namespace LORBEVIA
             if(!manager.IsFeverTime)
             {
                 // 待機開始
-                manager.SetCondition(BattleManager.Condition.Wait, isForce: false);
+                manager.SetCondition(BattleManager.Condition.Wait, isJudgeCondition: false);
             }
         }
 
@@ -71,7 +71,7 @@ namespace LORBEVIA
             }
 
             // 待機終了
-            manager.SetCondition(BattleManager.Condition.Battle, isForce: false);
+            manager.SetCondition(BattleManager.Condition.Battle, isJudgeCondition: false);
         }
     }
 }

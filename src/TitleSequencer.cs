@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Playables;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA
 {
@@ -181,7 +181,7 @@ namespace LORBEVIA
             // トランザクションエラー以外はトランザクション以外終了ならここにくる。
             int code = Int32.Parse(resultCode);
             // メンテナンス処理。
-            if(code != (int)ServerResultCode.Succeed) {
+            if(code != (int)ServerConnectionHandler.ResultCode.Success) {
                 isCompleteFailureUserLogin = true;
                 ServerConnectionHandler.ShowServerErrorDialog(Int32.Parse(resultCode), false);
                 return;

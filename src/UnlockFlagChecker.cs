@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ServerDataBaseFormat;
+using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA
 {
