@@ -186,8 +186,8 @@ namespace LORBEVIA
             sceneLoadTracker.StartLoad(sceneName);
             // Loading additively keeps the starter's own scene loaded next to the common scene.
             var loadAsync = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
-            // Yielding the operation waits until the scene has finished loading and is active.
-            yield return loadAsync;
+            // Waits until the scene has finished loading and is active, reporting to the callbacks.
+            yield return SceneLoadTracker.WaitLoad(loadAsync, beforeActivation, afterActivation, onProgress);
             sceneLoadTracker.StopLoad();
             
             SceneSequencer.LogFormat(sceneLoadTracker.GetLog());

@@ -18,6 +18,25 @@ namespace LORBEVIA
         private Dictionary<string, long> loadTimes = new Dictionary<string, long>();
         private Dictionary<string, float> progresses = new Dictionary<string, float>();
 
+        /// <summary>
+        /// 読み込みの進捗を通知し、有効化の直前と直後にコールバックして読み込み完了まで待つ
+        /// </summary>
+        public static System.Collections.IEnumerator WaitLoad(AsyncOperation op, System.Action beforeActivation, System.Action afterActivation, System.Action<float> onProgress)
+        {
+            op.allowSceneActivation = false;
+            while (op.progress < 0.9f)
+            {
+                onProgress(op.progress);
+                yield return null;
+            }
+            onProgress(op.progress);
+            beforeActivation();
+            op.allowSceneActivation = true;
+            yield return op;
+            afterActivation();
+            onProgress(op.progress);
+        }
+
         public void StartLoad(string sceneName)
         {
             currentSceneName = sceneName;

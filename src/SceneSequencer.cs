@@ -1019,7 +1019,7 @@ namespace LORBEVIA
 			//## 同期させて読み込むので終了を待つ
 			AsyncOperation op;
 			op = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
-			yield return op;
+			yield return SceneLoadTracker.WaitLoad(op, beforeActivation, afterActivation, onProgress);
 
 
 			sceneLoadTracker.StopLoad();

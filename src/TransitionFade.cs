@@ -93,6 +93,11 @@ namespace LORBEVIA
 
 			if (startAlpha == targetAlpha)
 			{
+				finished = true;
+				if (finishedCallback != null)
+				{
+					finishedCallback();
+				}
 				yield break;
 			}
 

@@ -96,6 +96,11 @@ namespace LORBEVIA
 
 			if (startPositon == targetPositon)
 			{
+				finished = true;
+				if (finishedCallback != null)
+				{
+					finishedCallback();
+				}
 				yield break;
 			}
 

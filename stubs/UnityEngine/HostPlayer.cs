@@ -154,7 +154,7 @@ namespace UnityEngine
             object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
             object ret;
             try { ret = m.Invoke(target, args); }
-            catch (TargetInvocationException e) { throw e.InnerException; }
+            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
             if (ret is IEnumerator e2 && target is MonoBehaviour mb && name != "StartCoroutine" && m.Name != "GetEnumerator" && (name == "Start" || name == "OnEnable" || name == "Awake"))
                 StartCoroutine(mb, e2);
             return ret;

@@ -110,8 +110,33 @@ namespace UnityEngine
     {
         public static object NewInstance(Type t)
         {
-            try { return Activator.CreateInstance(t, true); }
-            catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+            object o;
+            try { o = Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+            if (o is Object) FillSerialized(o, 0);
+            return o;
+        }
+
+        // Unity's serializer leaves no serialized field null: "" for a string, empty arrays and lists, and a new
+        // instance of a [Serializable] class or UnityEvent (not for references to UnityEngine.Object).
+        private static void FillSerialized(object o, int depth)
+        {
+            if (depth > 7) return;
+            foreach (var f in SerializedFields(o.GetType()))
+            {
+                if (f.GetValue(o) != null) continue;
+                Type t = f.FieldType;
+                object v = null;
+                if (t == typeof(string)) v = "";
+                else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (!typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    v = Activator.CreateInstance(t);
+                    FillSerialized(v, depth + 1);
+                }
+                if (v != null) f.SetValue(o, v);
+            }
         }
 
         public static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)

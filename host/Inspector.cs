@@ -1,0 +1,64 @@
+// The host's stand-in for Unity's inspector: sets a serialized field by name, as a scene's saved data would.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace LORBEVIA.Host
+{
+    public static class Inspector
+    {
+        public static T Set<T>(this T target, string field, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return target;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        public static object Get(this object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) return f.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        /// <summary>
+        /// A new object with the component T, optionally under a parent. setup runs before the object wakes, as the
+        /// scene's saved data is there before Awake: it sets fields and adds the object's other components.
+        /// </summary>
+        public static T Create<T>(string name, Transform parent = null, Action<T> setup = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null) go.transform.SetParent(parent, false);
+            T component = go.AddComponent<T>();
+            if (setup != null) setup(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>A ScriptableObject asset made in code.</summary>
+        public static T Asset<T>(string name) where T : ScriptableObject
+        {
+            var a = ScriptableObject.CreateInstance<T>();
+            a.name = name;
+            return a;
+        }
+
+        public static SceneList SceneList(params string[] scenes)
+        {
+            var list = Asset<SceneList>(scenes.Length > 0 ? scenes[0] : "Empty");
+            list.Set("scenePaths", new System.Collections.Generic.List<string>(Array.ConvertAll(scenes, s => "Assets/Scenes/" + s + ".unity")));
+            return list;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// The start command: plays the boot scene from GameStarter, as Unity's player would, until the title scene is
+// active; prints the log. Arguments: [--debug] [--data DIR]. UNITY_HOST_MAP points the game at a server here.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace LORBEVIA.Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            bool debug = Array.IndexOf(args, "--debug") >= 0;
+            int dataArg = Array.IndexOf(args, "--data");
+            string data = dataArg >= 0 && dataArg + 1 < args.Length ? args[dataArg + 1] : Path.Combine(Path.GetTempPath(), "lorbevia-data");
+            Directory.CreateDirectory(data);
+
+            Scenes.Boot(data, debug);
+            SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene loaded: " + scene.name);
+            SceneManager.activeSceneChanged += (prev, next) => Debug.Log("Active scene: " + next.name);
+            if (debug)
+            {
+                HostPlayer.Step(2);
+                HostPlayer.Click("ゲーム開始");
+            }
+            bool started = HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Title && !SceneSequencer.Instance.IsLoading, 60 * 60);
+            HostPlayer.Step(60);
+            Debug.Log(started ? "Title scene active: " + SceneManager.GetActiveScene().name : "The title scene did not become active.");
+            return started && HostPlayer.Exceptions.Count == 0 ? 0 : 1;
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System.Linq;
+using LORBEVIA.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace LORBEVIA.Tests
+{
+    public class StartTests
+    {
+        private static bool TitleActive(string title = Scenes.Title)
+        {
+            return SceneManager.GetActiveScene().name == title && !SceneSequencer.Instance.IsLoading;
+        }
+
+        [Fact]
+        public void Release_start_loads_common_then_title()
+        {
+            Scenes.Boot(TestData.NewFolder());
+            Assert.True(HostPlayer.RunUntil(() => TitleActive(), 3600));
+            Assert.True(SceneManager.GetSceneByName(SceneSequencer.CommonSceneName).isLoaded);
+            Assert.False(SceneManager.GetSceneByName(Scenes.BootScene).isLoaded);
+            Assert.Empty(HostPlayer.Exceptions);
+            Assert.Empty(HostPlayer.LastGuiLabels);
+        }
+
+        [Fact]
+        public void Debug_start_reports_load_progress_and_activation()
+        {
+            Scenes.Boot(TestData.NewFolder(), debugBuild: true);
+            HostPlayer.Step();
+            Assert.Contains("ゲーム開始", HostPlayer.LastGuiLabels);
+            HostPlayer.Click("ゲーム開始");
+            Assert.True(HostPlayer.RunUntil(() => TitleActive(), 3600));
+            Assert.Contains(Debug.Lines, l => l.Contains("LoadScene: 'Common'") && l.Contains("BeforeActivation:"));
+            Assert.False(ServerConnectionHandler.IsDevelopServer());
+        }
+
+        [Fact]
+        public void Debug_menu_switches_server_and_jumps_to_a_scene_list()
+        {
+            Scenes.Boot(TestData.NewFolder(), debugBuild: true);
+            HostPlayer.Step();
+            HostPlayer.Click("サーバー [本番]");
+            HostPlayer.Step(2);
+            Assert.Contains("サーバー [開発]", HostPlayer.LastGuiLabels);
+            HostPlayer.Click("デバッグ項目");
+            HostPlayer.Step();
+            HostPlayer.Click(Scenes.Title);
+            Assert.True(HostPlayer.RunUntil(() => TitleActive(), 3600));
+            Assert.True(ServerConnectionHandler.IsDevelopServer());
+            ServerConnectionHandler.SetDevelopMode(false);
+        }
+
+        [Fact]
+        public void Title_choice_takes_the_first_row_without_user_or_with_normal_splash_else_the_ratios()
+        {
+            Scenes.Boot(TestData.NewFolder());
+            HostPlayer.RunUntil(() => TitleActive(), 3600);
+            var sequencer = SceneSequencer.Instance;
+            sequencer.Set("titleSceneRateTableData", Scenes.TitleTable(("TitleA", 0f), ("TitleB", 1f)));
+
+            sequencer.StartTitle();
+            Assert.True(HostPlayer.RunUntil(() => TitleActive("TitleA"), 3600));
+
+            var save = GameData.Instance.GetSaveLoadManager().GetSaveData;
+            save.serverDataUser.user_id = "user-1";
+            UserDataHolder.Instance.ServerDataAccessToken = "token";
+            save.isNormalSplash = true;
+            sequencer.StartTitle();
+            Assert.True(HostPlayer.RunUntil(() => TitleActive("TitleA") && !SceneManager.GetSceneByName("TitleB").isLoaded, 3600));
+
+            save.isNormalSplash = false;
+            sequencer.StartTitle();
+            Assert.True(HostPlayer.RunUntil(() => TitleActive("TitleB"), 3600));
+        }
+    }
+}
