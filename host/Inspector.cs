@@ -46,6 +46,14 @@ namespace LORBEVIA.Host
             return component;
         }
 
+        /// <summary>A prefab asset whose root has the component T; setup sets fields and builds its children.</summary>
+        public static T Prefab<T>(string name, Action<T> setup = null) where T : Component
+        {
+            T component = HostPlayer.CreatePrefab(name).AddComponent<T>();
+            if (setup != null) setup(component);
+            return component;
+        }
+
         /// <summary>A ScriptableObject asset made in code.</summary>
         public static T Asset<T>(string name) where T : ScriptableObject
         {

@@ -44,6 +44,31 @@ namespace LORBEVIA.Host
             Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }));
         }
 
+        /// <summary>A dialog prefab: the setter with its header and body texts. Its buttons are the setter's OnClicked(index).</summary>
+        public static GameObject DialogPrefab<T>(string name, Action<T> setup = null) where T : CommonDialogSetter
+        {
+            return Inspector.Prefab<T>(name, d =>
+            {
+                d.Set("header", Inspector.Create<Text>("Header", d.transform)).Set("body", Inspector.Create<Text>("Body", d.transform));
+                if (setup != null) setup(d);
+            }).gameObject;
+        }
+
+        /// <summary>The item icons: one for each item id of the game.</summary>
+        public static ItemIconDataList ItemIcons()
+        {
+            var list = Inspector.Asset<ItemIconDataList>("ItemIconDataList");
+            foreach (string id in new[] { "ITEM_RESUME", "ITEM_GOLD", "ITEM_PURCHASE", "ITEM_SILVER", "ITEM_MAX" })
+            {
+                var icon = Inspector.Asset<ItemIconData>(id);
+                icon.itemID = id;
+                icon.itemName = id;
+                icon.icon = Resources.Load<Sprite>("Sprites/Items/" + id);
+                list.list.Add(icon);
+            }
+            return list;
+        }
+
         /// <summary>The title scene lottery table: table[0] is the normal title.</summary>
         public static TitleSceneRateTableData TitleTable(params (string scene, float ratio)[] rows)
         {
@@ -74,7 +99,16 @@ namespace LORBEVIA.Host
                 c.Set("connecting", Inspector.Create<RectTransform>("Connecting", c.transform).gameObject);
             });
             Inspector.Create<TouchControlManager>("TouchControlManager");
-            Inspector.Create<DialogManager>("DialogManager");
+            Inspector.Create<DialogManager>("DialogManager", null, d =>
+            {
+                d.Set("parent", d.transform).Set("backPanel", Inspector.Create<RectTransform>("BackPanel", d.transform).gameObject);
+                d.Set("commonDialog", DialogPrefab<CommonDialogSetter>("CommonDialog"));
+                d.Set("singleDialog", DialogPrefab<CommonDialogSetter>("SingleDialog"));
+                d.Set("okCloseDialog", DialogPrefab<CommonDialogSetter>("OkCloseDialog"));
+                d.Set("itemScrollDialog", DialogPrefab<ScrollDialogSetter>("ItemScrollDialog", s =>
+                    s.Set("contentsParent", Inspector.Create<RectTransform>("Contents", s.transform)).Set("iconList", ItemIcons())
+                     .Set("itemContentsPrefab", Inspector.Prefab<Image>("ItemContents", i => Inspector.Create<Text>("Text", i.transform)).gameObject)));
+            });
             Inspector.Create<MenuMsgTextHolder>("MenuMsgTextHolder", null, m => m.Set("menuMsgTextList", Inspector.Asset<MenuMsgTextList>("MenuMsgTextList")));
             Inspector.Create<AssetBundleManager>("AssetBundleManager");
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));

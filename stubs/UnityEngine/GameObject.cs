@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
+        internal bool isAsset;
         internal Scene sceneValue;
 
         public string tag = "Untagged";
@@ -42,7 +43,7 @@ namespace UnityEngine
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy
         {
-            get { return !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return !destroyed && activeSelfValue && (transform.parent == null ? !isAsset : transform.parent.gameObject.activeInHierarchy); }
         }
 
         public void SetActive(bool value)

@@ -71,7 +71,10 @@ namespace UnityEngine
 
         // ---------------- objects ----------------
         internal static void Register(GameObject go) { objects.Add(go); }
-        internal static IEnumerable<GameObject> AllGameObjects() { return objects.Where(o => Object.IsAlive(o)).ToList(); }
+        internal static IEnumerable<GameObject> AllGameObjects() { return objects.Where(o => Object.IsAlive(o) && !o.transform.root.gameObject.isAsset).ToList(); }
+
+        /// <summary>A prefab: a GameObject asset that is in no scene and never wakes; Instantiate makes live copies of it.</summary>
+        public static GameObject CreatePrefab(string name) { return new GameObject(name) { isAsset = true }; }
         internal static bool IsAwake(Component c) { return awoken.Contains(c); }
 
         internal static void Awaken(GameObject go)
