@@ -26,6 +26,7 @@ namespace LORBEVIA.Host
             Builders.Clear();
             Builders[BootScene] = s => BootObjects();
             Builders[SceneSequencer.CommonSceneName] = s => Common();
+            TitleScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -112,6 +113,8 @@ namespace LORBEVIA.Host
             Inspector.Create<MenuMsgTextHolder>("MenuMsgTextHolder", null, m => m.Set("menuMsgTextList", Inspector.Asset<MenuMsgTextList>("MenuMsgTextList")));
             Inspector.Create<AssetBundleManager>("AssetBundleManager");
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
+            Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
+            Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
         }
     }
 }

@@ -1,0 +1,52 @@
+// The host's part of the title scenes: the title ("Title"), the terms-of-service dialog scene and the
+// maintenance scene, with what their scripts look up.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LORBEVIA.Host
+{
+    public static class TitleScenes
+    {
+        public const string TermsOfService = "TermsOfServiceDialog";
+        public const string Maintenance = "Maintenance";
+        public const string Home = "Home";
+        public const string Tutorial = "TutorialBattle";
+        public const string Battle = "Battle";
+
+        /// <summary>Installs the builders of the title, terms-of-service and maintenance scenes.</summary>
+        public static void Install()
+        {
+            Scenes.Builders[Scenes.Title] = s => Title();
+            Scenes.Builders[TermsOfService] = s => TermsDialog();
+            Scenes.Builders[Maintenance] = s => Inspector.Create<MaintenanceSequencer>("MaintenanceSequencer", null, m => m.gameObject.AddComponent<ServerConnectionHandler>());
+        }
+
+        private static SimpleSceneLoader Loader(string name, Transform parent, SceneList list = null, string scene = null)
+        {
+            return Inspector.Create<SimpleSceneLoader>(name, parent, l => l.Set("sceneList", list).Set("sceneName", scene ?? ""));
+        }
+
+        public static TitleSequencer Title()
+        {
+            return Inspector.Create<TitleSequencer>("TitleSequencer", null, t =>
+            {
+                t.gameObject.AddComponent<ServerConnectionHandler>();
+                t.Set("homeSceneLoader", Loader("HomeLoader", t.transform, Inspector.SceneList(Home)));
+                t.Set("firstSceneLoader", Loader("FirstLoader", t.transform, Inspector.SceneList(Tutorial)));
+                t.Set("termsOfServiceDialogLoader", Loader("TermsLoader", t.transform, null, TermsOfService));
+                t.Set("resumeBattleSequencer", Inspector.Create<ResumeBattleSequencer>("ResumeBattleSequencer", t.transform, r => r.Set("battleScene", Inspector.SceneList(Battle))));
+            });
+        }
+
+        public static TermsOfServiceDialog TermsDialog()
+        {
+            return Inspector.Create<TermsOfServiceDialog>("TermsOfServiceDialog", null, d =>
+            {
+                d.gameObject.AddComponent<ServerConnectionHandler>();
+                d.Set("msgText", Inspector.Create<Text>("Message", d.transform));
+                // The scene closes itself when the sequence ends, as the inspector wires it.
+                d.onScequenceProcFinished.AddListener(d.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+            });
+        }
+    }
+}
