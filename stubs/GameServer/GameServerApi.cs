@@ -231,7 +231,7 @@ namespace LORBEVIA.Server
         }
 
         /// <summary>
-        /// ガチャ: コスト(serviceなら1日1回無料)を払い、比率で抽選してユニットを付与する
+        /// ガチャ: コスト(serviceなら1日1回1連だけ無料)を払い、比率で抽選してユニットを付与する
         /// </summary>
         private ResponseUnitGacha UnitGacha(GameServerPlayer player, SendUnitGacha req)
         {
@@ -249,9 +249,9 @@ namespace LORBEVIA.Server
             DateTime now = Now();
             if (req.service == 1)
             {
-                if (now < player.ServiceLastAt.AddDays(1))
+                if (req.count != 1 || now < player.ServiceLastAt.AddDays(1))
                 {
-                    throw new ApiException(400, "service gacha already used");
+                    throw new ApiException(400, "service gacha: one draw a day");
                 }
                 player.ServiceLastAt = now;
             }
