@@ -8,10 +8,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
-using static LORBEVIA.ServerDataBaseFormat;
 
 namespace LORBEVIA.Server
 {
+    // Inside the namespace so that ServerDataBaseFormat.StageData and .StageStatus win over
+    // LORBEVIA.StageData and LORBEVIA.StageStatus of src.
+    using static LORBEVIA.ServerDataBaseFormat;
+
     public partial class GameServer
     {
         public const string ItemResume = "ITEM_RESUME";
