@@ -9,6 +9,7 @@ namespace LORBEVIA
 	{
 		void Start() 
 		{
+			InitDebugWindow();
 		}
 
 		/// <summary>
