@@ -599,7 +599,7 @@ namespace LORBEVIA.Server
         public List<ItemData> initial_items = new List<ItemData>();
         public List<UnitData> initial_units = new List<UnitData>();
         public int initial_age = -1;
-        public int is_special = 1;
+        public int is_special = 0;
         public int area_count = 6;
         public int stages_per_area = 3;
         public int unit_count_max = 100;

@@ -214,6 +214,8 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             if (registered.TryGetValue(path, out var o) && type.IsInstanceOfType(o)) return o;
+            // An untyped load takes the type of the project's file: the sounds live under "Audios/".
+            if (type == typeof(Object) && path.StartsWith("Audios/")) type = typeof(AudioClip);
             if (!IsArt(type)) return null;
             if (!placeholders.TryGetValue((path, type), out var p))
             {

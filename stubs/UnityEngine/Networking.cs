@@ -141,6 +141,8 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         internal static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+        /// <summary>How long one frame waits in real time for an answer.</summary>
+        public static TimeSpan RealTimeLimit = TimeSpan.FromSeconds(10);
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
 
@@ -194,10 +196,12 @@ namespace UnityEngine.Networking
             if (form != null) msg.Content = new FormUrlEncodedContent(form.fields);
             foreach (var h in headers) msg.Headers.TryAddWithoutValidation(h.Key, h.Value);
             Task<HttpResponseMessage> task = Client.SendAsync(msg);
-            // The answer is applied on the main thread in the frame loop, as Unity does.
+            // The answer is applied on the main thread in the frame loop, as Unity does. Frames here take no real
+            // time, so the next frame waits (up to RealTimeLimit) for the answer, as a device's frames would pass.
             Action poll = null;
             poll = () =>
             {
+                task.ContinueWith(t => { }).Wait(RealTimeLimit);
                 if (!task.IsCompleted) return;
                 HostPlayer.frameActions.Remove(poll);
                 try

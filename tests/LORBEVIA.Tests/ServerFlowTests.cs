@@ -1,0 +1,100 @@
+using System.Linq;
+using LORBEVIA.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static LORBEVIA.Tests.TestServer;
+
+namespace LORBEVIA.Tests
+{
+    public class ServerFlowTests
+    {
+        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
+
+        [Fact]
+        public void New_player_agrees_is_created_and_logs_in_then_a_second_start_logs_the_same_player_in()
+        {
+            var server = Instance;
+            string dir = NewPlayer();
+            string id = Save.serverDataUser.user_id;
+            var player = server.FindPlayer(id);
+            Assert.NotNull(player);
+            Assert.Equal(player.Secret, Save.serverDataSecret);
+            Assert.Equal(player.AccessToken, UserDataHolder.Instance.ServerDataAccessToken);
+            Assert.True(UserDataHolder.Instance.IsAgreeTermsOfServics);
+            Assert.NotEmpty(Save.serverDataMasterUnits);
+            int players = server.Players.Count;
+
+            Scenes.Boot(dir);
+            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
+            Assert.Equal(id, Save.serverDataUser.user_id);
+            Assert.Equal(server.FindPlayer(id).AccessToken, UserDataHolder.Instance.ServerDataAccessToken);
+            Assert.Equal(players, server.Players.Count);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Request_is_refused_while_one_runs_and_a_network_failure_retries_on_ok()
+        {
+            var _ = Instance;
+            Scenes.Boot(TestData.NewFolder());
+            HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
+            Find<TitleSequencer>().GoToNextSequence();
+            HostPlayer.RunUntil(() => Find<TermsOfServiceDialog>() != null, 3600);
+
+            PointAt(1);    // nothing listens there: the request fails on the network
+            Find<TermsOfServiceDialog>().Agree();
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
+            Assert.Empty(Save.serverDataUser.user_id);
+
+            PointAt(Instance.Port);
+            ClickDialog(0);
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Tutorial), 3600));
+            Assert.NotEmpty(Save.serverDataUser.user_id);
+
+            var handler = Find<SceneSequencer>().GetComponent<ServerConnectionHandler>();
+            string time = Utility.GetNowUnixTime().ToString();
+            Assert.True(handler.SendData("user/login", Save.serverDataSecret, Save.serverDataUser.user_id, time, Application.version, "and", "{}"));
+            Assert.False(handler.SendData("user/login", Save.serverDataSecret, Save.serverDataUser.user_id, time, Application.version, "and", "{}"));
+        }
+
+        [Theory]
+        [InlineData(2, true, Scenes.Title)]
+        [InlineData(4, false, Scenes.Title)]
+        [InlineData(5, false, TitleScenes.Maintenance)]
+        public void Server_error_dialog_leads_where_its_code_says(int code, bool opensStore, string scene)
+        {
+            var _ = Instance;
+            Scenes.Boot(TestData.NewFolder());
+            HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
+            SceneManager.LoadScene("Elsewhere");
+            HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == "Elsewhere", 60);
+
+            ServerConnectionHandler.ShowServerErrorDialog(code);
+            ClickDialog(0);
+            Assert.True(HostPlayer.RunUntil(() => Active(scene), 3600));
+            Assert.Equal(opensStore, HostPlayer.OpenedUrls.Any(u => u.StartsWith("market://")));
+        }
+
+        [Fact]
+        public void Maintenance_leads_to_its_scene_and_back_to_the_title_once_the_server_answers()
+        {
+            var server = Instance;
+            string dir = NewPlayer();
+            server.Maintenance = true;
+            Scenes.Boot(dir);
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
+            ClickDialog(0);
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Maintenance), 3600));
+
+            Find<MaintenanceSequencer>().OnClick();
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
+            Assert.True(Active(TitleScenes.Maintenance));
+
+            server.Maintenance = false;
+            Find<MaintenanceSequencer>().OnClick();
+            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
+            Assert.False(string.IsNullOrEmpty(UserDataHolder.Instance.ServerDataAccessToken));
+        }
+    }
+}

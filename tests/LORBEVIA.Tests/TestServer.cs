@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using LORBEVIA.Host;
+using LORBEVIA.Server;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace LORBEVIA.Tests
+{
+    /// <summary>The game server stand-in, started once in this process; the host names point at it.</summary>
+    public static class TestServer
+    {
+        private static GameServer server;
+
+        public static GameServer Instance
+        {
+            get
+            {
+                if (server == null)
+                {
+                    server = new GameServer();
+                    server.Start(0);
+                    PointAt(server.Port);
+                }
+                server.Maintenance = false;
+                return server;
+            }
+        }
+
+        /// <summary>Maps the host names that the code names to a port on this machine.</summary>
+        public static void PointAt(int port)
+        {
+            string to = "127.0.0.1:" + port;
+            Environment.SetEnvironmentVariable("UNITY_HOST_MAP",
+                "api.game-server.example=" + to + ",sandbox.game-server.example=" + to + ",resources.example=" + to);
+        }
+
+        public static bool Active(string scene)
+        {
+            return SceneManager.GetActiveScene().name == scene && !SceneSequencer.Instance.IsLoading;
+        }
+
+        public static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>The newest dialog that DialogManager shows, once no scene is loading.</summary>
+        public static CommonDialogSetter Dialog()
+        {
+            SceneSequencer sequencer = SceneSequencer.Instance;
+            return sequencer != null && sequencer.IsLoading ? null : UnityEngine.Object.FindObjectsOfType<CommonDialogSetter>().LastOrDefault();
+        }
+
+        /// <summary>Presses the dialog's button of this index: the prefab's button calls OnClicked and closes the dialog.</summary>
+        public static void ClickDialog(int index)
+        {
+            CommonDialogSetter dialog = Dialog();
+            dialog.OnClicked(index);
+            dialog.DestroySelf();
+            HostPlayer.Step();
+        }
+
+        /// <summary>A new player, from the title through the terms of service to user creation and login; the game is at its first scene.</summary>
+        public static string NewPlayer(string dir = null)
+        {
+            var _ = Instance;
+            dir = dir ?? TestData.NewFolder();
+            Scenes.Boot(dir);
+            HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
+            Find<TitleSequencer>().GoToNextSequence();
+            HostPlayer.RunUntil(() => Find<TermsOfServiceDialog>() != null, 3600);
+            Find<TermsOfServiceDialog>().Agree();
+            HostPlayer.RunUntil(() => Active(TitleScenes.Tutorial), 3600);
+            return dir;
+        }
+    }
+}
