@@ -55,6 +55,21 @@ namespace LORBEVIA.Host
             }).gameObject;
         }
 
+        /// <summary>The game's menu texts, from MenuMsgText.json (key to text) beside the host.</summary>
+        public static MenuMsgTextList MenuTexts()
+        {
+            var list = Inspector.Asset<MenuMsgTextList>("MenuMsgTextList");
+            string json = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "MenuMsgText.json"));
+            foreach (var pair in Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(json))
+            {
+                var text = Inspector.Asset<MenuMsgText>(pair.Key);
+                text.importName = pair.Key;
+                text.msgText = pair.Value;
+                list.list.Add(text);
+            }
+            return list;
+        }
+
         /// <summary>The item icons: one for each item id of the game.</summary>
         public static ItemIconDataList ItemIcons()
         {
@@ -110,7 +125,7 @@ namespace LORBEVIA.Host
                     s.Set("contentsParent", Inspector.Create<RectTransform>("Contents", s.transform)).Set("iconList", ItemIcons())
                      .Set("itemContentsPrefab", Inspector.Prefab<Image>("ItemContents", i => Inspector.Create<Text>("Text", i.transform)).gameObject)));
             });
-            Inspector.Create<MenuMsgTextHolder>("MenuMsgTextHolder", null, m => m.Set("menuMsgTextList", Inspector.Asset<MenuMsgTextList>("MenuMsgTextList")));
+            Inspector.Create<MenuMsgTextHolder>("MenuMsgTextHolder", null, m => m.Set("menuMsgTextList", MenuTexts()));
             Inspector.Create<AssetBundleManager>("AssetBundleManager");
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
