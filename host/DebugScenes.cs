@@ -125,5 +125,36 @@ namespace LORBEVIA.Host
             Inspector.Create<SampleInfo>("SampleInfo");
             return (move.transform, rotate.transform);
         }
+
+        /// <summary>The server API test scene: DataBaseTest with its connection, texts and send buttons, each button wired to its send.</summary>
+        public static DataBaseTest ServerApiTest(out Dictionary<string, Button> buttons)
+        {
+            var wired = new Dictionary<string, Button>();
+            var scene = Inspector.Create<DataBaseTest>("DataBaseTest", null, d =>
+            {
+                d.gameObject.AddComponent<ServerConnectionHandler>();
+                System.Func<string, UnityEngine.Events.UnityAction, Button> button = (name, send) =>
+                {
+                    var b = Inspector.Create<Button>(name, d.transform);
+                    b.onClick.AddListener(send);
+                    wired[name] = b;
+                    return b;
+                };
+                d.Set("userCreateButton", button("user/create", d.SendUserCreate)).Set("userLoginButton", button("user/login", d.SendUserLogin));
+                d.Set("otherButtons", new[]
+                {
+                    button("user/age", d.SendUserAge), button("user/continue", d.SendUserContinue), button("information/list", d.SendInformationList),
+                    button("information/open", d.SendInformationOpen), button("receipt/create", d.SendReceiptCreate), button("receipt/list", d.SendReceiptList),
+                    button("unit/gacha", d.SendUnitGacha), button("unit/perfect", d.SendUnitPerfect), button("reward/ad", d.SendRewardAd),
+                    button("reward/battle_start", d.SendRewardBattleStart), button("reward/battle_end", d.SendRewardBattleEnd),
+                });
+                foreach (string text in new[] { "responseUserInfoText", "responseUserDataText", "responseInformationListText", "responseUnitGachaText" })
+                {
+                    d.Set(text, Inspector.Create<Text>(text, d.transform));
+                }
+            });
+            buttons = wired;
+            return scene;
+        }
     }
 }
