@@ -17,8 +17,8 @@ namespace LORBEVIA.Host
         /// <summary>Scene builders by scene name; tests add their own for the scenes a job needs.</summary>
         public static readonly Dictionary<string, Action<Scene>> Builders = new Dictionary<string, Action<Scene>>();
 
-        /// <summary>A new start of the player on the given data folder: the boot scene's objects, and the builders installed.</summary>
-        public static GameStarter Boot(string persistentDataPath, bool debugBuild = false)
+        /// <summary>A new start of the player on the given data folder: the builders installed, then the first scene (the boot scene unless told).</summary>
+        public static GameStarter Boot(string persistentDataPath, bool debugBuild = false, string firstScene = BootScene)
         {
             HostPlayer.Reset();
             HostPlayer.PersistentDataPath = persistentDataPath;
@@ -27,12 +27,13 @@ namespace LORBEVIA.Host
             Builders[BootScene] = s => BootObjects();
             Builders[SceneSequencer.CommonSceneName] = s => Common();
             TitleScenes.Install();
+            DownloadScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
                 if (Builders.TryGetValue(scene.name, out build)) build(scene);
             };
-            SceneManager.LoadScene(BootScene);
+            SceneManager.LoadScene(firstScene);
             HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == BootScene, 60);
             return UnityEngine.Object.FindObjectOfType<GameStarter>();
         }
