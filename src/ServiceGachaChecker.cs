@@ -37,7 +37,7 @@ namespace LORBEVIA
 		{
 			// サービスガチャの次回可能時刻の設定
 			SaveLoadManager.SaveData data = SingletonMonoBehaviour<GameData>.Instance.GetSaveLoadManager().GetSaveData;
-			serviceGachaNext = new System.DateTime( data.serviceGachaLastAt );
+			serviceGachaNext = System.DateTime.FromBinary( data.serviceGachaLastAt );
 			serviceGachaNext = serviceGachaNext.AddDays( 1 );
 		}
 

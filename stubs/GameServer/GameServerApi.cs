@@ -268,6 +268,10 @@ namespace LORBEVIA.Server
             for (int i = 0; i < req.count; i++)
             {
                 MasterUnitData unit = DrawUnit(gacha);
+                if (unit == null)
+                {
+                    continue;    // ハズレ: 抽選結果(lots)にも入手(units)にも入らない
+                }
                 lots.Add(new LotData { r = unit.rarity, o = i, u = unit.unit_id });
                 GetData get = gets.Find(g => g.unit_id == unit.unit_id);
                 if (get == null)
@@ -327,12 +331,9 @@ namespace LORBEVIA.Server
                 value -= ratio.ratio;
             }
 
+            // ユニットのいないレアリティ(比率表のハズレ枠)はハズレ
             List<MasterUnitData> candidates = Master.units.FindAll(u => u.rarity == rarity);
-            if (candidates.Count == 0)
-            {
-                candidates = Master.units;
-            }
-            return candidates[Random.Next(candidates.Count)];
+            return candidates.Count == 0 ? null : candidates[Random.Next(candidates.Count)];
         }
 
         /// <summary>

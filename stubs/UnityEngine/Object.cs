@@ -148,7 +148,7 @@ namespace UnityEngine
             map[src] = go;
             foreach (Component c in src.components)
             {
-                Component nc = c is Transform ? go.transform : (Component)NewInstance(c.GetType());
+                Component nc = c is RectTransform ? go.AddComponent<RectTransform>() : c is Transform ? go.transform : (Component)NewInstance(c.GetType());
                 if (!(c is Transform)) { nc.gameObject = go; go.components.Add(nc); }
                 map[c] = nc;
             }
