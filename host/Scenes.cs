@@ -28,6 +28,7 @@ namespace LORBEVIA.Host
             Builders[SceneSequencer.CommonSceneName] = s => Common();
             TitleScenes.Install();
             DownloadScenes.Install();
+            GachaScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -131,6 +132,8 @@ namespace LORBEVIA.Host
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
             Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
+            Inspector.Create<AdfurikunMovieRewardUtility>("AdfurikunMovieRewardUtility");
+            Inspector.Create<MovieReward>("MovieReward");
         }
     }
 }
