@@ -145,6 +145,7 @@ namespace UnityEngine
             go.activeSelfValue = src.activeSelf;
             go.tag = src.tag;
             go.layer = src.layer;
+            if (src.transform is RectTransform) go.AddComponent<RectTransform>();
             map[src] = go;
             foreach (Component c in src.components)
             {
