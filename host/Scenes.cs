@@ -27,6 +27,7 @@ namespace LORBEVIA.Host
             Builders[BootScene] = s => BootObjects();
             Builders[SceneSequencer.CommonSceneName] = s => Common();
             TitleScenes.Install();
+            HomeScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -114,7 +115,7 @@ namespace LORBEVIA.Host
                 c.Set("bgImage", Inspector.Create<Image>("Background", c.transform));
                 c.Set("connecting", Inspector.Create<RectTransform>("Connecting", c.transform).gameObject);
             });
-            Inspector.Create<TouchControlManager>("TouchControlManager");
+            Inspector.Create<TouchControlManager>("TouchControlManager", null, t => t.Set("isEnableFlick", true));
             Inspector.Create<DialogManager>("DialogManager", null, d =>
             {
                 d.Set("parent", d.transform).Set("backPanel", Inspector.Create<RectTransform>("BackPanel", d.transform).gameObject);

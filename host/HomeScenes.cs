@@ -1,0 +1,161 @@
+// The host's part of the home scenes: the home ("Home": notices check, menu, gacha pane, completion form,
+// global menu, BGM), the notice dialog, the age verification dialog and the collection, with what their
+// scripts look up.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LORBEVIA.Host
+{
+    public static class HomeScenes
+    {
+        public const string Notice = "InformationDialog";
+        public const string AgeVerfication = "AgeVerfication";
+        public const string Collection = "Collection";
+        public const string Shop = "Shop";
+        public const string HomeBgm = "bgm002";
+        public const string SpecialHomeBgm = "bgm003";
+
+        /// <summary>Installs the builders of the home, notice, age verification and collection scenes.</summary>
+        public static void Install()
+        {
+            Scenes.Builders[TitleScenes.Home] = s => Home();
+            Scenes.Builders[Notice] = s => NoticeDialog();
+            Scenes.Builders[AgeVerfication] = s => AgeVerficationDialog();
+            Scenes.Builders[Collection] = s => CollectionScene();
+        }
+
+        private static T Connected<T>(string name, Action<T> setup) where T : MonoBehaviour
+        {
+            return Inspector.Create<T>(name, null, c => { c.gameObject.AddComponent<ServerConnectionHandler>(); setup(c); });
+        }
+
+        /// <summary>A button whose onClick calls the given handlers, as the inspector wires it.</summary>
+        private static Button Button(string name, Transform parent, params UnityEngine.Events.UnityAction[] handlers)
+        {
+            var button = Inspector.Create<Button>(name, parent);
+            foreach (var handler in handlers) button.onClick.AddListener(handler);
+            return button;
+        }
+
+        public static void Home()
+        {
+            Inspector.Create<GachaTicketHolder>("GachaTicketHolder");
+            var noticeLoader = Inspector.Create<SimpleSceneLoader>("InformationDialogLoader", null, l => l.Set("sceneName", Notice));
+            // Both add the notice scene when notices come; the menu's Update runs first, so its forced show sets the request flag before the check reads it.
+            Connected<MenuManager>("MenuManager", m => m.Set("informationDialogLoader", noticeLoader));
+            Connected<HomeInformationCheck>("HomeInformationCheck", h => h.Set("informationDialogLoader", noticeLoader));
+            var viewer = Connected<HomeGachaViewer>("HomeGachaViewer", v => v.Set("gachaViewList", new[]
+            {
+                Inspector.Create<MoveUnit>("TutorialView", v.transform), Inspector.Create<MoveUnit>("GachaView", v.transform),
+                Inspector.Create<MoveUnit>("SpecialView", v.transform),
+            }));
+            Inspector.Create<CompleteFormManager>("CompleteFormManager", null, c => c.Set("gachaViewer", viewer).Set("msgScrollDialog", MsgScrollDialog()));
+            Inspector.Create<BootPurchaser>("BootPurchaser", null, b =>
+            {
+                var purchaser = Inspector.Create<Purchaser>("Purchaser", b.transform).gameObject;
+                purchaser.SetActive(false);
+                b.Set("purchaserObject", purchaser);
+            });
+            Inspector.Create<GlobalMenu>("GlobalMenu");
+            Inspector.Create<HomeBGMPlayer>("HomeBGMPlayer", null, h => h.Set("mainBgmPlayer", h.gameObject.AddComponent<ConditionedBGMPlayer>()
+                .Set("isPlayOnStart", true).Set("bgmFileName", HomeBgm).Set("conditionedBgmFileName", SpecialHomeBgm)));
+        }
+
+        /// <summary>The completion form's dialog: a common dialog whose body is a Text in a scroll view.</summary>
+        private static GameObject MsgScrollDialog()
+        {
+            return Inspector.Prefab<CommonDialogSetter>("MsgScrollDialog", d =>
+            {
+                Transform t = d.transform;
+                foreach (string name in new[] { "Dialog", "Scroll View", "Viewport", "Content" }) t = Inspector.Create<RectTransform>(name, t);
+                d.Set("header", Inspector.Create<Text>("Header", d.transform)).Set("body", Inspector.Create<Text>("Text", t, x => x.gameObject.AddComponent<RectTransform>()));
+            }).gameObject;
+        }
+
+        public static NoticeDialogManager NoticeDialog()
+        {
+            return Connected<NoticeDialogManager>("NoticeDialogManager", n =>
+            {
+                n.Set("window", Inspector.Create<CommonScrollWindow>("Window", n.transform, w =>
+                    w.Set("contentsView", Inspector.Create<Text>("Contents", w.transform)).Set("header", Inspector.Create<Image>("Header", w.transform))));
+                n.Set("header", Resources.Load<Sprite>("Sprites/NoticeHeader")).Set("title", Inspector.Create<Text>("Title", n.transform));
+                Button("CloseButton", n.transform, n.CloseEvent, n.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+            });
+        }
+
+        public static AgeVerficationWindow AgeVerficationDialog()
+        {
+            return Connected<AgeVerficationWindow>("AgeVerficationWindow", a =>
+            {
+                a.Set("msgText", Inspector.Create<Text>("Message", a.transform));
+                // The scene closes itself when the age is set, as the inspector wires it.
+                a.onSetAgeProcFinished.AddListener(a.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+            });
+        }
+
+        /// <summary>The client's unit list: one entry for each unit of the server's master data.</summary>
+        public static BambooUnitDataList Units()
+        {
+            var list = Inspector.Asset<BambooUnitDataList>("BambooUnitDataList");
+            for (int i = 1; i <= 6; i++)
+            {
+                var unit = Inspector.Asset<BambooUnitData>("Unit0000" + i);
+                unit.id = unit.importName = unit.recourceName = unit.name;
+                unit.icon = Resources.Load<Sprite>("Textures/UnitIcon/" + unit.id);
+                list.list.Add(unit);
+            }
+            return list;
+        }
+
+        /// <summary>The positions by rarity: back, middle, front.</summary>
+        public static CharacterPositionDataList Positions()
+        {
+            var list = Inspector.Asset<CharacterPositionDataList>("CharacterPositionDataList");
+            string[] names = { "後衛", "真ん中", "前衛" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                var position = Inspector.Asset<CharacterPositionData>(names[i]);
+                position.position = position.importName = names[i];
+                position.rarity = i + 1;
+                position.isActive = true;
+                list.list.Add(position);
+            }
+            return list;
+        }
+
+        private static GameObject UnitButton(string name)
+        {
+            return Inspector.Prefab<CollectionUnitButton>(name, b => b.Set("iconImage", Inspector.Create<Image>("Icon", b.transform))
+                .Set("nameText", Inspector.Create<Text>("Name", b.transform)).Set("levelText", Inspector.Create<Text>("Level", b.transform))
+                .Set("button", b.gameObject.AddComponent<Button>())).gameObject;
+        }
+
+        private static T Texts<T>(T target, params string[] fields) where T : Component
+        {
+            foreach (string field in fields) target.Set(field, Inspector.Create<Text>(field, target.transform));
+            return target;
+        }
+
+        public static CollectionViewer CollectionScene()
+        {
+            var units = Units();
+            var positions = Positions();
+            Inspector.Create<CharacterDataRepository>("CharacterDataRepository", null, r => r.Set("unitList", units).Set("positionList", positions));
+            var detail = Inspector.Create<CollectionUnitDetail>("CollectionUnitDetail", null, d =>
+                Texts(d, "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText")
+                    .Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", positions));
+            detail.gameObject.SetActive(false);
+            var viewer = Inspector.Create<CollectionViewer>("CollectionViewer", null, v =>
+                Texts(v, "unitCounterCurrent", "unitCounterMax", "totalAtkView").Set("unitList", units).Set("positionList", positions)
+                    .Set("unitDetail", detail).Set("unitIconParent", Inspector.Create<RectTransform>("Grid", v.transform)).Set("lockedPrefab", UnitButton("LockedUnit"))
+                    .Set("prefabs", positions.list.ConvertAll(p => new CollectionViewer.CollectionPrefab { position = p, prefab = UnitButton("Unit" + p.rarity) }).ToArray()));
+            Inspector.Create<CollectionSortViewer>("CollectionSortViewer", null, s => s.Set("collectionView", viewer)
+                .Set("sortTypeImg", Inspector.Create<Image>("SortType", s.transform)).Set("sortOrderImg", Inspector.Create<Image>("SortOrder", s.transform))
+                .Set("sortTypeIcons", new[] { "Rarity", "Attack", "Count", "Id" }.Select(n => Resources.Load<Sprite>("Sprites/Sort/" + n)).ToArray())
+                .Set("sortOrderIcons", new[] { "Ascending", "Descending" }.Select(n => Resources.Load<Sprite>("Sprites/Sort/" + n)).ToArray()));
+            return viewer;
+        }
+    }
+}
