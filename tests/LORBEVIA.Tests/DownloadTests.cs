@@ -122,7 +122,7 @@ namespace LORBEVIA.Tests
             Assert.True(HostPlayer.RunUntil(() => Active(DownloadScenes.Ending), 3600));
 
             Find<EndingManager>().ReserveEndDialog();    // as the ending scene calls it
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(TitleScenes.Home));
+            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList("AfterEnding"));
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
             Assert.Equal("エンディング", ((Text)Dialog().Get("body")).text);
             ClickDialog(0);
