@@ -27,6 +27,7 @@ namespace LORBEVIA.Host
             Builders[BootScene] = s => BootObjects();
             Builders[SceneSequencer.CommonSceneName] = s => Common();
             TitleScenes.Install();
+            ShopScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -130,6 +131,7 @@ namespace LORBEVIA.Host
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
             Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
+            ShopScenes.Common();
         }
     }
 }

@@ -185,7 +185,8 @@ namespace LORBEVIA.Server
         }
 
         /// <summary>
-        /// レシート登録: 商品の金竹(購入分ITEM_PURCHASE、ボーナス分ITEM_GOLD)を付与する
+        /// レシート登録: 商品の金竹(購入分ITEM_PURCHASE、ボーナス分ITEM_GOLD)を付与し、購入を承認する(status 1)。
+        /// 特別商品(special_sku_id)ならis_specialを立てる
         /// </summary>
         private ResponseReceiptCreate ReceiptCreate(GameServerPlayer player, SendReceiptCreate req)
         {
@@ -197,6 +198,10 @@ namespace LORBEVIA.Server
             }
             player.AddItem(ItemPurchase, product.purchase_count);
             player.AddItem(ItemGold, product.free_count);
+            if (product.sku_id == Master.special_sku_id)
+            {
+                player.User.is_special = 1;
+            }
             player.Receipts.Add(new ReceiptData
             {
                 purchased_count = product.purchase_count,
@@ -208,7 +213,7 @@ namespace LORBEVIA.Server
             return new ResponseReceiptCreate
             {
                 user = player.User,
-                status = 0,
+                status = 1,
                 transactions = new List<string> { product.sku_id },
                 items = player.Items,
             };
@@ -600,6 +605,7 @@ namespace LORBEVIA.Server
         public List<UnitData> initial_units = new List<UnitData>();
         public int initial_age = -1;
         public int is_special = 0;
+        public string special_sku_id = string.Empty;
         public int area_count = 6;
         public int stages_per_area = 3;
         public int unit_count_max = 100;

@@ -219,7 +219,8 @@ namespace UnityEngine
         private float stateStart;
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
+        [SerializeField] private AnimatorUpdateMode updateModeValue;    // kept by Instantiate, as Unity copies an Animator's settings
+        public AnimatorUpdateMode updateMode { get { return updateModeValue; } set { updateModeValue = value; } }
         public bool applyRootMotion { get; set; }
         public bool isInitialized { get { return true; } }
         public int layerCount { get { return 1; } }
@@ -235,7 +236,7 @@ namespace UnityEngine
         public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; stateStart = Time.time - normalizedTime; }
+        public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; stateStart = Now - normalizedTime; }
         public void Play(int hash, int layer = -1, float normalizedTime = 0f) { Play(hash.ToString(), layer, normalizedTime); }
         public void CrossFade(string stateName, float t) { Play(stateName); }
         public void CrossFadeInFixedTime(string stateName, float t) { Play(stateName); }
@@ -243,8 +244,9 @@ namespace UnityEngine
         public void CrossFadeInFixedTime(string stateName, float t, int layer, float fixedTime) { Play(stateName); }
         public void Update(float dt) { }
         public void Rebind() { }
-        // The state's normalized time runs with the game time at one clip length a second.
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { stateName = currentState, time = (Time.time - stateStart) * speed }; }
+        // The state's normalized time runs with the game time (unscaled time in UnscaledTime mode) at one clip length a second.
+        private float Now { get { return updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time; } }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { stateName = currentState, time = (Now - stateStart) * speed }; }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return new AnimatorStateInfo(); }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) { return new AnimatorClipInfo[0]; }
         public bool IsInTransition(int layer) { return false; }

@@ -146,6 +146,7 @@ namespace UnityEngine
             go.tag = src.tag;
             go.layer = src.layer;
             map[src] = go;
+            if (src.transform is RectTransform) go.AddComponent<RectTransform>();
             foreach (Component c in src.components)
             {
                 Component nc = c is Transform ? go.transform : (Component)NewInstance(c.GetType());

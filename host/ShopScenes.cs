@@ -1,0 +1,115 @@
+// The host's part of the shop and the rewarded ads: Common's purchaser (woken by BootPurchaser), ad service and
+// ticket holder; the shop scene ("Shop") and the home's shop module (ShopWindow); the battle's ad objects
+// (BattleAdvCreator with its sequencer, eye-catch, rewards, icon and window prefabs); the store's prices.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+
+namespace LORBEVIA.Host
+{
+    public static class ShopScenes
+    {
+        public const string Shop = "Shop";
+        public const string SpecialItemId = "kintake_h";
+        /// <summary>The store's price of each coin product, in Purchaser.CoinProductID order.</summary>
+        private static readonly decimal[] Prices = { 120, 360, 600, 1200, 2400, 4800, 9800 };
+
+        /// <summary>Installs the shop scene's builder and the store's prices.</summary>
+        public static void Install()
+        {
+            // A new start of the player is a new process: static fields start empty (Purchaser's store, the ad sequencer's events).
+            Fresh(typeof(Purchaser), "storeController", "extensionProvider");
+            Fresh(typeof(MovieRewardSequencer), "onStartCallback", "onRewardCallback", "onClosedCallback");
+            for (int i = 0; i < Prices.Length; i++) UnityPurchasing.Prices[Purchaser.CoinProductID[i]] = Prices[i];
+            Scenes.Builders[Shop] = s => ShopWindow(false);
+        }
+
+        private static void Fresh(System.Type type, params string[] fields)
+        {
+            foreach (string f in fields) type.GetField(f, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>Common's part: BootPurchaser with the purchaser it wakes (inactive till then), the ad service, the ticket holder.</summary>
+        public static void Common()
+        {
+            var purchaser = new GameObject("Purchaser");
+            purchaser.SetActive(false);
+            purchaser.AddComponent<ServerConnectionHandler>();
+            purchaser.AddComponent<Purchaser>();
+            Inspector.Create<BootPurchaser>("BootPurchaser", null, b => b.Set("purchaserObject", purchaser));
+            Inspector.Create<MovieReward>("MovieReward", null, m => m.gameObject.AddComponent<AdfurikunMovieRewardUtility>());
+            Inspector.Create<GachaTicketHolder>("GachaTicketHolder");
+        }
+
+        /// <summary>The shop's window; home: the home's purchase module (no special item object, no texts).</summary>
+        public static ShopWindow ShopWindow(bool home)
+        {
+            return Inspector.Create<ShopWindow>(home ? "ShopModule" : "ShopWindow", null, w =>
+            {
+                w.gameObject.AddComponent<ServerConnectionHandler>();
+                w.Set("excessDialogCreator", Inspector.Create<MessageDialogCreator>("ExcessDialog", w.transform));
+                w.Set("specialItemId", SpecialItemId).Set("specialItemDialogObject", Scenes.DialogPrefab<CommonDialogSetter>("SpecialItemDialog"));
+                w.Set("reloadSceneList", Inspector.SceneList(TitleScenes.Home));
+                if (home) return;
+                w.Set("specialItemObject", Inspector.Create<RectTransform>("SpecialItem", w.transform).gameObject);
+                w.Set("numTexts", Texts(w.transform, "Num", 6)).Set("priceTexts", Texts(w.transform, "Price", 6));
+            });
+        }
+
+        private static Text[] Texts(Transform parent, string name, int count)
+        {
+            var texts = new Text[count];
+            for (int i = 0; i < count; i++) texts[i] = Inspector.Create<Text>(name + i, parent);
+            return texts;
+        }
+
+        /// <summary>The battle's ad objects, with the fever gauge that a reward fills.</summary>
+        public static BattleAdvCreator AdvCreator()
+        {
+            return Inspector.Create<BattleAdvCreator>("BattleAdvCreator", null, c =>
+            {
+                Transform t = c.transform;
+                var fever = Inspector.Create<FeverPointCondition>("FeverPointCondition", t, f => f.Set("gauge", Inspector.Create<SkillGaugeUI>("SkillGauge", f.transform, g =>
+                    g.Set("skillButton", Inspector.Create<Button>("SkillButton", g.transform))
+                     .Set("gauge", Inspector.Create<GaugeSetter>("Gauge", g.transform, s => s.Set("gauge", Inspector.Create<Image>("Fill", s.transform)))))));
+                c.Set("battleAdvRewards", Inspector.Create<BattleAdvRewards>("BattleAdvRewards", t, r => r.Set("feverPointCondition", fever)));
+                c.Set("movieRewardSequencer", Inspector.Create<MovieRewardSequencer>("MovieRewardSequencer", t, m =>
+                {
+                    m.gameObject.AddComponent<ServerConnectionHandler>();
+                    m.Set("adEyeCatchManager", EyeCatch(m.transform));
+                }));
+                c.Set("advIconParent", Inspector.Create<RectTransform>("AdvIcons", t)).Set("dropPos", Inspector.Create<RectTransform>("DropPos", t));
+                c.Set("advWindowParent", Inspector.Create<RectTransform>("AdvWindows", t));
+                var back = Inspector.Create<RectTransform>("BackPanel", t).gameObject;
+                back.SetActive(false);
+                c.Set("backPanel", back);
+                c.Set("advIconPrefab", Inspector.Prefab<BattleAdvIcon>("AdvIcon", i =>
+                {
+                    i.gameObject.AddComponent<ParabolaThrower>();
+                    i.Set("mainImage", Inspector.Create<Image>("Main", i.transform)).Set("effectImage", Inspector.Create<Image>("Effect", i.transform));
+                }).gameObject);
+                c.Set("advWindowPrefab", Inspector.Prefab<AdvRewardWindow>("AdvRewardWindow", w =>
+                    w.Set("rewardsIcon", Inspector.Create<Image>("Icon", w.transform)).Set("contentsText", Inspector.Create<Text>("Contents", w.transform))).gameObject);
+                c.Set("rewardsInfo", System.Array.ConvertAll(new[] { BattleAdvCreator.RewardType.GoldBamboo, BattleAdvCreator.RewardType.FreeTickets, BattleAdvCreator.RewardType.FeverGaugeMax },
+                    r => new BattleAdvCreator.RewardWindowStruct { rewardType = r, icon = Resources.Load<Sprite>("Sprites/Adv/" + r), msgID = "AdvReward" + r }));
+            });
+        }
+
+        private static AdEyeCatchManager EyeCatch(Transform parent)
+        {
+            var table = Inspector.Asset<AdEyeCatchTableData>("AdEyeCatchTableData");
+            table.table = new[] { new AdEyeCatchTableData.Table { inAnimPrefab = EyeCatchAnim("EyeCatchIn"), outAnimPrefab = EyeCatchAnim("EyeCatchOut"),
+                inAnimStateName = "In", outAnimStateName = "Out", inBGMName = "eyecatch_in", outBGMName = "eyecatch_out" } };
+            return Inspector.Create<AdEyeCatchManager>("AdEyeCatchManager", parent, e => e.Set("adEyeCatchTableData", table).Set("targetParent", e.transform));
+        }
+
+        // The eye-catch plays while the battle is paused, so its animation runs on unscaled time.
+        private static GameObject EyeCatchAnim(string name)
+        {
+            Animator a = Inspector.Prefab<Animator>(name);
+            a.updateMode = AnimatorUpdateMode.UnscaledTime;
+            return a.gameObject;
+        }
+    }
+}

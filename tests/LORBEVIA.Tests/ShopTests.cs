@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using LORBEVIA.Host;
+using LORBEVIA.Server;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static LORBEVIA.Tests.TestServer;
+
+namespace LORBEVIA.Tests
+{
+    public class ShopTests
+    {
+        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
+
+        /// <summary>The store's receipt of a paid purchase, as Purchaser.ProcessPurchase reads it (Google Play).</summary>
+        private static string PaidReceipt(Product p)
+        {
+            string json = JsonConvert.SerializeObject(new { orderId = "GPA.1", productId = p.definition.storeSpecificId, purchaseToken = "token" });
+            string payload = JsonConvert.SerializeObject(new { json, signature = "c2lnbmF0dXJl\n" });
+            return JsonConvert.SerializeObject(new { Store = GooglePlay.Name, TransactionID = "GPA.1", Payload = payload });
+        }
+
+        /// <summary>A new player at home, whose GlobalMenu has woken the purchaser.</summary>
+        private static string AtHome()
+        {
+            NewPlayer();
+            BootPurchaser.Instance.WakeupPurchaser();
+            Assert.True(HostPlayer.RunUntil(() => Purchaser.Instance.IsInitialized(), 60));
+            return Save.serverDataUser.user_id;
+        }
+
+        /// <summary>The age-verification scene (issue "Home") has loaded: its window, the player's age and the confirmation.</summary>
+        private static void ConfirmAge(int age)
+        {
+            Assert.True(HostPlayer.RunUntil(() => SceneManager.GetSceneByName("AgeVerfication").isLoaded, 600));
+            Inspector.Create<AgeVerficationWindow>("AgeVerficationWindow", null, w =>
+                w.Set("msgText", Inspector.Create<Text>("Msg", w.transform)).gameObject.AddComponent<ServerConnectionHandler>()).SetAge(age);
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 60));
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => UserDataHolder.Instance.IsAgeConfirmed, 600));
+        }
+
+        private static ShopWindow OpenShop(int age)
+        {
+            SceneSequencer.AddScene(ShopScenes.Shop);
+            ConfirmAge(age);
+            return Find<ShopWindow>();
+        }
+
+        [Fact]
+        public void Shop_lists_the_products_an_unpaid_purchase_gives_nothing_and_a_paid_one_adds_the_items()
+        {
+            var server = Instance;
+            string id = AtHome();
+            ShopWindow shop = OpenShop(20);
+            Assert.Equal("¥360", ((Text[])shop.Get("priceTexts"))[1].text);
+            Assert.Equal("900+30", ((Text[])shop.Get("numTexts"))[1].text);
+            int paid = GameData.Instance.GetItemPurchaseCount(), free = GameData.Instance.GetItemFreeGoldCount();
+
+            shop.Purchase("kintake_b");    // the store answers unpaid
+            HostPlayer.Step(30);
+            Assert.Null(Dialog());
+            Assert.Equal(paid, GameData.Instance.GetItemPurchaseCount());
+            Assert.Empty(server.FindPlayer(id).Receipts);
+
+            int updates = 0;
+            GachaTicketHolder.Instance.onTicketCountUpdate += () => updates++;
+            UnityPurchasing.PurchaseAnswer = PaidReceipt;
+            try
+            {
+                shop.Purchase("kintake_b");
+                Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
+            }
+            finally { UnityPurchasing.PurchaseAnswer = null; }
+            Assert.Equal("金竹を930個購入しました", ((Text)Dialog().Get("body")).text);
+            Assert.Equal(paid + 900, GameData.Instance.GetItemPurchaseCount());
+            Assert.Equal(free + 30, GameData.Instance.GetItemFreeGoldCount());
+            Assert.Equal(1, updates);
+            Assert.Contains(UnityPurchasing.Confirmed, p => p.definition.id == "kintake_b");
+            Assert.Single(server.FindPlayer(id).Receipts);
+
+            var info = Inspector.Create<PurchaseInfoManager>("PurchaseInfo", null, m =>
+            {
+                foreach (string f in new[] { "freeGoldCounter", "purchaseGoldCounter", "totalGoldCounter", "paidItemHeadText", "freeItemHeadText", "totalItemHeadText", "msgText" })
+                    m.Set(f, Inspector.Create<Text>(f, m.transform));
+            });
+            HostPlayer.Step();
+            Assert.Equal((paid + 900).ToString(), ((Text)info.Get("purchaseGoldCounter")).text);
+            Assert.Equal((free + 30).ToString(), ((Text)info.Get("freeGoldCounter")).text);
+            Assert.Equal((paid + free + 930).ToString(), ((Text)info.Get("totalGoldCounter")).text);
+        }
+
+        [Fact]
+        public void Month_spending_with_the_price_is_held_against_the_cap_of_the_players_age()
+        {
+            var server = Instance;
+            string id = AtHome();
+            ShopWindow shop = OpenShop(15);
+            var asked = new List<string>();
+            UnityPurchasing.PurchaseAnswer = p => { asked.Add(p.definition.id); return null; };
+            Func<string, bool> buys = product =>    // true: the store was asked; false: the over-the-cap dialog
+            {
+                asked.Clear();
+                shop.Purchase(product);
+                Assert.True(HostPlayer.RunUntil(() => asked.Count > 0 || Dialog() != null, 600));
+                if (asked.Count > 0) return true;
+                ClickDialog(0);
+                return false;
+            };
+            Action<int, int, int> player = (age, spent, monthsAgo) =>
+            {
+                lock (server.SyncRoot)
+                {
+                    server.FindPlayer(id).User.age = age;
+                    if (spent > 0) server.FindPlayer(id).Receipts.Add(new ServerDataBaseFormat.ReceiptData { price = spent, amount = 1, purchased_at = GameServer.FormatTime(server.Now().AddMonths(-monthsAgo)) });
+                }
+            };
+            try
+            {
+                player(15, 4800, 0);
+                player(15, 9800, 1);               // last month's: not counted
+                Assert.True(buys("kintake_a"));    // 4800 + 120 < 5000
+                Assert.False(buys("kintake_b"));   // 4800 + 360 >= 5000
+                player(19, 0, 0);
+                Assert.True(buys("kintake_b"));    // < 30000
+                player(19, 25000, 0);
+                Assert.False(buys("kintake_b"));   // 29800 + 360 >= 30000
+                player(20, 0, 0);
+                Assert.True(buys("kintake_h"));    // no cap from 20
+            }
+            finally { UnityPurchasing.PurchaseAnswer = null; }
+        }
+
+        [Fact]
+        public void Special_item_from_home_asks_the_age_then_buys_it_and_starts_the_special_download()
+        {
+            var server = Instance;
+            string id = AtHome();
+            ShopWindow module = ShopScenes.ShopWindow(true);
+            module.PurchaseSpecialForHome();
+            ConfirmAge(18);
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 60));    // the special item's confirmation
+            UnityPurchasing.PurchaseAnswer = PaidReceipt;
+            try
+            {
+                ClickDialog(1);
+                Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
+            }
+            finally { UnityPurchasing.PurchaseAnswer = null; }
+            Assert.Equal(1, server.FindPlayer(id).User.is_special);
+            Assert.True(GameData.Instance.IsSpecial());
+
+            ClickDialog(0);
+            Assert.NotEqual(AssetBundleManager.LoadState.Nothing, AssetBundleManager.Instance.LoadStatus);
+        }
+
+        /// <summary>Drop lotteries as an attack makes them (DropItemCreator); true once an icon dropped.</summary>
+        private static bool Drops(BattleAdvCreator creator, int tries = 200)
+        {
+            for (int i = 0; i < tries; i++)
+            {
+                if (!creator.AdvDropLottery()) continue;
+                creator.CreateAdv(Vector3.zero);
+                return true;
+            }
+            return false;
+        }
+
+        [Fact]
+        public void Ad_icon_drops_while_an_ad_is_ready_up_to_the_maximum_and_cancel_resumes_the_battle()
+        {
+            AtHome();
+            BattleAdvCreator creator = ShopScenes.AdvCreator();
+            HostPlayer.Step(2);
+            Assert.True(Drops(creator));
+            Assert.Single(creator.AdvIcons);
+            Assert.False(Drops(creator));    // one icon at a time
+
+            creator.AdvIcons[0].OnClicked();
+            HostPlayer.Step();
+            Assert.Equal(0f, Time.timeScale);
+            var window = Find<AdvRewardWindow>();
+            window.Cancel();
+            window.DestroySelf();
+            HostPlayer.Step(2);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(((GameObject)creator.Get("backPanel")).activeSelf);
+            Assert.Single(creator.AdvIcons);
+
+            creator.DestroyAllIcons();
+            creator.DroppedCount = 3;        // the drop maximum of the master
+            Assert.False(Drops(creator));
+            creator.DroppedCount = 0;
+            MovieReward.Instance.Finish();   // no ad ready
+            Assert.False(Drops(creator));
+        }
+
+        [Theory]
+        [InlineData(BattleAdvCreator.RewardType.GoldBamboo, 50)]
+        [InlineData(BattleAdvCreator.RewardType.FreeTickets, 5)]
+        [InlineData(BattleAdvCreator.RewardType.FeverGaugeMax, 1)]
+        public void Watching_the_ad_of_an_icon_gives_its_reward_to_the_battle(BattleAdvCreator.RewardType type, int count)
+        {
+            AtHome();
+            BattleAdvCreator creator = ShopScenes.AdvCreator();
+            HostPlayer.Step(2);
+            creator.CreateAdvButton(new BattleAdvCreator.RewardInfo(type, count), Vector3.zero, false);
+            int gold = GameData.Instance.GetItemFreeGoldCount(), tickets = GameData.Instance.GetItemResumeCount();
+
+            creator.AdvIcons[0].OnClicked();
+            var window = Find<AdvRewardWindow>();
+            window.Play();
+            window.DestroySelf();
+            Assert.True(HostPlayer.RunUntil(() => Dialog() is ScrollDialogSetter, 3600));
+            Assert.Contains("#OnFinishPlaying", MovieReward.Instance.GetLog());
+            Assert.Empty(creator.AdvIcons);
+
+            var holder = GachaTicketHolder.Instance;
+            bool gb = type == BattleAdvCreator.RewardType.GoldBamboo, ft = type == BattleAdvCreator.RewardType.FreeTickets;
+            Assert.Equal(gb ? count : 0, holder.RewardPaidTicketCount);
+            Assert.Equal(ft ? count : 0, holder.RewardNormalTicketCount);
+            Assert.Equal(gold + (gb ? count : 0), GameData.Instance.GetItemFreeGoldCount());
+            Assert.Equal(tickets + (ft ? count : 0), GameData.Instance.GetItemResumeCount());
+            Assert.Equal(gb || ft ? 0 : 200, Find<FeverPointCondition>().CurrentPoint);
+            ClickDialog(0);
+            HostPlayer.Step();
+            Assert.Equal(1f, Time.timeScale);
+        }
+    }
+}
