@@ -30,6 +30,7 @@ namespace LORBEVIA.Host
             DownloadScenes.Install();
             GachaScenes.Install();
             HomeScenes.Install();
+            ShopScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -133,8 +134,7 @@ namespace LORBEVIA.Host
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
             Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
-            Inspector.Create<AdfurikunMovieRewardUtility>("AdfurikunMovieRewardUtility");
-            Inspector.Create<MovieReward>("MovieReward");
+            ShopScenes.Common();
         }
     }
 }

@@ -16,6 +16,10 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 60f;
 
+        // Frames here take no real time, while the scripts' worker tasks (Task.Run) and the web requests run on
+        // the thread pool in real time: enough pool threads keep a task from waiting on the pool's slow growth.
+        static HostPlayer() { System.Threading.ThreadPool.SetMinThreads(32, 32); }
+
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly HashSet<Component> awoken = new HashSet<Component>();
         private static readonly HashSet<Component> started = new HashSet<Component>();
