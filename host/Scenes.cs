@@ -65,6 +65,7 @@ namespace LORBEVIA.Host
             Inspector.Create<SaveLoadManager>("GameData", null, s => s.gameObject.AddComponent<GameData>());
             Inspector.Create<UserDataHolder>("UserDataHolder");
             Inspector.Create<ElapsedTimeManager>("ElapsedTimeManager");
+            Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
             Inspector.Create<BGMPlayer>("BGMPlayer");
             Inspector.Create<SEPlayer>("SEPlayer");
             Inspector.Create<TimeScaleManager>("TimeScaleManager");

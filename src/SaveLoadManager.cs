@@ -299,7 +299,8 @@ namespace LORBEVIA
                         {
                             using(var crypto = new System.Security.Cryptography.CryptoStream(stream, encryptor, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
-                                crypto.Read(dst, 0, dst.Length);
+                                int read = 0, n;
+                                while((n = crypto.Read(dst, read, dst.Length - read)) > 0) read += n;
                             }
                         }
                     }

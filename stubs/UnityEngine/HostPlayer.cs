@@ -1,8 +1,8 @@
 // The host's side of the engine stand-in (not a Unity API): it plays Unity's player loop. It keeps the live
 // objects, calls the life-cycle messages in Unity's order (Awake and OnEnable when created active, Start before
 // the first Update, Update, coroutines, LateUpdate, OnGUI, end of frame, OnDisable/OnDestroy), runs coroutines
-// and Invoke, and lets the host step frames, run until a condition, set input, click an IMGUI label and set
-// isDebugBuild.
+// and Invoke, and lets the host step frames, run until a condition, set input, click an IMGUI label, set
+// isDebugBuild and send the application's pause (OnApplicationPause).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +37,13 @@ namespace UnityEngine
 
         public static bool IsDebugBuild { get { return Debug.isDebugBuildValue; } set { Debug.isDebugBuildValue = value; } }
         public static string PersistentDataPath { get { return Application.persistentDataPathValue; } set { Application.persistentDataPathValue = value; PlayerPrefs.Reload(); } }
+
+        /// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause to every live script.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (MonoBehaviour mb in LiveBehaviours())
+                if (Object.IsAlive(mb) && FindMethod(mb.GetType(), "OnApplicationPause") != null) Guard(() => InvokeReturn(mb, "OnApplicationPause", paused));
+        }
 
         /// <summary>Clicks the IMGUI button or toggle with this label during the next OnGUI.</summary>
         public static void Click(string label) { pendingClicks.Add(label); }
