@@ -23,6 +23,7 @@ namespace LORBEVIA.Host
             HostPlayer.Reset();
             HostPlayer.PersistentDataPath = persistentDataPath;
             HostPlayer.IsDebugBuild = debugBuild;
+            Resources.RegisterFolder("Audios/", typeof(AudioClip));
             Builders.Clear();
             Builders[BootScene] = s => BootObjects();
             Builders[SceneSequencer.CommonSceneName] = s => Common();

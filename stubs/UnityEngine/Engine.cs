@@ -205,7 +205,10 @@ namespace UnityEngine
 
         /// <summary>Registers the asset that Resources.Load(path) returns (the host's part, standing in for the project's assets).</summary>
         public static void Register(string path, Object asset) { registered[path] = asset; }
-        internal static void ResetAll() { registered.Clear(); placeholders.Clear(); }
+        /// <summary>Declares that a Resources folder holds art or audio of this type, so that an untyped Load under it returns that type's placeholder (the host's part: Unity knows each file's type).</summary>
+        public static void RegisterFolder(string folder, Type type) { folders[folder] = type; }
+        internal static void ResetAll() { registered.Clear(); placeholders.Clear(); folders.Clear(); }
+        private static readonly Dictionary<string, Type> folders = new Dictionary<string, Type>();
 
         private static bool IsArt(Type t) { return typeof(Texture).IsAssignableFrom(t) || t == typeof(Sprite) || t == typeof(AudioClip); }
 
@@ -214,6 +217,7 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             if (registered.TryGetValue(path, out var o) && type.IsInstanceOfType(o)) return o;
+            if (type == typeof(Object)) foreach (var f in folders) if (path.StartsWith(f.Key)) type = f.Value;
             if (!IsArt(type)) return null;
             if (!placeholders.TryGetValue((path, type), out var p))
             {
