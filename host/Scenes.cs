@@ -76,8 +76,8 @@ namespace LORBEVIA.Host
                 c.Set("connecting", Inspector.Create<RectTransform>("Connecting", c.transform).gameObject);
             });
             Inspector.Create<TouchControlManager>("TouchControlManager");
-            Inspector.Create<DialogManager>("DialogManager");
-            Inspector.Create<MenuMsgTextHolder>("MenuMsgTextHolder", null, m => m.Set("menuMsgTextList", Inspector.Asset<MenuMsgTextList>("MenuMsgTextList")));
+            Inspector.Create<DialogManager>("DialogManager", null, Dialogs.Install);
+            Inspector.Create<MenuMsgTextHolder>("MenuMsgTextHolder", null, m => m.Set("menuMsgTextList", Dialogs.MsgTexts()));
             Inspector.Create<AssetBundleManager>("AssetBundleManager");
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
         }
