@@ -110,6 +110,7 @@ namespace LORBEVIA.Host
             Inspector.Create<SaveLoadManager>("GameData", null, s => s.gameObject.AddComponent<GameData>());
             Inspector.Create<UserDataHolder>("UserDataHolder");
             Inspector.Create<ElapsedTimeManager>("ElapsedTimeManager");
+            Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
             Inspector.Create<BGMPlayer>("BGMPlayer");
             Inspector.Create<SEPlayer>("SEPlayer");
             Inspector.Create<TimeScaleManager>("TimeScaleManager");
@@ -133,7 +134,6 @@ namespace LORBEVIA.Host
             Inspector.Create<AssetBundleManager>("AssetBundleManager");
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
-            Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
             ShopScenes.Common();
         }
     }

@@ -205,6 +205,7 @@ namespace UnityEngine
 
         /// <summary>Registers the asset that Resources.Load(path) returns (the host's part, standing in for the project's assets).</summary>
         public static void Register(string path, Object asset) { registered[path] = asset; }
+        /// <summary>Declares that a Resources folder holds art or audio of this type, so that an untyped Load under it returns that type's placeholder (the host's part: Unity knows each file's type).</summary>
         internal static void ResetAll() { registered.Clear(); placeholders.Clear(); }
 
         private static bool IsArt(Type t) { return typeof(Texture).IsAssignableFrom(t) || t == typeof(Sprite) || t == typeof(AudioClip); }
