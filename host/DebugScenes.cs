@@ -46,7 +46,8 @@ namespace LORBEVIA.Host
         /// <summary>The battle's stage holder and the setter that gives it the front or back stage.</summary>
         public static BattleStageHolder StageSetter(StageData front, StageData back, bool isFront)
         {
-            var holder = Inspector.Create<BattleStageHolder>("BattleStageHolder");
+            // Common holds one; a scene without Common gets its own.
+            var holder = BattleStageHolder.Instance != null ? BattleStageHolder.Instance : Inspector.Create<BattleStageHolder>("BattleStageHolder");
             Inspector.Create<DebugBattleStageSetter>("DebugBattleStageSetter", null, s => s.Set("frontStageData", front).Set("backStageData", back).Set("isFrontStage", isFront));
             return holder;
         }

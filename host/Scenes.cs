@@ -27,6 +27,7 @@ namespace LORBEVIA.Host
             Builders[BootScene] = s => BootObjects();
             Builders[SceneSequencer.CommonSceneName] = s => Common();
             TitleScenes.Install();
+            BattleScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -40,8 +41,9 @@ namespace LORBEVIA.Host
         /// <summary>The boot scene: GameStarter, and the TransitionScreen it shows the loading on.</summary>
         public static void BootObjects()
         {
-            Inspector.Create<TransitionScreen>("TransitionScreen", null, t =>
+            var screen = Inspector.Create<TransitionScreen>("TransitionScreen", null, t =>
                 t.gameObject.AddComponent<TransitionFade>().Set("image", Inspector.Create<Image>("FadeImage", t.transform)));
+            BattleScenes.EyeCatch(screen);
             Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }));
         }
 
@@ -130,6 +132,7 @@ namespace LORBEVIA.Host
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
             Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
+            BattleScenes.CommonObjects();
         }
     }
 }

@@ -185,6 +185,7 @@ namespace LORBEVIA
 				if(unitHolder.IsNextSpawn())
 				{
 					var unitCondition = unitHolder.Deque();
+					unit.gameObject.SetActive(true);
 					SetUnitData(unitCondition, unit, isEnemy);
 					unit.Appearance();
 				}

@@ -271,9 +271,12 @@ namespace UnityEngine
         public int priority { get; set; } = 128;
         public float panStereo { get; set; }
         public float spatialBlend { get; set; }
-        public bool isPlaying { get; private set; }
+        // A clip that is not looped stops once its length has played (in real time, as audio ignores the time scale).
+        private bool playing;
+        private float playStart;
+        public bool isPlaying { get { return playing && (loop || Time.realtimeSinceStartup - playStart < clip.length); } private set { playing = value; } }
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
-        public void Play() { isPlaying = clip != null; time = 0; }
+        public void Play() { isPlaying = clip != null; playStart = Time.realtimeSinceStartup; time = 0; }
         public void Play(ulong delay) { Play(); }
         public void PlayDelayed(float delay) { Play(); }
         public void Stop() { isPlaying = false; }

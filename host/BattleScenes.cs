@@ -1,0 +1,410 @@
+// The host's part of the stage select and battle scenes: the stage select ("StageSelect"), the tutorial's intro
+// ("TutorialBattle"), the battle ("Battle") and its rest window ("BattleRestWindow"), with what their scripts look
+// up; the battle's data assets (areas, stages, the enemy and its skills, the enemy's lines, the player's units),
+// built in code; the battle's singletons in the Common scene and the eye-catch transition on the boot scene's
+// TransitionScreen. The engine plays no clips: PlayClips calls what the battle's animations and Timelines would.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Playables;
+using UnityEngine.Rendering;
+using UnityEngine.UI;
+
+namespace LORBEVIA.Host
+{
+    public static class BattleScenes
+    {
+        public const string StageSelect = "StageSelect";
+        public const string RestWindow = "BattleRestWindow";
+        public const string WinResult = "BattleResultWin";
+        public const string LoseResult = "BattleResultLose";
+        public const int AreaCount = 2;
+        public const int StagesPerArea = 3;
+        public const int CharacterSlots = 3;
+        public const int StageHP = 100;    // area 1; area 2 has ten times as much
+
+        public static StageDataList Stages { get; private set; }
+        public static AreaDataList Areas { get; private set; }
+        public static EnemySerifDataList Lines { get; private set; }
+        public static StageData TutorialStage { get; private set; }
+        public static CharacterUnitData Enemy { get; private set; }
+
+        /// <summary>Builds the data assets and installs the builders of the stage select, tutorial intro, battle and rest window scenes.</summary>
+        public static void Install()
+        {
+            BuildData();
+            Scenes.Builders[StageSelect] = s => StageSelectScene();
+            Scenes.Builders[TitleScenes.Tutorial] = s => TutorialIntro();
+            Scenes.Builders[TitleScenes.Battle] = s => Battle();
+            Scenes.Builders[RestWindow] = s => Rest();
+        }
+
+        public static StageData Stage(int area, int stage, bool isReAir = false)
+        {
+            return Stages.list.Find(d => d.areaNo == area && d.stageNo == stage && d.isReAir == isReAir);
+        }
+
+        /// <summary>Starts a battle of this stage for the logged-in player, as the stage select does once the server agrees.</summary>
+        public static void StartBattle(StageData stage)
+        {
+            UserDataHolder.Instance.IsFinishedTutorial = true;
+            BattleStageHolder.Instance.SetStage(stage);
+            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(TitleScenes.Battle));
+        }
+
+        // ---------------- data ----------------
+
+        private static void BuildData()
+        {
+            var skills = new[] { Skill("Slap", 1), Skill("Sweep", CharacterSlots) };
+            Enemy = Inspector.Asset<CharacterUnitData>("Enemy01");
+            Enemy.id = "Enemy01";
+            Enemy.prefabName = "Enemy01";
+            Enemy.characterName = "Enemy";
+            Enemy.attackInterval = 3f;
+            Enemy.attackDelay = 1f;
+            Enemy.unitType = CharacterUnitData.UnitType.Employee;
+            Enemy.skills = new[] { new UseSkillInfo(skills[0], 70), new UseSkillInfo(skills[1], 30) };
+            Resources.Register(Enemy.UnitPrefabPath, EnemyPrefab(Enemy.prefabName, skills));
+            Resources.Register("Prefabs/BG/BG01", Inspector.Prefab<SpriteRenderer>("BG01").gameObject);
+
+            Stages = Inspector.Asset<StageDataList>("StageDataList");
+            Areas = Inspector.Asset<AreaDataList>("AreaDataList");
+            Lines = Inspector.Asset<EnemySerifDataList>("EnemySerifDataList");
+            for (int area = 1; area <= AreaCount; area++)
+            {
+                var areaData = Inspector.Asset<AreaData>("Area" + area);
+                areaData.areaNo = area;
+                areaData.areaName = "Area " + area;
+                Areas.list.Add(areaData);
+                for (int stage = 1; stage <= StagesPerArea; stage++)
+                {
+                    foreach (bool re in new[] { false, true })
+                    {
+                        Stages.list.Add(NewStage(area, stage, re));
+                        AddLines(area, stage, re, EnemySerifData.TriggerType.OnAppearance, EnemySerifData.TriggerType.OnDamage_50, EnemySerifData.TriggerType.OnDead);
+                    }
+                }
+            }
+            TutorialStage = NewStage(0, 0, false);
+            AddLines(0, 0, false, EnemySerifData.TriggerType.OnAppearance, EnemySerifData.TriggerType.OnTuttorialEvent_1, EnemySerifData.TriggerType.OnTuttorialEvent_2);
+        }
+
+        private static SkillData Skill(string name, int targets)
+        {
+            var skill = Inspector.Asset<SkillData>(name);
+            skill.skillName = name;
+            skill.targetCount = targets;
+            return skill;
+        }
+
+        private static StageData NewStage(int area, int stage, bool re)
+        {
+            var data = Inspector.Asset<StageData>(string.Format("Stage{0}-{1}{2}", area, stage, re ? "Re" : ""));
+            data.stageName = data.name;
+            data.areaNo = area;
+            data.stageNo = stage;
+            data.isReAir = re;
+            data.backGroundPrefabName = "BG01";
+            data.enemyData = new[] { Enemy };
+            data.hp = area == 1 ? StageHP : StageHP * 10;    // area 2's enemy outlasts a few units
+            data.bgm = "bgm_battle";
+            data.stageBanner = Resources.Load<Sprite>("Sprites/Banners/" + data.name);
+            return data;
+        }
+
+        private static void AddLines(int area, int stage, bool re, params EnemySerifData.TriggerType[] triggers)
+        {
+            foreach (var trigger in triggers)
+            {
+                var lines = Inspector.Asset<EnemySerifData>(string.Format("Serif{0}-{1}{2}{3}", area, stage, re ? "Re" : "", trigger));
+                lines.areaNo = area;
+                lines.stageNo = stage;
+                lines.isReAir = re;
+                lines.trigger = trigger;
+                lines.serif = new[] { trigger + " line" };
+                lines.viewTime = 0.5f;
+                Lines.list.Add(lines);
+            }
+        }
+
+        /// <summary>The player's unit data: one for each unit of the server's master, on one unit prefab.</summary>
+        private static BambooUnitDataList Units()
+        {
+            var list = Inspector.Asset<BambooUnitDataList>("BambooUnitDataList");
+            GameObject prefab = Inspector.Prefab<CharacterUnitAnimator>("Unit", a =>
+            {
+                a.gameObject.AddComponent<Animator>();
+                a.gameObject.AddComponent<SpriteRenderer>();
+                a.gameObject.AddComponent<SortingGroup>();
+                a.gameObject.AddComponent<NormalAppearance>();
+            }).gameObject;
+            for (int i = 1; i <= 6; i++)
+            {
+                var unit = Inspector.Asset<BambooUnitData>(string.Format("Unit{0:d5}", i));
+                unit.id = unit.name;
+                unit.recourceName = unit.name;
+                unit.unitPrefab = prefab;
+                list.list.Add(unit);
+            }
+            return list;
+        }
+
+        private static CharacterPositionDataList Positions()
+        {
+            var list = Inspector.Asset<CharacterPositionDataList>("CharacterPositionDataList");
+            string[] names = { "後衛", "真ん中", "前衛" };
+            for (int rarity = 1; rarity <= names.Length; rarity++)
+            {
+                var position = Inspector.Asset<CharacterPositionData>(names[rarity - 1]);
+                position.position = names[rarity - 1];
+                position.rarity = rarity;
+                position.isActive = true;
+                list.list.Add(position);
+            }
+            return list;
+        }
+
+        /// <summary>The enemy: its animator, the blink before an attack, and a Timeline for each skill whose clips call the attack and its end.</summary>
+        private static GameObject EnemyPrefab(string name, SkillData[] skills)
+        {
+            return Inspector.Prefab<EnemyUnitAnimator>(name, a =>
+            {
+                a.gameObject.AddComponent<Animator>();
+                a.gameObject.AddComponent<SpriteRenderer>();
+                a.gameObject.AddComponent<BlinkAnimation>();
+                a.gameObject.AddComponent<AttackAnimationSelector>().SkillAnimData = Array.ConvertAll(skills, skill => new AttackAnimationSelector.AnimationInfo
+                {
+                    skillData = skill,
+                    director = Inspector.Create<PlayableDirector>(skill.skillName, a.transform, d =>
+                    {
+                        d.duration = 1;
+                        d.gameObject.AddComponent<TimelineAttackEvent>().Set("enemyUnitAnimator", a);
+                        d.gameObject.AddComponent<TimelineFinishEvent>().Set("enemyUnitAnimator", a);
+                    }),
+                });
+            }).gameObject;
+        }
+
+        // ---------------- the boot and Common scenes' part ----------------
+
+        /// <summary>The eye-catch transition on the boot scene's TransitionScreen: an animation to play and its table.</summary>
+        public static void EyeCatch(TransitionScreen screen)
+        {
+            var table = Inspector.Asset<TransitionEyeCatchTableData>("TransitionEyeCatchTableData");
+            table.table = new[] { new TransitionEyeCatchTableData.Table { frontAnimStateName = "Front", backAnimStateName = "Back", frontVoiceName = "v_front", backVoiceName = "v_back" } };
+            screen.gameObject.AddComponent<TransitionEyeCatch>().Set("transitionEyeCatchTableData", table).Set("targetParent", screen.transform)
+                .Set("animPrefab", Inspector.Prefab<Animator>("EyeCatch", a => a.gameObject.AddComponent<EyeCatchInitializer>()).gameObject);
+        }
+
+        /// <summary>The Common scene's battle singletons: the stage holder, the battle's ticket counts, pause, the unit data.</summary>
+        public static void CommonObjects()
+        {
+            Inspector.Create<BattleStageHolder>("BattleStageHolder", null, h => h.Set("stageDataList", Stages));
+            Inspector.Create<GachaTicketHolder>("GachaTicketHolder");
+            Inspector.Create<PauseManager>("PauseManager");
+            Inspector.Create<BootPurchaser>("BootPurchaser", null, b =>
+            {
+                var purchaser = new GameObject("Purchaser");
+                purchaser.SetActive(false);
+                purchaser.transform.SetParent(b.transform, false);
+                b.Set("purchaserObject", purchaser);
+            });
+            Inspector.Create<CharacterDataRepository>("CharacterDataRepository", null, r => r.Set("unitList", Units()).Set("positionList", Positions()));
+        }
+
+        // ---------------- scenes ----------------
+
+        private static SimpleSceneLoader Loader(string name, Transform parent, SceneList list = null, string scene = null)
+        {
+            return Inspector.Create<SimpleSceneLoader>(name, parent, l => l.Set("sceneList", list).Set("sceneName", scene ?? ""));
+        }
+
+        private static Image Image(string name, Transform parent)
+        {
+            return Inspector.Create<Image>(name, parent);
+        }
+
+        /// <summary>The stage select: the area panels, and for each area a view prefab whose panels hold a front and a back stage.</summary>
+        public static StageSelectManager StageSelectScene()
+        {
+            return Inspector.Create<StageSelectManager>("StageSelectManager", null, m =>
+            {
+                m.gameObject.AddComponent<ServerConnectionHandler>();
+                var view = Inspector.Create<MoveUnit>("View", m.transform);
+                var areas = Inspector.Create<RectTransform>("Areas", view.transform);
+                foreach (AreaData area in Areas.list)
+                {
+                    Inspector.Create<AreaSelectPanel>("Area" + area.areaNo, areas, p =>
+                    {
+                        p.gameObject.AddComponent<Button>();
+                        p.Set("areaData", area).Set("lockedFlame", Image("Locked", p.transform));
+                    });
+                }
+                GameObject panel = Inspector.Prefab<StageSelectPanel>("StagePanel", p =>
+                {
+                    p.gameObject.AddComponent<Button>();
+                    foreach (string field in new[] { "bannerFlame", "lockedFlame", "reAirIcon", "clearIcon" }) p.Set(field, Image(field, p.transform));
+                }).gameObject;
+                m.Set("stageSelectPrefabs", Areas.list.Select(area => Inspector.Prefab<StageSelectPanelCreator>("StageView" + area.areaNo, c =>
+                    c.Set("contentsParent", c.transform).Set("panelPrefab", panel).Set("stages", Enumerable.Range(1, StagesPerArea).Select(s =>
+                        new StageSelectPanelCreator.StageDataSet { frontStage = Stage(area.areaNo, s), backStage = Stage(area.areaNo, s, true) }).ToArray())).gameObject).ToArray());
+                m.Set("viewParent", view).Set("areaContentsView", areas.gameObject).Set("battleScene", Inspector.SceneList(TitleScenes.Battle));
+                m.Set("flagChecker", m.gameObject.AddComponent<UnlockFlagChecker>()).Set("broadcastButton", Image("Broadcast", m.transform));
+                m.Set("broadcastIcons", new[] { Resources.Load<Sprite>("Sprites/Broadcast/Front"), Resources.Load<Sprite>("Sprites/Broadcast/Back") });
+            });
+        }
+
+        /// <summary>The tutorial's intro: its Timeline plays, then the tutorial stage is set and the battle scene loads.</summary>
+        public static TutorialIntroSequencer TutorialIntro()
+        {
+            return Inspector.Create<TutorialIntroSequencer>("TutorialIntroSequencer", null, t =>
+            {
+                var intro = Inspector.Create<PlayableDirector>("Intro", t.transform, d => d.duration = 2);
+                intro.Play();    // play on awake
+                t.Set("finishCheckEventAnimations", new[] { intro }).Set("nextSceneLoader", Loader("BattleLoader", t.transform, Inspector.SceneList(TitleScenes.Battle)));
+                t.OnFinished.AddListener(() => BattleStageHolder.Instance.SetStage(TutorialStage));
+            });
+        }
+
+        private static T UnitSlot<T>(string name, Transform parent) where T : UnitController
+        {
+            return Inspector.Create<T>(name, parent, u =>
+            {
+                u.gameObject.AddComponent<CharacterUnit>();
+                u.Set("orderSetter", u.gameObject.AddComponent<SortOrderSetter>());
+            });
+        }
+
+        /// <summary>
+        /// The battle: the unit slots, the enemy's HP and lines, fever, drops, the start jingle and the rest button. The objects
+        /// are made under an inactive root whose activation wakes them together, as a scene's objects wake.
+        /// </summary>
+        public static BattleManager Battle()
+        {
+            var root = new GameObject("Battle");
+            root.SetActive(false);
+            Transform t = root.transform;
+            Func<string, Transform> node = name => Inspector.Create<RectTransform>(name, t);
+
+            Transform characterParent = node("Characters");
+            Transform enemyParent = node("Enemies");
+            UnitController[] characters = Enumerable.Range(1, CharacterSlots).Select(i => (UnitController)UnitSlot<CharacterUnitController>("Character" + i, characterParent)).ToArray();
+            UnitController[] enemies = { UnitSlot<EnemyUnitController>("Enemy", enemyParent) };
+            var manager = Inspector.Create<BattleManager>("BattleManager", t);
+
+            var pause = Inspector.Create<BattlePauseManager>("BattlePauseManager", t, p => p.Set("characterUnitParent", characterParent.gameObject).Set("enemyUnitParent", enemyParent.gameObject));
+            GameObject cutinPrefab = Inspector.Prefab<CutinController>("Cutin", c =>
+            {
+                c.gameObject.AddComponent<SortingGroup>();
+                c.Set("soundPlayer", c.gameObject.AddComponent<SimpleSoundPlayer>());
+            }).gameObject;
+            var cutin = Inspector.Create<CutinCreator>("CutinCreator", t, c => c.Set("battlePauseManager", pause)
+                .Set("cutinList", new[] { new CutinCreator.CutinInfo { unitType = CharacterUnitData.UnitType.Employee, cutinPrefab = cutinPrefab } }));
+            var skillFlame = Inspector.Create<TextFlame>("SkillFlame", t, f => Inspector.Create<Text>("Text", f.transform));
+            var serifFlame = Inspector.Create<TextFlame>("SerifFlame", t, f => Inspector.Create<Text>("Text", f.transform));
+            var trigger = Inspector.Create<BattleEventTrigger>("BattleEventTrigger", t, e => e.Set("battleManager", manager)
+                .Set("backPanel", node("SerifBackPanel").gameObject).Set("textFlame", serifFlame).Set("serifDataList", Lines));
+            var utility = Inspector.Create<BattleEventUtility>("BattleEventUtility", t, u => u.Set("flame", skillFlame).Set("effectLayer", node("EffectLayer"))
+                .Set("pauseManager", pause).Set("cutinCreator", cutin).Set("eventTrigger", trigger));
+
+            var hp = Inspector.Create<HitPointController>("EnemyHP", t);
+            Inspector.Create<HitPointEventTrigger>("HitPointEventTrigger", t, h => h.Set("reciver", trigger).Set("enemy", hp));
+            var damage = Inspector.Create<DamageViewer>("DamageViewer", t, d => d.Set("parent", d.transform)
+                .Set("effectPool", d.gameObject.AddComponent<RecycleEffectPool>().Set("effectPrefab", Inspector.Prefab<Text>("Damage").gameObject)));
+
+            var stageLoader = Inspector.Create<BattleStageLoader>("BattleStageLoader", t, l => l.Set("parent", l.transform));
+            var feverView = Inspector.Create<FeverTimeView>("FeverTimeView", t, v => v.Set("stageLoader", stageLoader));
+            var feverButton = Inspector.Create<Button>("FeverButton", t);
+            var gauge = Inspector.Create<SkillGaugeUI>("SkillGauge", t, g => g.Set("skillButton", feverButton)
+                .Set("gauge", g.gameObject.AddComponent<GaugeSetter>().Set("gauge", Image("Fill", g.transform))));
+            var tapView = Inspector.Create<FeverTimeTapReciver>("TapView", t, r => r.Set("battleManager", manager)).gameObject;
+            tapView.SetActive(false);
+            var fever = Inspector.Create<FeverPointCondition>("FeverPointCondition", t, f => f.Set("battleManager", manager).Set("gauge", gauge)
+                .Set("feverView", feverView).Set("tapView", tapView).Set("cutinCreator", cutin).Set("bgmName", "bgm_fever"));
+            feverButton.gameObject.AddComponent<FeverTimeButton>().Set("battleManager", manager).Set("feverPointCondition", fever).Set("animator", feverButton.gameObject.AddComponent<Animator>());
+
+            Transform dropLayer = node("DropItemLayer");
+            GameObject resume = Inspector.Prefab<DropItemResume>("DropResume", d =>
+            {
+                d.gameObject.AddComponent<SpriteRenderer>();
+                d.Set("thrower", d.gameObject.AddComponent<ParabolaThrower>());
+            }).gameObject;
+            GameObject gold = Inspector.Prefab<DropItemGoldBamboo>("DropGoldBamboo", d => d.Set("thrower", d.gameObject.AddComponent<ParabolaThrower>())).gameObject;
+            GameObject advIcon = Inspector.Prefab<BattleAdvIcon>("AdvIcon", i =>
+            {
+                i.gameObject.AddComponent<ParabolaThrower>();
+                i.Set("mainImage", i.gameObject.AddComponent<Image>()).Set("effectImage", Image("Effect", i.transform));
+                Inspector.Create<Animator>("Animator", i.transform);
+            }).gameObject;
+            var drops = Inspector.Create<DropItemCreator>("DropItemCreator", t, d => d
+                .Set("advCreator", d.gameObject.AddComponent<BattleAdvCreator>().Set("advIconParent", dropLayer).Set("dropPos", dropLayer).Set("advIconPrefab", advIcon))
+                .Set("goldBambooCreator", d.gameObject.AddComponent<DropGoldBambooCreator>().Set("itemPrefab", gold).Set("dropItemLayer", dropLayer).Set("counterPos", new Vector3(-3f, 6f, 0f)))
+                .Set("dropResumeCreator", d.gameObject.AddComponent<DropResumeCreator>().Set("itemPrefab", resume).Set("dropItemLayer", dropLayer)
+                    .Set("spawnBaseOffset", new Vector3(0f, 1f, 0f)).Set("dropBaseOffset", new Vector3(1.5f, -2f, 0f))));
+
+            var jingle = Inspector.Create<SimpleEventReciver>("StartJingle", t);
+            jingle.gameObject.SetActive(false);
+            var sequencer = Inspector.Create<BattleSequencer>("BattleSequencer", t, s => s.Set("battleManager", manager).Set("battleEventTrigger", trigger)
+                .Set("homeScene", Inspector.SceneList(TitleScenes.Home)).Set("startJingle", jingle));
+
+            var rest = Inspector.Create<Button>("RestButton", t);
+            rest.onClick.AddListener(rest.gameObject.AddComponent<SimpleSceneLoader>().Set("sceneName", RestWindow).AddScene);
+            Inspector.Create<BattleTutorialController>("BattleTutorialController", t, c => c.Set("escapeButton", rest));
+
+            manager.Set("characters", characters).Set("enemy", enemies).Set("enemyHP", hp).Set("damgeViewer", damage)
+                .Set("resultLoader", manager.gameObject.AddComponent<BattleResultSceneLoader>()).Set("unitHolder", manager.gameObject.AddComponent<BattleUnitHolder>())
+                .Set("feverPointCondition", fever).Set("battleUtility", utility).Set("dropItemCreator", drops).Set("battleSequencer", sequencer);
+            root.SetActive(true);
+            return manager;
+        }
+
+        /// <summary>The rest window, added over the battle: the stage, the items earned so far, and where finishing leads.</summary>
+        public static BattleRestWindow Rest()
+        {
+            return Inspector.Create<BattleRestWindow>("BattleRestWindow", null, w =>
+            {
+                w.gameObject.AddComponent<ServerConnectionHandler>();
+                w.gameObject.AddComponent<SimpleSceneLoader>();
+                w.Set("stageInfoText", Inspector.Create<Text>("StageInfo", w.transform)).Set("areaTitle", Inspector.Create<Text>("AreaTitle", w.transform))
+                 .Set("itemsBody", Inspector.Create<Text>("ItemsBody", w.transform)).Set("areaDataList", Areas)
+                 .Set("itemWindw", Inspector.Create<ItemScrollWindow>("ItemWindow", w.transform, i => i.Set("contentsParent", i.transform).Set("iconList", Scenes.ItemIcons())))
+                 .Set("itemPrefab", Inspector.Prefab<Image>("Item", i => Inspector.Create<Text>("Text", i.transform)).gameObject);
+                var onFinish = new UnityEvent();
+                onFinish.AddListener(Loader("StageSelectLoader", w.transform, Inspector.SceneList(StageSelect)).LoadSceneList);
+                w.Set("onFinish", onFinish);
+            });
+        }
+
+        // ---------------- the engine's part ----------------
+
+        /// <summary>
+        /// Plays what the battle's clips would call once they have run: the start jingle's event, a cut-in's end, a
+        /// character's attack and death animation events, and the enemy's attack Timeline (its attack and finish clips).
+        /// </summary>
+        public static void PlayClips()
+        {
+            foreach (var jingle in UnityEngine.Object.FindObjectsOfType<SimpleEventReciver>()) jingle.ReciveEvent();
+            foreach (var cutin in UnityEngine.Object.FindObjectsOfType<CutinController>())
+            {
+                if (cutin.IsOnAnimation) cutin.OnFinishedAnimation();
+            }
+            foreach (var unit in UnityEngine.Object.FindObjectsOfType<CharacterUnitAnimator>())
+            {
+                Animator animator = unit.GetComponent<Animator>();
+                string state = animator.currentState;
+                if (state != "Attack" && state != "Dead") continue;
+                animator.Play("Wait");
+                if (state == "Attack") unit.OnAttackEvent();
+                unit.OnFinishEvent();
+            }
+            foreach (var director in UnityEngine.Object.FindObjectsOfType<PlayableDirector>())
+            {
+                if (director.state != PlayState.Playing || director.time < director.duration) continue;
+                director.GetComponent<TimelineAttackEvent>()?.OnControlTimeStop();
+                director.GetComponent<TimelineFinishEvent>()?.OnControlTimeStop();
+            }
+        }
+    }
+}

@@ -1,0 +1,296 @@
+using System.Collections.Generic;
+using System.Linq;
+using LORBEVIA.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static LORBEVIA.Tests.TestServer;
+using Format = LORBEVIA.ServerDataBaseFormat;
+
+namespace LORBEVIA.Tests
+{
+    public class BattleTests
+    {
+        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
+        private static GachaTicketHolder Tickets { get { return GachaTicketHolder.Instance; } }
+
+        private static bool Loaded(string scene)
+        {
+            return SceneManager.GetSceneByName(scene).isLoaded;
+        }
+
+        private static GameServerPlayerRef Server()
+        {
+            return new GameServerPlayerRef(Instance, Save.serverDataUser.user_id);
+        }
+
+        /// <summary>The server's state of the logged-in player, touched under the server's lock.</summary>
+        private sealed class GameServerPlayerRef
+        {
+            private readonly LORBEVIA.Server.GameServer server;
+            private readonly string id;
+            public GameServerPlayerRef(LORBEVIA.Server.GameServer server, string id) { this.server = server; this.id = id; }
+            public T Do<T>(System.Func<LORBEVIA.Server.GameServerPlayer, T> f) { lock (server.SyncRoot) return f(server.FindPlayer(id)); }
+        }
+
+        /// <summary>A logged-in player who owns these units, on the server and in the save.</summary>
+        private static void NewPlayerWithUnits(params string[] units)
+        {
+            NewPlayer();
+            Save.serverDataUnits = Server().Do(p =>
+            {
+                foreach (string id in units) p.Units.Add(new Format.UnitData { unit_id = id, count = 1 });
+                return p.Units.Select(u => new Format.UnitData { unit_id = u.unit_id, count = u.count }).ToList();
+            });
+        }
+
+        /// <summary>Plays the battle's clips each frame until the condition holds.</summary>
+        private static bool Play(System.Func<bool> condition, int frames = 60 * 120)
+        {
+            return HostPlayer.RunUntil(() => { BattleScenes.PlayClips(); return condition(); }, frames);
+        }
+
+        /// <summary>Starts the stage's battle and plays it until it is going (its lines said, the start jingle done).</summary>
+        private static BattleManager Fight(int area, params string[] units)
+        {
+            NewPlayerWithUnits(units);
+            BattleScenes.StartBattle(BattleScenes.Stage(area, 1));
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            var manager = Find<BattleManager>();
+            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+            return manager;
+        }
+
+        private static Text SerifText()
+        {
+            return Find<BattleEventTrigger>().GetComponentInParent<Transform>().root.GetComponentsInChildren<TextFlame>(true)
+                .First(f => f.name == "SerifFlame").GetComponentInChildren<Text>(true);
+        }
+
+        /// <summary>A new player with stage 1-1 front-cleared and 1-2 open, at the stage select showing area 1's stages.</summary>
+        private static StageSelectPanel[] OpenStageSelect()
+        {
+            NewPlayer();
+            Save.serverDataStages = Server().Do(p =>
+            {
+                p.GetStage(1, 1).status = (int)StageStatus.FrontCleared;
+                p.GetStage(1, 2).status = (int)StageStatus.Open;
+                return p.Stages.Select(s => new Format.StageData { area_id = s.area_id, stage_id = s.stage_id, status = s.status }).ToList();
+            });
+            UserDataHolder.Instance.IsFinishedTutorial = true;
+            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(BattleScenes.StageSelect));
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
+
+            var areas = Object.FindObjectsOfType<AreaSelectPanel>().OrderBy(p => p.Area.areaNo).ToArray();
+            Assert.Equal(new[] { true, false }, areas.Select(a => a.GetComponent<Button>().interactable));
+            areas[0].SelectArea();
+            Assert.True(HostPlayer.RunUntil(() => !Find<MoveUnit>().IsOnAnimation, 600));
+            return Object.FindObjectsOfType<StageSelectPanel>().OrderBy(p => p.FrontStageData.stageNo).ToArray();
+        }
+
+        [Fact]
+        public void Stage_select_shows_the_saved_stages_and_an_open_stage_starts_its_battle_after_the_eye_catch()
+        {
+            var panels = OpenStageSelect();
+            Assert.Equal(new[] { true, true, false }, panels.Select(p => p.GetComponent<Button>().interactable));
+            Assert.Equal(new[] { true, false, false }, panels.Select(p => ((Image)p.Get("clearIcon")).enabled));
+
+            panels[0].SelectStage();
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            Assert.Same(BattleScenes.Stage(1, 1), BattleStageHolder.Instance.GetCurrentStageinfo());
+            Assert.Equal((1, 1, 1), Server().Do(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
+            var eyeCatch = Find<TransitionScreen>().GetComponentsInChildren<EyeCatchInitializer>(true).Single();
+            Assert.Equal("Front", eyeCatch.GetComponent<Animator>().currentState);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Stage_select_ignores_a_locked_stage_and_a_refused_start_shows_the_server_error_without_a_battle()
+        {
+            var panels = OpenStageSelect();
+            var server = Server();
+            panels[2].SelectStage();    // locked
+            server.Do(p => p.GetStage(1, 2).status = (int)StageStatus.Locked);    // the server no longer agrees
+            panels[1].SelectStage();
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
+            HostPlayer.Step(60);
+            Assert.True(Active(BattleScenes.StageSelect));
+            Assert.Null(BattleStageHolder.Instance.GetCurrentStageinfo());
+            Assert.Equal(0, server.Do(p => p.StageStatus.area_id));
+            ClickDialog(0);    // error code 0 leads back to the title
+            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
+        }
+
+        [Fact]
+        public void Won_battle_says_the_enemy_lines_keeps_the_drops_and_adds_the_win_result()
+        {
+            var manager = Fight(1, "Unit00001", "Unit00002", "Unit00003");
+            Text serif = SerifText();
+            var said = new HashSet<string>();
+            Assert.True(Play(() => { said.Add(serif.text); return Loaded(BattleScenes.WinResult); }));
+
+            Assert.Equal(BattleManager.Condition.Win, manager.CurrentCondition);
+            Assert.Equal(0, manager.EnemyHP);
+            Assert.Contains("OnDamage_50 line", said);
+            Assert.Contains("OnDead line", said);
+            Assert.True(Tickets.TemporaryNormalTicketsCount > 0);
+            Assert.Equal(manager.DropItems.GoldBambooCreator.DroppedCount, Tickets.TemporaryPaidTicketCount);
+            Assert.False(Loaded(BattleScenes.LoseResult));
+            Assert.True(BattleConditionHolder.Instance.IsOnBattle);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Lost_battle_refills_dead_slots_from_the_queue_then_adds_the_lose_result()
+        {
+            var manager = Fight(2, "Unit00001", "Unit00002", "Unit00003", "Unit00004");
+            Assert.Equal(BattleScenes.CharacterSlots, manager.Characters.Count(c => c.gameObject.activeSelf));
+            Assert.Equal(1, manager.UnitHolder.LeftUnitCount);
+            Assert.Equal(4, manager.UnitHolder.ActiveUnitCount);
+            var fielded = manager.Characters.Select(c => c.UnitParam.UnitCondition.UnitID).ToList();
+
+            Assert.True(Play(() => manager.UnitHolder.LeftUnitCount == 0));
+            Assert.Contains(manager.Characters, c => !fielded.Contains(c.UnitParam.UnitCondition.UnitID));
+            Assert.True(Play(() => Loaded(BattleScenes.LoseResult)));
+
+            Assert.Equal(BattleManager.Condition.Lose, manager.CurrentCondition);
+            Assert.All(manager.Characters, c => Assert.Equal(UnitController.UnitState.Dead, c.CurrentState));
+            Assert.Equal(0, manager.UnitHolder.ActiveUnitCount);
+            Assert.True(manager.EnemyHP > 0);
+            Assert.False(Loaded(BattleScenes.WinResult));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Damage_doubles_in_fever_and_the_enemy_skill_lottery_follows_its_probabilities_resumably()
+        {
+            var manager = Fight(2, "Unit00001");
+            var unit = manager.Characters[0];
+            int attack = unit.UnitParam.Attack;
+            int hp = manager.EnemyHP;
+            Assert.True(Play(() => manager.EnemyHP < hp));
+            Assert.InRange(hp - manager.EnemyHP, (int)(attack * 0.8f), (int)(attack * 1.2f));
+            Assert.Equal(1, manager.FeverCondition.CurrentPoint);
+
+            manager.SetFever();
+            Object.FindObjectOfType<FeverTimeButton>().OnClicked();
+            Assert.True(Play(() => manager.IsFeverTime));
+            Assert.True(Play(() => unit.CurrentState == UnitController.UnitState.WaitAction));
+            hp = manager.EnemyHP;
+            Find<FeverTimeTapReciver>().OnTap();
+            Assert.True(Play(() => manager.EnemyHP < hp, 10));
+            Assert.InRange(hp - manager.EnemyHP, (int)(2 * attack * 0.8f), (int)(2 * attack * 1.2f));
+            Assert.Equal(0, manager.FeverCondition.CurrentPoint);
+
+            // The lottery draws from a saved state that moves on only when an attack is done: a resumed battle draws the same.
+            var enemy = (EnemyUnitController)manager.Enemy[0];
+            var random = new RandomStateWrapper(1234);
+            var creator = new BattleEventCreator(manager.Characters, manager.Enemy, random);
+            var resumed = new BattleEventCreator(manager.Characters, manager.Enemy, new RandomStateWrapper(random.Seed, random.RandomState));
+            var counts = new Dictionary<string, int> { { "Slap", 0 }, { "Sweep", 0 } };
+            for (int i = 0; i < 1000; i++)
+            {
+                creator.CreateBattleEvent(enemy);
+                SkillData skill = enemy.UseSkill;
+                creator.CreateBattleEvent(enemy);
+                Assert.Same(skill, enemy.UseSkill);
+                resumed.CreateBattleEvent(enemy);
+                Assert.Same(skill, enemy.UseSkill);
+                Assert.Single(enemy.Battle.TargetUnits);    // one unit on the field
+                counts[skill.skillName]++;
+                creator.UpdateEnemyRandom();
+                resumed.UpdateEnemyRandom();
+            }
+            Assert.InRange(counts["Slap"], 640, 760);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Drops_give_a_ticket_each_attack_and_stop_at_their_limits()
+        {
+            var manager = Fight(2, "Unit00001");
+            HostPlayer.Step();
+            int tickets = Tickets.TemporaryNormalTicketsCount;
+            var drops = manager.DropItems;
+            for (int i = 0; i < 100; i++) drops.LotteryDropItemOnAttack(Vector3.zero);
+            Assert.Equal(tickets + 100, Tickets.TemporaryNormalTicketsCount);
+            int gold = drops.GoldBambooCreator.DroppedCount;
+            Assert.InRange(gold, 20, 29);    // the lottery stops once 20 have dropped; the last drop may hold up to 10
+            Assert.Single(drops.AdvCreator.AdvIcons);    // one ad icon on the field at a time
+            Assert.InRange(drops.AdvCreator.DroppedCount, 1, 3);
+            Assert.True(HostPlayer.RunUntil(() => drops.IsFinished(), 600));
+            Assert.Equal(gold, Tickets.TemporaryPaidTicketCount);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Rest_window_pauses_shows_the_earned_tickets_and_finishing_sends_the_lost_battle()
+        {
+            var manager = Fight(2, "Unit00001", "Unit00002");
+            Assert.True(Play(() => Tickets.TemporaryNormalTicketsCount >= 2));
+            var rest = GameObject.Find("RestButton").GetComponent<Button>();
+            rest.onClick.Invoke();
+            Assert.True(HostPlayer.RunUntil(() => Find<BattleRestWindow>() != null, 60));
+            HostPlayer.Step();
+            var window = Find<BattleRestWindow>();
+            Assert.True(PauseManager.Instance.IsPause());
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("2-1", ((Text)window.Get("stageInfoText")).text);
+            int resume = Tickets.TemporaryNormalTicketsCount, gold = Tickets.TemporaryPaidTicketCount;
+            var items = window.GetComponentsInChildren<Text>().Select(t => t.text).ToList();
+            Assert.Contains("ITEM_RESUME × " + resume, items);
+            Assert.Contains("ITEM_GOLD × " + gold, items);
+
+            window.UnPause();
+            HostPlayer.Step();
+            Assert.False(PauseManager.Instance.IsPause());
+            Assert.NotEqual(0f, Time.timeScale);
+            window.GetComponent<SimpleSceneLoader>().RemoveCurrentScene();
+            HostPlayer.Step(3);
+            rest.onClick.Invoke();
+            Assert.True(HostPlayer.RunUntil(() => Find<BattleRestWindow>() != null, 60));
+            HostPlayer.Step();
+            resume = Tickets.TemporaryNormalTicketsCount;
+            gold = Tickets.TemporaryPaidTicketCount;
+            int savedResume = GameData.Instance.GetItemResumeCount();
+            Find<BattleRestWindow>().FinishBattle();
+
+            Assert.True(HostPlayer.RunUntil(() => !BattleConditionHolder.Instance.IsOnBattle, 600));
+            Assert.All(manager.Characters.Where(c => c.gameObject.activeSelf), c => Assert.True((bool)c.Get("isPause")));
+            Assert.False(PauseManager.Instance.IsPause());
+            Assert.Equal(0, Tickets.TemporaryNormalTicketsCount);
+            Assert.Equal(savedResume + resume, GameData.Instance.GetItemResumeCount());
+            Assert.Equal(savedResume + resume, Server().Do(p => p.GetItemCount("ITEM_RESUME")));
+            Assert.Equal(300 + gold, Server().Do(p => p.GetItemCount("ITEM_GOLD")));
+            Assert.Equal((int)StageStatus.Locked, Save.serverDataStages.Find(s => s.area_id == 2 && s.stage_id == 1).status);
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
+            Assert.False(Save.battleSaveData.isOnBattle);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Tutorial_battle_leads_to_the_fever_button_then_home_without_registering_the_battle()
+        {
+            NewPlayer();
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            var manager = Find<BattleManager>();
+            Assert.Same(BattleScenes.TutorialStage, manager.StageInfo);
+            Assert.False(GameObject.Find("RestButton").GetComponent<Button>().enabled);
+            Text serif = SerifText();
+            Assert.True(Play(() => serif.text == "OnTuttorialEvent_1 line"));
+            Assert.True(manager.IsTutorialBattle);
+            Assert.Equal(200, manager.FeverCondition.CurrentPoint);
+            var button = Find<FeverTimeButton>();
+            Assert.NotNull(button);
+
+            button.OnClicked();
+            Assert.True(Play(() => manager.IsFeverTime));
+            Assert.True(Play(() => serif.text == "OnTuttorialEvent_2 line"));
+            Assert.True(Play(() => Active(TitleScenes.Home)));
+            Assert.False(BattleConditionHolder.Instance.IsOnBattle);
+            Assert.False(Save.battleSaveData.isOnBattle);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+    }
+}
