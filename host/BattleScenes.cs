@@ -385,7 +385,9 @@ namespace LORBEVIA.Host
         /// </summary>
         public static void PlayClips()
         {
-            foreach (var jingle in UnityEngine.Object.FindObjectsOfType<SimpleEventReciver>()) jingle.ReciveEvent();
+            var sequencer = UnityEngine.Object.FindObjectOfType<BattleSequencer>();
+            var jingle = sequencer == null ? null : (SimpleEventReciver)sequencer.Get("startJingle");
+            if (jingle != null && jingle.gameObject.activeInHierarchy) jingle.ReciveEvent();
             foreach (var cutin in UnityEngine.Object.FindObjectsOfType<CutinController>())
             {
                 if (cutin.IsOnAnimation) cutin.OnFinishedAnimation();

@@ -20,25 +20,17 @@ namespace LORBEVIA.Tests
             return SceneManager.GetSceneByName(scene).isLoaded;
         }
 
-        private static GameServerPlayerRef Server()
+        /// <summary>Reads or changes the logged-in player's state on the server, under the server's lock.</summary>
+        private static T OnServer<T>(System.Func<LORBEVIA.Server.GameServerPlayer, T> f)
         {
-            return new GameServerPlayerRef(Instance, Save.serverDataUser.user_id);
-        }
-
-        /// <summary>The server's state of the logged-in player, touched under the server's lock.</summary>
-        private sealed class GameServerPlayerRef
-        {
-            private readonly LORBEVIA.Server.GameServer server;
-            private readonly string id;
-            public GameServerPlayerRef(LORBEVIA.Server.GameServer server, string id) { this.server = server; this.id = id; }
-            public T Do<T>(System.Func<LORBEVIA.Server.GameServerPlayer, T> f) { lock (server.SyncRoot) return f(server.FindPlayer(id)); }
+            lock (Instance.SyncRoot) return f(Instance.FindPlayer(Save.serverDataUser.user_id));
         }
 
         /// <summary>A logged-in player who owns these units, on the server and in the save.</summary>
         private static void NewPlayerWithUnits(params string[] units)
         {
             NewPlayer();
-            Save.serverDataUnits = Server().Do(p =>
+            Save.serverDataUnits = OnServer(p =>
             {
                 foreach (string id in units) p.Units.Add(new Format.UnitData { unit_id = id, count = 1 });
                 return p.Units.Select(u => new Format.UnitData { unit_id = u.unit_id, count = u.count }).ToList();
@@ -64,15 +56,14 @@ namespace LORBEVIA.Tests
 
         private static Text SerifText()
         {
-            return Find<BattleEventTrigger>().GetComponentInParent<Transform>().root.GetComponentsInChildren<TextFlame>(true)
-                .First(f => f.name == "SerifFlame").GetComponentInChildren<Text>(true);
+            return ((TextFlame)Find<BattleEventTrigger>().Get("textFlame")).GetComponentInChildren<Text>(true);
         }
 
         /// <summary>A new player with stage 1-1 front-cleared and 1-2 open, at the stage select showing area 1's stages.</summary>
         private static StageSelectPanel[] OpenStageSelect()
         {
             NewPlayer();
-            Save.serverDataStages = Server().Do(p =>
+            Save.serverDataStages = OnServer(p =>
             {
                 p.GetStage(1, 1).status = (int)StageStatus.FrontCleared;
                 p.GetStage(1, 2).status = (int)StageStatus.Open;
@@ -99,7 +90,7 @@ namespace LORBEVIA.Tests
             panels[0].SelectStage();
             Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
             Assert.Same(BattleScenes.Stage(1, 1), BattleStageHolder.Instance.GetCurrentStageinfo());
-            Assert.Equal((1, 1, 1), Server().Do(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
+            Assert.Equal((1, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
             var eyeCatch = Find<TransitionScreen>().GetComponentsInChildren<EyeCatchInitializer>(true).Single();
             Assert.Equal("Front", eyeCatch.GetComponent<Animator>().currentState);
             Assert.Empty(HostPlayer.Exceptions);
@@ -109,15 +100,14 @@ namespace LORBEVIA.Tests
         public void Stage_select_ignores_a_locked_stage_and_a_refused_start_shows_the_server_error_without_a_battle()
         {
             var panels = OpenStageSelect();
-            var server = Server();
             panels[2].SelectStage();    // locked
-            server.Do(p => p.GetStage(1, 2).status = (int)StageStatus.Locked);    // the server no longer agrees
+            OnServer(p => p.GetStage(1, 2).status = (int)StageStatus.Locked);    // the server no longer agrees
             panels[1].SelectStage();
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
             HostPlayer.Step(60);
             Assert.True(Active(BattleScenes.StageSelect));
             Assert.Null(BattleStageHolder.Instance.GetCurrentStageinfo());
-            Assert.Equal(0, server.Do(p => p.StageStatus.area_id));
+            Assert.Equal(0, OnServer(p => p.StageStatus.area_id));
             ClickDialog(0);    // error code 0 leads back to the title
             Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
         }
@@ -261,8 +251,8 @@ namespace LORBEVIA.Tests
             Assert.False(PauseManager.Instance.IsPause());
             Assert.Equal(0, Tickets.TemporaryNormalTicketsCount);
             Assert.Equal(savedResume + resume, GameData.Instance.GetItemResumeCount());
-            Assert.Equal(savedResume + resume, Server().Do(p => p.GetItemCount("ITEM_RESUME")));
-            Assert.Equal(300 + gold, Server().Do(p => p.GetItemCount("ITEM_GOLD")));
+            Assert.Equal(savedResume + resume, OnServer(p => p.GetItemCount("ITEM_RESUME")));
+            Assert.Equal(300 + gold, OnServer(p => p.GetItemCount("ITEM_GOLD")));
             Assert.Equal((int)StageStatus.Locked, Save.serverDataStages.Find(s => s.area_id == 2 && s.stage_id == 1).status);
             Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
             Assert.False(Save.battleSaveData.isOnBattle);
