@@ -31,6 +31,7 @@ namespace LORBEVIA.Host
             GachaScenes.Install();
             HomeScenes.Install();
             ShopScenes.Install();
+            BattleScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -44,8 +45,9 @@ namespace LORBEVIA.Host
         /// <summary>The boot scene: GameStarter, and the TransitionScreen it shows the loading on.</summary>
         public static void BootObjects()
         {
-            Inspector.Create<TransitionScreen>("TransitionScreen", null, t =>
+            var screen = Inspector.Create<TransitionScreen>("TransitionScreen", null, t =>
                 t.gameObject.AddComponent<TransitionFade>().Set("image", Inspector.Create<Image>("FadeImage", t.transform)));
+            BattleScenes.EyeCatch(screen);
             Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }));
         }
 
@@ -135,6 +137,7 @@ namespace LORBEVIA.Host
             Inspector.Create<CommonServerConnectionHandler>("CommonServerConnectionHandler", null, c => c.Set("handler", handler));
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
             ShopScenes.Common();
+            BattleScenes.CommonObjects();
         }
     }
 }
