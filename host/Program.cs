@@ -1,5 +1,6 @@
 // The start command: plays the boot scene from GameStarter, as Unity's player would, until the title scene is
-// active; prints the log. Arguments: [--debug] [--data DIR]. UNITY_HOST_MAP points the game at a server here.
+// active; prints the log. Arguments: [--debug] [--data DIR] [--tap]. --tap then plays the player's part at the title: a
+// tap, and agreeing to the terms of service when they are asked. UNITY_HOST_MAP points the game at a server here.
 using System;
 using System.IO;
 using UnityEngine;
@@ -27,6 +28,16 @@ namespace LORBEVIA.Host
             bool started = HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Title && !SceneSequencer.Instance.IsLoading, 60 * 60);
             HostPlayer.Step(60);
             Debug.Log(started ? "Title scene active: " + SceneManager.GetActiveScene().name : "The title scene did not become active.");
+            if (started && Array.IndexOf(args, "--tap") >= 0)
+            {
+                UnityEngine.Object.FindObjectOfType<TitleSequencer>().GoToNextSequence();
+                HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Title || UnityEngine.Object.FindObjectOfType<TermsOfServiceDialog>() != null, 60 * 60);
+                var terms = UnityEngine.Object.FindObjectOfType<TermsOfServiceDialog>();
+                if (terms != null) terms.Agree();
+                started = HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Title && !SceneSequencer.Instance.IsLoading, 60 * 60);
+                Debug.Log("User " + GameData.Instance.GetSaveLoadManager().GetSaveData.serverDataUser.user_id + ", logged in: "
+                    + !string.IsNullOrEmpty(UserDataHolder.Instance.ServerDataAccessToken) + ", scene: " + SceneManager.GetActiveScene().name);
+            }
             return started && HostPlayer.Exceptions.Count == 0 ? 0 : 1;
         }
     }
