@@ -157,5 +157,22 @@ namespace LORBEVIA.Host
             buttons = wired;
             return scene;
         }
+
+        /// <summary>
+        /// The battle's debug menu and unit info overlay, on the battle scene's objects: the window with its closed menu
+        /// and the fever, drop and HP controllers it calls, and the overlay with its info text prefab.
+        /// </summary>
+        public static BattleDebugWindow BattleDebugMenu(BattleManager manager, out CharacterInfoViewer info)
+        {
+            GameObject text = Inspector.Prefab<Text>("CharacterInfoText", t => t.gameObject.AddComponent<CharacterInfoText>().Set("infoText", t)).gameObject;
+            info = Inspector.Create<CharacterInfoViewer>("CharacterInfoViewer", null, v => v.Set("battleManager", manager).Set("textPrefab", text));
+            return Inspector.Create<BattleDebugWindow>("BattleDebugWindow", null, w =>
+            {
+                var menu = Inspector.Create<RectTransform>("DebugMenu", w.transform).gameObject;
+                menu.SetActive(false);
+                w.Set("debugMenu", menu).Set("feverCondition", manager.FeverCondition).Set("dropItemCreator", manager.DropItems)
+                 .Set("battleManager", manager).Set("hitPointController", manager.Get("enemyHP"));
+            });
+        }
     }
 }

@@ -62,11 +62,16 @@ namespace LORBEVIA.Tests
         }
 
         /// <summary>A new player, from the title through the terms of service to user creation and login; the game is at its first scene.</summary>
-        public static string NewPlayer(string dir = null)
+        public static string NewPlayer(string dir = null, bool debugBuild = false)
         {
             var _ = Instance;
             dir = dir ?? TestData.NewFolder();
-            Scenes.Boot(dir);
+            Scenes.Boot(dir, debugBuild);
+            if (debugBuild)
+            {
+                HostPlayer.Step();
+                HostPlayer.Click("ゲーム開始");
+            }
             HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
             Find<TitleSequencer>().GoToNextSequence();
             HostPlayer.RunUntil(() => Find<TermsOfServiceDialog>() != null, 3600);
