@@ -338,8 +338,9 @@ namespace LORBEVIA.Host
 
             var jingle = Inspector.Create<SimpleEventReciver>("StartJingle", t);
             jingle.gameObject.SetActive(false);
-            var sequencer = Inspector.Create<BattleSequencer>("BattleSequencer", t, s => s.Set("battleManager", manager).Set("battleEventTrigger", trigger)
-                .Set("homeScene", Inspector.SceneList(TitleScenes.Home)).Set("startJingle", jingle));
+            // On the manager's object: the result scenes look the sequencer up there.
+            var sequencer = manager.gameObject.AddComponent<BattleSequencer>().Set("battleManager", manager).Set("battleEventTrigger", trigger)
+                .Set("homeScene", Inspector.SceneList(TitleScenes.Home)).Set("startJingle", jingle);
 
             var rest = Inspector.Create<Button>("RestButton", t);
             rest.onClick.AddListener(rest.gameObject.AddComponent<SimpleSceneLoader>().Set("sceneName", RestWindow).AddScene);

@@ -32,6 +32,7 @@ namespace LORBEVIA.Host
             HomeScenes.Install();
             ShopScenes.Install();
             BattleScenes.Install();
+            ResultScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;

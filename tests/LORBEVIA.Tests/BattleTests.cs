@@ -12,22 +12,22 @@ namespace LORBEVIA.Tests
 {
     public class BattleTests
     {
-        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
-        private static GachaTicketHolder Tickets { get { return GachaTicketHolder.Instance; } }
+        internal static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
+        internal static GachaTicketHolder Tickets { get { return GachaTicketHolder.Instance; } }
 
-        private static bool Loaded(string scene)
+        internal static bool Loaded(string scene)
         {
             return SceneManager.GetSceneByName(scene).isLoaded;
         }
 
         /// <summary>Reads or changes the logged-in player's state on the server, under the server's lock.</summary>
-        private static T OnServer<T>(System.Func<LORBEVIA.Server.GameServerPlayer, T> f)
+        internal static T OnServer<T>(System.Func<LORBEVIA.Server.GameServerPlayer, T> f)
         {
             lock (Instance.SyncRoot) return f(Instance.FindPlayer(Save.serverDataUser.user_id));
         }
 
         /// <summary>A logged-in player who owns these units, on the server and in the save.</summary>
-        private static void NewPlayerWithUnits(params string[] units)
+        internal static void NewPlayerWithUnits(params string[] units)
         {
             NewPlayer();
             Save.serverDataUnits = OnServer(p =>
@@ -38,13 +38,13 @@ namespace LORBEVIA.Tests
         }
 
         /// <summary>Plays the battle's clips each frame until the condition holds.</summary>
-        private static bool Play(System.Func<bool> condition, int frames = 60 * 120)
+        internal static bool Play(System.Func<bool> condition, int frames = 60 * 120)
         {
             return HostPlayer.RunUntil(() => { BattleScenes.PlayClips(); return condition(); }, frames);
         }
 
         /// <summary>Starts the stage's battle and plays it until it is going (its lines said, the start jingle done).</summary>
-        private static BattleManager Fight(int area, params string[] units)
+        internal static BattleManager Fight(int area, params string[] units)
         {
             NewPlayerWithUnits(units);
             BattleScenes.StartBattle(BattleScenes.Stage(area, 1));

@@ -1,0 +1,69 @@
+// The host's part of the battle result scenes ("BattleResultWin", "BattleResultLose"), added over the battle: the
+// result processor with its server connection, the reward list, the jingle and auto-tap timer, and where finishing
+// leads (the stage select, or the scene bound to the stage). The result's animation calls SetReward; the tap (or the
+// timer's auto-tap) sends the result. On the lose scene the sent result shows the retry, continue and give-up buttons.
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace LORBEVIA.Host
+{
+    public static class ResultScenes
+    {
+        public const string RewardHeader = "BattleResultRewardMsg";
+
+        public static void Install()
+        {
+            Scenes.Builders[BattleScenes.WinResult] = s => Result(true);
+            Scenes.Builders[BattleScenes.LoseResult] = s => Result(false);
+        }
+
+        private static Button Button(string name, Transform parent, UnityAction onClick)
+        {
+            var button = Inspector.Create<Button>(name, parent);
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        public static ResultViewProcessor Result(bool win)
+        {
+            return Inspector.Create<ResultViewProcessor>("ResultView", null, r =>
+            {
+                GameObject go = r.gameObject;
+                go.AddComponent<ServerConnectionHandler>();
+                go.AddComponent<SimpleSceneLoader>();
+                var window = Inspector.Create<ItemScrollWindow>("RewardWindow", r.transform, w => w.Set("titleText", Inspector.Create<Text>("Title", w.transform))
+                    .Set("contentsParent", Inspector.Create<RectTransform>("Contents", w.transform)).Set("iconList", Scenes.ItemIcons()));
+                window.gameObject.SetActive(false);
+                var rewards = go.AddComponent<BattleRewardSetter>().Set("itemWindw", window).Set("headerID", RewardHeader)
+                    .Set("headerPrefab", Inspector.Prefab<Image>("RewardHeader").gameObject)
+                    .Set("itemPrefab", Inspector.Prefab<Image>("RewardItem", i => Inspector.Create<Text>("Text", i.transform)).gameObject)
+                    .Set("headerData", Array.ConvertAll((RewardData.RewardType[])Enum.GetValues(typeof(RewardData.RewardType)), t =>
+                        new BattleRewardSetter.HeaderData { rewardType = t, headerSprite = Resources.Load<Sprite>("Sprites/Result/" + t) }));
+                go.AddComponent<BackStageSetter>();
+                var sequencer = go.AddComponent<BattleResultSequencer>().Set("resultProc", r).Set("normalScene", Inspector.SceneList(BattleScenes.StageSelect))
+                    .Set("bindScenes", new[] { new BattleResultSequencer.BindScene { stage = BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea), scene = Inspector.SceneList(DownloadScenes.Ending) } });
+                var timer = go.AddComponent<EventTimer>();
+                timer.OnTimerFinished.AddListener(r.StartSendResult);
+                go.AddComponent<BattleResultManager>().Set("eventTimer", timer).Set("soundPlayer", go.AddComponent<SimpleSoundPlayer>().Set("fileName", win ? "jingle_win" : "jingle_lose"));
+
+                var onSent = new UnityEvent();
+                if (win)
+                {
+                    onSent.AddListener(sequencer.OnBattleFinish);
+                }
+                else
+                {
+                    var menu = Inspector.Create<RectTransform>("Menu", r.transform).gameObject;
+                    menu.SetActive(false);
+                    onSent.AddListener(() => menu.SetActive(true));
+                    Button("Retry", menu.transform, r.RetryOrder);
+                    Button("Continue", menu.transform, r.CreateContinueDialog);
+                    Button("GiveUp", menu.transform, () => { r.SetFinishBattle(); sequencer.OnBattleFinish(); });
+                }
+                r.Set("rewardSetter", rewards).Set("OnResultSendFinish", onSent).Set("sceneLoaderObject", go);
+            });
+        }
+    }
+}
