@@ -54,5 +54,63 @@ namespace LORBEVIA.Tests
             Assert.Equal(new[] { true, true, false }, panels.Select(p => p.GetComponent<Button>().interactable));
             Assert.Empty(HostPlayer.Exceptions);
         }
+
+        /// <summary>The lost result once it has been sent and its menu shows.</summary>
+        private static void LostResult()
+        {
+            Result(BattleScenes.LoseResult);
+            Assert.True(HostPlayer.RunUntil(() => GameObject.Find("Menu") != null, 600));
+            Assert.True(BattleConditionHolder.Instance.IsSendResult);
+        }
+
+        private static void Press(string button)
+        {
+            GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+            HostPlayer.Step();
+        }
+
+        [Fact]
+        public void Lost_result_continues_for_gold_or_prompts_the_shop_and_retry_restarts_the_battle()
+        {
+            var manager = Fight(2, "Unit00001", "Unit00002");
+            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
+            LostResult();
+            var gold = Save.serverDataItems.Find(i => i.item_id == "ITEM_GOLD");
+            int had = gold.count;
+            gold.count = 99;
+            Press("Continue");
+            Assert.Equal("金竹100個でコンティニューしますか？（所持：99個）", ((Text)Dialog().Get("body")).text);
+            ClickDialog(1);
+            Assert.StartsWith("金竹が足りません", ((Text)Dialog().Get("body")).text);
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => Loaded(ShopScenes.Shop), 600));
+            Assert.Equal(had, OnServer(p => p.GetItemCount("ITEM_GOLD")));    // nothing spent
+            SceneSequencer.RemoveScene(ShopScenes.Shop);
+            gold.count = had;
+
+            int hp = manager.EnemyHP;
+            Press("Continue");
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(BattleScenes.LoseResult), 600));
+            Assert.Equal(had - 100, Item("ITEM_GOLD"));
+            Assert.Equal(had - 100, OnServer(p => p.GetItemCount("ITEM_GOLD")));
+            Assert.Equal(new[] { true, true, false }, manager.Characters.Select(c => c.gameObject.activeSelf));
+            Assert.All(manager.Characters.Take(2), c => Assert.NotEqual(UnitController.UnitState.Dead, c.CurrentState));
+            Assert.Equal(hp, manager.EnemyHP);
+            Assert.Equal(200, manager.FeverCondition.CurrentPoint);    // a continue starts with the fever gauge full
+            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+
+            LostResult();
+            OnServer(p => p.StageStatus.status = 0);
+            Press("Retry");
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(BattleScenes.LoseResult), 600));
+            Assert.Equal((2, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
+            Assert.Equal(BattleScenes.StageHP * 10, manager.EnemyHP);
+            Assert.Equal(0, manager.FeverCondition.CurrentPoint);
+            Assert.Equal(0, Tickets.TemporaryNormalTicketsCount);
+            Assert.False(BattleConditionHolder.Instance.IsSendResult);
+            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
     }
 }
