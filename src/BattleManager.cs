@@ -167,6 +167,7 @@ namespace LORBEVIA
 
 				var unitCondition = unitHolder.Deque();
 
+				unit.gameObject.SetActive(true);
 				SetUnitData(unitCondition, unit, false);
 				unit.Appearance();
 			}

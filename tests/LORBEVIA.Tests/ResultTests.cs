@@ -55,6 +55,34 @@ namespace LORBEVIA.Tests
             Assert.Empty(HostPlayer.Exceptions);
         }
 
+        [Fact]
+        public void First_clear_follows_the_stage_status_before_the_battle_rewards_list_what_was_earned_and_a_bound_stage_leads_to_its_scene()
+        {
+            Fight(1, "Unit00001", "Unit00002", "Unit00003");
+            Assert.True(Play(() => Loaded(BattleScenes.WinResult)));
+            var status = Save.serverDataStages.Find(d => d.area_id == 1 && d.stage_id == 1);
+            ResultViewProcessor result = null;
+            System.Func<bool, StageStatus, int, int, int, (bool, string)> reward = (re, stageStatus, paid, normal, adv) =>
+            {
+                status.status = (int)stageStatus;
+                BattleStageHolder.Instance.SetStage(BattleScenes.Stage(1, 1, re));
+                Tickets.ResetTemporaryData();
+                (Tickets.TemporaryPaidTicketCount, Tickets.TemporaryNormalTicketsCount, Tickets.RewardNormalTicketCount) = (paid, normal, adv);
+                result = ResultScenes.Result(true);
+                result.SetReward();
+                return (result.IsFirstClear, string.Join(", ", ListedRewards(result)));
+            };
+            Assert.Equal((true, "ITEM_GOLD × 30, ITEM_RESUME × 3, ITEM_RESUME × 1"), reward(false, StageStatus.Open, 0, 0, 0));
+            Assert.Equal((false, "ITEM_RESUME × 1, ITEM_GOLD × 5, ITEM_RESUME × 7"), reward(false, StageStatus.FrontCleared, 5, 7, 0));
+            Assert.Equal((true, "ITEM_GOLD × 50, ITEM_RESUME × 2, ITEM_RESUME × 4"), reward(true, StageStatus.FrontCleared, 0, 0, 4));
+            Assert.Equal((false, "ITEM_RESUME × 2"), reward(true, StageStatus.Cleared, 0, 0, 0));
+
+            BattleStageHolder.Instance.SetStage(BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea));
+            result.GetComponent<BattleResultSequencer>().OnBattleFinish();
+            Assert.True(HostPlayer.RunUntil(() => Active(DownloadScenes.Ending), 3600));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
         /// <summary>The lost result once it has been sent and its menu shows.</summary>
         private static void LostResult()
         {
@@ -110,6 +138,56 @@ namespace LORBEVIA.Tests
             Assert.Equal(0, Tickets.TemporaryNormalTicketsCount);
             Assert.False(BattleConditionHolder.Instance.IsSendResult);
             Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        /// <summary>The next start of the game on this data folder, through the title's login to the resume dialog.</summary>
+        private static void Restart(string dir)
+        {
+            Scenes.Boot(dir);
+            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
+            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
+            Assert.Equal("中断したバトルがあります。再開しますか？", ((Text)Dialog().Get("body")).text);
+        }
+
+        [Fact]
+        public void Battle_saved_at_a_pause_is_resumed_after_the_next_login_or_discarded()
+        {
+            var manager = Fight(2, "Unit00001", "Unit00002", "Unit00003", "Unit00004");
+            string dir = HostPlayer.PersistentDataPath;
+            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
+            // Paused while a unit's death plays: its slot is saved empty, one unit waits.
+            Assert.True(Play(() => Tickets.TemporaryNormalTicketsCount >= 2 && manager.Characters.Any(c => c.CurrentState == UnitController.UnitState.Dead)));
+            HostPlayer.Pause(true);
+            BattleSaveData saved = Save.battleSaveData;
+            Assert.True(saved.isOnBattle);
+            Assert.Contains(saved.onSortieUnits, u => u.id == "");
+            Assert.Single(saved.onWaitingUnits);
+
+            Restart(dir);
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            manager = Find<BattleManager>();
+            Assert.Same(BattleScenes.Stage(2, 1), manager.StageInfo);
+            Assert.Equal((2, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
+            Assert.Empty(HostPlayer.Exceptions);
+            Assert.Equal(saved.enemyHP, manager.EnemyHP);
+            Assert.Equal(saved.feverGauge, manager.FeverCondition.CurrentPoint);
+            Assert.Equal((saved.resumeCount, saved.goldBambooCount), (Tickets.TemporaryNormalTicketsCount, Tickets.TemporaryPaidTicketCount));
+            Assert.Equal((saved.enemyRandomSeed, saved.enemyRandomState), (manager.EventCreator.EnemyRandom.Seed, manager.EventCreator.EnemyRandom.RandomState));
+            Assert.Equal(saved.onSortieUnits.Select(u => u.id == "" ? saved.onWaitingUnits[0] : u.id), manager.Characters.Select(c => c.UnitParam.UnitCondition.UnitID));
+            Assert.All(manager.Characters, c => Assert.True(c.gameObject.activeSelf));
+            Assert.Equal(0, manager.UnitHolder.LeftUnitCount);
+            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+            Assert.Empty(HostPlayer.Exceptions);
+
+            HostPlayer.Pause(true);
+            Restart(dir);
+            ClickDialog(0);
+            Assert.False(Save.battleSaveData.isOnBattle);
+            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home), 3600));
             Assert.Empty(HostPlayer.Exceptions);
         }
     }
