@@ -39,7 +39,9 @@ namespace LORBEVIA.Tests
             var result = Result(BattleScenes.WinResult);
             int paid = Tickets.TemporaryPaidTicketCount, normal = Tickets.TemporaryNormalTicketsCount;
             Assert.True(result.IsFirstClear);
-            Assert.Equal(new[] { "ITEM_GOLD × 30", "ITEM_RESUME × 3", "ITEM_RESUME × 1", "ITEM_GOLD × " + paid, "ITEM_RESUME × " + normal }, ListedRewards(result));
+            string[] listed = ListedRewards(result);    // first-clear, clear, then the battle's tickets (a count of 0 is not listed)
+            Assert.Equal(new[] { "ITEM_GOLD × 30", "ITEM_RESUME × 3", "ITEM_RESUME × 1" }, listed.Take(3));
+            Assert.Equal(new[] { (paid, "ITEM_GOLD × " + paid), (normal, "ITEM_RESUME × " + normal) }.Where(e => e.Item1 > 0).Select(e => e.Item2), listed.Skip(3));
 
             Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));    // the auto-tap sends the result
             Assert.Equal(gold + 30 + paid, Item("ITEM_GOLD"));
@@ -176,8 +178,9 @@ namespace LORBEVIA.Tests
             Assert.Equal(saved.feverGauge, manager.FeverCondition.CurrentPoint);
             Assert.Equal((saved.resumeCount, saved.goldBambooCount), (Tickets.TemporaryNormalTicketsCount, Tickets.TemporaryPaidTicketCount));
             Assert.Equal((saved.enemyRandomSeed, saved.enemyRandomState), (manager.EventCreator.EnemyRandom.Seed, manager.EventCreator.EnemyRandom.RandomState));
-            Assert.Equal(saved.onSortieUnits.Select(u => u.id == "" ? saved.onWaitingUnits[0] : u.id), manager.Characters.Select(c => c.UnitParam.UnitCondition.UnitID));
-            Assert.All(manager.Characters, c => Assert.True(c.gameObject.activeSelf));
+            var waiting = new System.Collections.Generic.Queue<string>(saved.onWaitingUnits);    // the waiting unit fills the first empty slot
+            Assert.Equal(saved.onSortieUnits.Select(u => u.id != "" ? u.id : waiting.Count > 0 ? waiting.Dequeue() : ""),
+                manager.Characters.Select(c => c.gameObject.activeSelf ? c.UnitParam.UnitCondition.UnitID : ""));
             Assert.Equal(0, manager.UnitHolder.LeftUnitCount);
             Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
             Assert.Empty(HostPlayer.Exceptions);
