@@ -1,0 +1,197 @@
+using System.Linq;
+using LORBEVIA.Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static LORBEVIA.Tests.BattleTests;
+using static LORBEVIA.Tests.TestServer;
+
+namespace LORBEVIA.Tests
+{
+    public class ResultTests
+    {
+        private static int Item(string id)
+        {
+            var item = Save.serverDataItems.Find(i => i.item_id == id);
+            return item == null ? 0 : item.count;
+        }
+
+        private static string[] ListedRewards(ResultViewProcessor result)
+        {
+            return ((ItemScrollWindow)result.GetComponent<BattleRewardSetter>().Get("itemWindw")).GetComponentsInChildren<Text>().Skip(1).Select(t => t.text).ToArray();
+        }
+
+        /// <summary>The result scene once the battle has ended and the result's animation has listed the rewards.</summary>
+        private static ResultViewProcessor Result(string scene)
+        {
+            Assert.True(Play(() => Loaded(scene)));
+            HostPlayer.Step();
+            var result = Find<ResultViewProcessor>();
+            result.SetReward();
+            return result;
+        }
+
+        [Fact]
+        public void Won_result_lists_the_rewards_sends_them_opens_the_next_stage_and_returns_to_the_stage_select()
+        {
+            Fight(1, "Unit00001", "Unit00002", "Unit00003");
+            int gold = Item("ITEM_GOLD"), resume = Item("ITEM_RESUME");
+            var result = Result(BattleScenes.WinResult);
+            int paid = Tickets.TemporaryPaidTicketCount, normal = Tickets.TemporaryNormalTicketsCount;
+            Assert.True(result.IsFirstClear);
+            string[] listed = ListedRewards(result);    // first-clear, clear, then the battle's tickets (a count of 0 is not listed)
+            Assert.Equal(new[] { "ITEM_GOLD × 30", "ITEM_RESUME × 3", "ITEM_RESUME × 1" }, listed.Take(3));
+            Assert.Equal(new[] { (paid, "ITEM_GOLD × " + paid), (normal, "ITEM_RESUME × " + normal) }.Where(e => e.Item1 > 0).Select(e => e.Item2), listed.Skip(3));
+
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));    // the auto-tap sends the result
+            Assert.Equal(gold + 30 + paid, Item("ITEM_GOLD"));
+            Assert.Equal(resume + 3 + 1 + normal, Item("ITEM_RESUME"));
+            Assert.Equal(Item("ITEM_GOLD"), OnServer(p => p.GetItemCount("ITEM_GOLD")));
+            Assert.Equal(new[] { StageStatus.FrontCleared, StageStatus.Open, StageStatus.Locked },
+                Enumerable.Range(1, 3).Select(s => (StageStatus)Save.serverDataStages.Find(d => d.area_id == 1 && d.stage_id == s).status));
+            Assert.False(BattleConditionHolder.Instance.IsOnBattle);
+            Assert.False(Save.battleSaveData.isOnBattle);
+            var panels = Object.FindObjectsOfType<StageSelectPanel>().OrderBy(p => p.FrontStageData.stageNo).ToArray();
+            Assert.All(panels, p => Assert.Equal(1, p.FrontStageData.areaNo));    // the stage select opens on the battle's area
+            Assert.Equal(new[] { true, true, false }, panels.Select(p => p.GetComponent<Button>().interactable));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void First_clear_follows_the_stage_status_before_the_battle_rewards_list_what_was_earned_and_a_bound_stage_leads_to_its_scene()
+        {
+            Fight(1, "Unit00001", "Unit00002", "Unit00003");
+            Assert.True(Play(() => Loaded(BattleScenes.WinResult)));
+            var status = Save.serverDataStages.Find(d => d.area_id == 1 && d.stage_id == 1);
+            ResultViewProcessor result = null;
+            System.Func<bool, StageStatus, int, int, int, (bool, string)> reward = (re, stageStatus, paid, normal, adv) =>
+            {
+                status.status = (int)stageStatus;
+                BattleStageHolder.Instance.SetStage(BattleScenes.Stage(1, 1, re));
+                Tickets.ResetTemporaryData();
+                (Tickets.TemporaryPaidTicketCount, Tickets.TemporaryNormalTicketsCount, Tickets.RewardNormalTicketCount) = (paid, normal, adv);
+                result = ResultScenes.Result(true);
+                result.SetReward();
+                return (result.IsFirstClear, string.Join(", ", ListedRewards(result)));
+            };
+            Assert.Equal((true, "ITEM_GOLD × 30, ITEM_RESUME × 3, ITEM_RESUME × 1"), reward(false, StageStatus.Open, 0, 0, 0));
+            Assert.Equal((false, "ITEM_RESUME × 1, ITEM_GOLD × 5, ITEM_RESUME × 7"), reward(false, StageStatus.FrontCleared, 5, 7, 0));
+            Assert.Equal((true, "ITEM_GOLD × 50, ITEM_RESUME × 2, ITEM_RESUME × 4"), reward(true, StageStatus.FrontCleared, 0, 0, 4));
+            Assert.Equal((false, "ITEM_RESUME × 2"), reward(true, StageStatus.Cleared, 0, 0, 0));
+
+            BattleStageHolder.Instance.SetStage(BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea));
+            result.GetComponent<BattleResultSequencer>().OnBattleFinish();
+            Assert.True(HostPlayer.RunUntil(() => Active(DownloadScenes.Ending), 3600));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        /// <summary>The lost result once it has been sent and its menu shows.</summary>
+        private static void LostResult()
+        {
+            Result(BattleScenes.LoseResult);
+            Assert.True(HostPlayer.RunUntil(() => GameObject.Find("Menu") != null, 600));
+            Assert.True(BattleConditionHolder.Instance.IsSendResult);
+        }
+
+        private static void Press(string button)
+        {
+            GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+            HostPlayer.Step();
+        }
+
+        [Fact]
+        public void Lost_result_continues_for_gold_or_prompts_the_shop_and_retry_restarts_the_battle()
+        {
+            var manager = Fight(2, "Unit00001", "Unit00002");
+            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
+            LostResult();
+            var gold = Save.serverDataItems.Find(i => i.item_id == "ITEM_GOLD");
+            int had = gold.count;
+            gold.count = 99;
+            Press("Continue");
+            Assert.Equal("金竹100個でコンティニューしますか？（所持：99個）", ((Text)Dialog().Get("body")).text);
+            ClickDialog(1);
+            Assert.StartsWith("金竹が足りません", ((Text)Dialog().Get("body")).text);
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => Loaded(ShopScenes.Shop), 600));
+            Assert.Equal(had, OnServer(p => p.GetItemCount("ITEM_GOLD")));    // nothing spent
+            SceneSequencer.RemoveScene(ShopScenes.Shop);
+            gold.count = had;
+
+            int hp = manager.EnemyHP;
+            Press("Continue");
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(BattleScenes.LoseResult), 600));
+            Assert.Equal(had - 100, Item("ITEM_GOLD"));
+            Assert.Equal(had - 100, OnServer(p => p.GetItemCount("ITEM_GOLD")));
+            Assert.Equal(new[] { true, true, false }, manager.Characters.Select(c => c.gameObject.activeSelf));
+            Assert.All(manager.Characters.Take(2), c => Assert.NotEqual(UnitController.UnitState.Dead, c.CurrentState));
+            Assert.Equal(hp, manager.EnemyHP);
+            Assert.Equal(200, manager.FeverCondition.CurrentPoint);    // a continue starts with the fever gauge full
+            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+
+            LostResult();
+            OnServer(p => p.StageStatus.status = 0);
+            Press("Retry");
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(BattleScenes.LoseResult), 600));
+            Assert.Equal((2, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
+            Assert.Equal(BattleScenes.StageHP * 10, manager.EnemyHP);
+            Assert.Equal(0, manager.FeverCondition.CurrentPoint);
+            Assert.Equal(0, Tickets.TemporaryNormalTicketsCount);
+            Assert.False(BattleConditionHolder.Instance.IsSendResult);
+            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        /// <summary>The next start of the game on this data folder, through the title's login to the resume dialog.</summary>
+        private static void Restart(string dir)
+        {
+            Scenes.Boot(dir);
+            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
+            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
+            Assert.Equal("中断したバトルがあります。再開しますか？", ((Text)Dialog().Get("body")).text);
+        }
+
+        [Fact]
+        public void Battle_saved_at_a_pause_is_resumed_after_the_next_login_or_discarded()
+        {
+            var manager = Fight(2, "Unit00001", "Unit00002", "Unit00003", "Unit00004");
+            string dir = HostPlayer.PersistentDataPath;
+            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
+            // Paused while a unit's death plays: its slot is saved empty, one unit waits.
+            Assert.True(Play(() => Tickets.TemporaryNormalTicketsCount >= 2 && manager.Characters.Any(c => c.CurrentState == UnitController.UnitState.Dead)));
+            HostPlayer.Pause(true);
+            BattleSaveData saved = Save.battleSaveData;
+            Assert.True(saved.isOnBattle);
+            Assert.Contains(saved.onSortieUnits, u => u.id == "");
+            Assert.Single(saved.onWaitingUnits);
+
+            Restart(dir);
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            manager = Find<BattleManager>();
+            Assert.Same(BattleScenes.Stage(2, 1), manager.StageInfo);
+            Assert.Equal((2, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
+            Assert.Empty(HostPlayer.Exceptions);
+            Assert.Equal(saved.enemyHP, manager.EnemyHP);
+            Assert.Equal(saved.feverGauge, manager.FeverCondition.CurrentPoint);
+            Assert.Equal((saved.resumeCount, saved.goldBambooCount), (Tickets.TemporaryNormalTicketsCount, Tickets.TemporaryPaidTicketCount));
+            Assert.Equal((saved.enemyRandomSeed, saved.enemyRandomState), (manager.EventCreator.EnemyRandom.Seed, manager.EventCreator.EnemyRandom.RandomState));
+            var waiting = new System.Collections.Generic.Queue<string>(saved.onWaitingUnits);    // the waiting unit fills the first empty slot
+            Assert.Equal(saved.onSortieUnits.Select(u => u.id != "" ? u.id : waiting.Count > 0 ? waiting.Dequeue() : ""),
+                manager.Characters.Select(c => c.gameObject.activeSelf ? c.UnitParam.UnitCondition.UnitID : ""));
+            Assert.Equal(0, manager.UnitHolder.LeftUnitCount);
+            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+            Assert.Empty(HostPlayer.Exceptions);
+
+            HostPlayer.Pause(true);
+            Restart(dir);
+            ClickDialog(0);
+            Assert.False(Save.battleSaveData.isOnBattle);
+            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home), 3600));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+    }
+}
