@@ -129,8 +129,8 @@ namespace LORBEVIA.Host
             }
         }
 
-        /// <summary>The player's unit data: one for each unit of the server's master, on one unit prefab.</summary>
-        private static BambooUnitDataList Units()
+        /// <summary>The game's unit data: one for each unit of the server's master, on one unit prefab.</summary>
+        public static BambooUnitDataList Units()
         {
             var list = Inspector.Asset<BambooUnitDataList>("BambooUnitDataList");
             GameObject prefab = Inspector.Prefab<CharacterUnitAnimator>("Unit", a =>
@@ -143,15 +143,16 @@ namespace LORBEVIA.Host
             for (int i = 1; i <= 6; i++)
             {
                 var unit = Inspector.Asset<BambooUnitData>(string.Format("Unit{0:d5}", i));
-                unit.id = unit.name;
-                unit.recourceName = unit.name;
+                unit.id = unit.importName = unit.recourceName = unit.name;
+                unit.icon = Resources.Load<Sprite>("Textures/UnitIcon/" + unit.id);
                 unit.unitPrefab = prefab;
                 list.list.Add(unit);
             }
             return list;
         }
 
-        private static CharacterPositionDataList Positions()
+        /// <summary>The positions by rarity 1 to 3: back, middle, front.</summary>
+        public static CharacterPositionDataList Positions()
         {
             var list = Inspector.Asset<CharacterPositionDataList>("CharacterPositionDataList");
             string[] names = { "後衛", "真ん中", "前衛" };

@@ -36,21 +36,6 @@ namespace LORBEVIA.Host
             }
         }
 
-        /// <summary>Positions by rarity 1 to 3 (後衛, 真ん中, 前衛).</summary>
-        public static CharacterPositionDataList Positions()
-        {
-            var list = Inspector.Asset<CharacterPositionDataList>("CharacterPositionDataList");
-            for (int i = 0; i < PositionNames.Length; i++)
-            {
-                var p = Inspector.Asset<CharacterPositionData>(PositionNames[i]);
-                p.position = PositionNames[i];
-                p.isActive = true;
-                p.rarity = i + 1;
-                list.list.Add(p);
-            }
-            return list;
-        }
-
         private static Button NewButton(string name, UnityAction onClick, Transform parent = null)
         {
             return Inspector.Create<Button>(name, parent, b => b.onClick.AddListener(onClick));
@@ -83,9 +68,8 @@ namespace LORBEVIA.Host
         /// <summary>The gacha screen. Its buttons: free draw, paid draw (after the gold check), service draw, odds.</summary>
         public static GachaManager Lottery()
         {
-            Inspector.Create<GachaTicketHolder>("GachaTicketHolder");
             Inspector.Create<GachaResultHolder>("GachaResultHolder");
-            CharacterPositionDataList positions = Positions();
+            CharacterPositionDataList positions = BattleScenes.Positions();
             var selector = Inspector.Create<GachaSceneSelector>("GachaSceneSelector", null, s => s
                 .Set("normalScene", Inspector.SceneList(Normal))
                 .Set("rarityTable", positions.list.Select(p => new GachaSceneSelector.RarityTable {
@@ -134,17 +118,7 @@ namespace LORBEVIA.Host
         /// <summary>The result list: the drawn units by position, and the refunds of duplicates.</summary>
         public static GachaResultListView ResultList()
         {
-            CharacterPositionDataList positions = Positions();
-            // The unit assets the game ships: one for each master unit.
-            var units = Inspector.Asset<BambooUnitDataList>("BambooUnitDataList");
-            foreach (var master in GameData.Instance.GetSaveLoadManager().GetSaveData.serverDataMasterUnits)
-            {
-                var unit = Inspector.Asset<BambooUnitData>(master.unit_id);
-                unit.id = master.unit_id;
-                unit.icon = Resources.Load<Sprite>("Sprites/Units/" + master.unit_id);
-                units.list.Add(unit);
-            }
-            Inspector.Create<CharacterDataRepository>("CharacterDataRepository", null, r => r.Set("unitList", units).Set("positionList", positions));
+            CharacterPositionDataList positions = BattleScenes.Positions();
             var detail = Inspector.Prefab<GachaResultUnitDetail>("GachaResultUnitDetail", d =>
             {
                 foreach (string image in new[] { "unitIcon", "iconFlame", "iconBack" }) d.Set(image, Inspector.Create<Image>(image, d.transform));

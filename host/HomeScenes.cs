@@ -41,7 +41,6 @@ namespace LORBEVIA.Host
 
         public static void Home()
         {
-            Inspector.Create<GachaTicketHolder>("GachaTicketHolder");
             var noticeLoader = Inspector.Create<SimpleSceneLoader>("InformationDialogLoader", null, l => l.Set("sceneName", Notice));
             // Both add the notice scene when notices come; the menu's Update runs first, so its forced show sets the request flag before the check reads it.
             Connected<MenuManager>("MenuManager", m => m.Set("informationDialogLoader", noticeLoader));
@@ -95,36 +94,6 @@ namespace LORBEVIA.Host
             });
         }
 
-        /// <summary>The client's unit list: one entry for each unit of the server's master data.</summary>
-        public static BambooUnitDataList Units()
-        {
-            var list = Inspector.Asset<BambooUnitDataList>("BambooUnitDataList");
-            for (int i = 1; i <= 6; i++)
-            {
-                var unit = Inspector.Asset<BambooUnitData>("Unit0000" + i);
-                unit.id = unit.importName = unit.recourceName = unit.name;
-                unit.icon = Resources.Load<Sprite>("Textures/UnitIcon/" + unit.id);
-                list.list.Add(unit);
-            }
-            return list;
-        }
-
-        /// <summary>The positions by rarity: back, middle, front.</summary>
-        public static CharacterPositionDataList Positions()
-        {
-            var list = Inspector.Asset<CharacterPositionDataList>("CharacterPositionDataList");
-            string[] names = { "後衛", "真ん中", "前衛" };
-            for (int i = 0; i < names.Length; i++)
-            {
-                var position = Inspector.Asset<CharacterPositionData>(names[i]);
-                position.position = position.importName = names[i];
-                position.rarity = i + 1;
-                position.isActive = true;
-                list.list.Add(position);
-            }
-            return list;
-        }
-
         private static GameObject UnitButton(string name)
         {
             return Inspector.Prefab<CollectionUnitButton>(name, b => b.Set("iconImage", Inspector.Create<Image>("Icon", b.transform))
@@ -140,9 +109,8 @@ namespace LORBEVIA.Host
 
         public static CollectionViewer CollectionScene()
         {
-            var units = Units();
-            var positions = Positions();
-            Inspector.Create<CharacterDataRepository>("CharacterDataRepository", null, r => r.Set("unitList", units).Set("positionList", positions));
+            var units = BattleScenes.Units();
+            var positions = BattleScenes.Positions();
             var detail = Inspector.Create<CollectionUnitDetail>("CollectionUnitDetail", null, d =>
                 Texts(d, "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText")
                     .Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", positions));
