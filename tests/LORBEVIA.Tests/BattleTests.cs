@@ -12,7 +12,6 @@ namespace LORBEVIA.Tests
 {
     public class BattleTests
     {
-        internal static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
         internal static GachaTicketHolder Tickets { get { return GachaTicketHolder.Instance; } }
 
         internal static bool Loaded(string scene)

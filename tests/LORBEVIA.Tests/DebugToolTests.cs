@@ -17,7 +17,7 @@ namespace LORBEVIA.Tests
                 HostPlayer.Step();
                 HostPlayer.Click("ゲーム開始");
             }
-            Assert.True(HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Title && !SceneSequencer.Instance.IsLoading, 3600));
+            Assert.True(HostPlayer.RunUntil(() => TestServer.Active(Scenes.Title), 3600));
         }
 
         private static SaveLoadManager.SaveData Saved()

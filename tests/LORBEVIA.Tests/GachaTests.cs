@@ -13,7 +13,6 @@ namespace LORBEVIA.Tests
 {
     public class GachaTests
     {
-        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
         private static GachaResultHolder Results { get { return GachaResultHolder.Instance; } }
 
         private static GameServerPlayer ToGacha(GameServer server)
@@ -30,7 +29,6 @@ namespace LORBEVIA.Tests
         }
 
         private static string Text(object owner, string field) { return ((Text)owner.Get(field)).text; }
-        private static int Item(string id) { return Save.serverDataItems.Where(i => i.item_id == id).Sum(i => i.count); }
 
         /// <summary>Runs until the production scene that GachaSceneSelector picked is up; its timeline loader.</summary>
         private static GachaTimelineSceneLoader Production()

@@ -11,9 +11,7 @@ namespace LORBEVIA.Tests
 {
     public class HomeTests
     {
-        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
 
-        private static int Item(string id) { return Save.serverDataItems.Where(i => i.item_id == id).Sum(i => i.count); }
 
         private static bool Idle() { return !InteractableCanvasController.Instance.IsInteractableCanvas; }
 

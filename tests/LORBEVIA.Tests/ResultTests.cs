@@ -10,11 +10,6 @@ namespace LORBEVIA.Tests
 {
     public class ResultTests
     {
-        private static int Item(string id)
-        {
-            var item = Save.serverDataItems.Find(i => i.item_id == id);
-            return item == null ? 0 : item.count;
-        }
 
         private static string[] ListedRewards(ResultViewProcessor result)
         {

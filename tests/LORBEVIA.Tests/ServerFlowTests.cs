@@ -9,7 +9,6 @@ namespace LORBEVIA.Tests
 {
     public class ServerFlowTests
     {
-        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
 
         [Fact]
         public void New_player_agrees_is_created_and_logs_in_then_a_second_start_logs_the_same_player_in()

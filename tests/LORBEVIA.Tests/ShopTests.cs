@@ -14,7 +14,6 @@ namespace LORBEVIA.Tests
 {
     public class ShopTests
     {
-        private static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
 
         /// <summary>The store's receipt of a paid purchase, as Purchaser.ProcessPurchase reads it (Google Play).</summary>
         private static string PaidReceipt(Product p)

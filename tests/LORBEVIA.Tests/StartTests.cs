@@ -8,16 +8,11 @@ namespace LORBEVIA.Tests
 {
     public class StartTests
     {
-        private static bool TitleActive(string title = Scenes.Title)
-        {
-            return SceneManager.GetActiveScene().name == title && !SceneSequencer.Instance.IsLoading;
-        }
-
         [Fact]
         public void Release_start_loads_common_then_title()
         {
             Scenes.Boot(TestData.NewFolder());
-            Assert.True(HostPlayer.RunUntil(() => TitleActive(), 3600));
+            Assert.True(HostPlayer.RunUntil(() => TestServer.Active(Scenes.Title), 3600));
             Assert.True(SceneManager.GetSceneByName(SceneSequencer.CommonSceneName).isLoaded);
             Assert.False(SceneManager.GetSceneByName(Scenes.BootScene).isLoaded);
             Assert.Empty(HostPlayer.Exceptions);
@@ -31,7 +26,7 @@ namespace LORBEVIA.Tests
             HostPlayer.Step();
             Assert.Contains("ゲーム開始", HostPlayer.LastGuiLabels);
             HostPlayer.Click("ゲーム開始");
-            Assert.True(HostPlayer.RunUntil(() => TitleActive(), 3600));
+            Assert.True(HostPlayer.RunUntil(() => TestServer.Active(Scenes.Title), 3600));
             Assert.Contains(Debug.Lines, l => l.Contains("LoadScene: 'Common'") && l.Contains("BeforeActivation:"));
             Assert.False(ServerConnectionHandler.IsDevelopServer());
         }
@@ -47,7 +42,7 @@ namespace LORBEVIA.Tests
             HostPlayer.Click("デバッグ項目");
             HostPlayer.Step();
             HostPlayer.Click(Scenes.Title);
-            Assert.True(HostPlayer.RunUntil(() => TitleActive(), 3600));
+            Assert.True(HostPlayer.RunUntil(() => TestServer.Active(Scenes.Title), 3600));
             Assert.True(ServerConnectionHandler.IsDevelopServer());
             ServerConnectionHandler.SetDevelopMode(false);
         }
@@ -56,23 +51,23 @@ namespace LORBEVIA.Tests
         public void Title_choice_takes_the_first_row_without_user_or_with_normal_splash_else_the_ratios()
         {
             Scenes.Boot(TestData.NewFolder());
-            HostPlayer.RunUntil(() => TitleActive(), 3600);
+            HostPlayer.RunUntil(() => TestServer.Active(Scenes.Title), 3600);
             var sequencer = SceneSequencer.Instance;
             sequencer.Set("titleSceneRateTableData", Scenes.TitleTable(("TitleA", 0f), ("TitleB", 1f)));
 
             sequencer.StartTitle();
-            Assert.True(HostPlayer.RunUntil(() => TitleActive("TitleA"), 3600));
+            Assert.True(HostPlayer.RunUntil(() => TestServer.Active("TitleA"), 3600));
 
             var save = GameData.Instance.GetSaveLoadManager().GetSaveData;
             save.serverDataUser.user_id = "user-1";
             UserDataHolder.Instance.ServerDataAccessToken = "token";
             save.isNormalSplash = true;
             sequencer.StartTitle();
-            Assert.True(HostPlayer.RunUntil(() => TitleActive("TitleA") && !SceneManager.GetSceneByName("TitleB").isLoaded, 3600));
+            Assert.True(HostPlayer.RunUntil(() => TestServer.Active("TitleA") && !SceneManager.GetSceneByName("TitleB").isLoaded, 3600));
 
             save.isNormalSplash = false;
             sequencer.StartTitle();
-            Assert.True(HostPlayer.RunUntil(() => TitleActive("TitleB"), 3600));
+            Assert.True(HostPlayer.RunUntil(() => TestServer.Active("TitleB"), 3600));
         }
     }
 }

@@ -35,6 +35,12 @@ namespace LORBEVIA.Tests
                 "api.game-server.example=" + to + ",sandbox.game-server.example=" + to + ",resources.example=" + to);
         }
 
+        /// <summary>The save data of the running game.</summary>
+        public static SaveLoadManager.SaveData Save { get { return GameData.Instance.GetSaveLoadManager().GetSaveData; } }
+
+        /// <summary>How many of the item the save holds.</summary>
+        public static int Item(string id) { return Save.serverDataItems.Where(i => i.item_id == id).Sum(i => i.count); }
+
         public static bool Active(string scene)
         {
             return SceneManager.GetActiveScene().name == scene && !SceneSequencer.Instance.IsLoading;
