@@ -65,12 +65,12 @@ namespace LORBEVIA.Host
         /// <summary>The completion form's dialog: a common dialog whose body is a Text in a scroll view.</summary>
         private static GameObject MsgScrollDialog()
         {
-            return Inspector.Prefab<CommonDialogSetter>("MsgScrollDialog", d =>
+            return Scenes.DialogPrefab<CommonDialogSetter>("MsgScrollDialog", d =>
             {
                 Transform t = d.transform;
                 foreach (string name in new[] { "Dialog", "Scroll View", "Viewport", "Content" }) t = Inspector.Create<RectTransform>(name, t);
-                d.Set("header", Inspector.Create<Text>("Header", d.transform)).Set("body", Inspector.Create<Text>("Text", t, x => x.gameObject.AddComponent<RectTransform>()));
-            }).gameObject;
+                d.Set("body", Inspector.Create<Text>("Text", t, x => x.gameObject.AddComponent<RectTransform>()));
+            });
         }
 
         public static NoticeDialogManager NoticeDialog()

@@ -52,12 +52,20 @@ namespace LORBEVIA.Host
             Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }));
         }
 
-        /// <summary>A dialog prefab: the setter with its header and body texts. Its buttons are the setter's OnClicked(index).</summary>
-        public static GameObject DialogPrefab<T>(string name, Action<T> setup = null) where T : CommonDialogSetter
+        /// <summary>
+        /// A dialog prefab: the setter with its header and body texts, and its buttons "DialogButton0", "DialogButton1"
+        /// (one for a single dialog): a press is the setter's OnClicked(index), and the dialog closes.
+        /// </summary>
+        public static GameObject DialogPrefab<T>(string name, Action<T> setup = null, int buttons = 2) where T : CommonDialogSetter
         {
             return Inspector.Prefab<T>(name, d =>
             {
                 d.Set("header", Inspector.Create<Text>("Header", d.transform)).Set("body", Inspector.Create<Text>("Body", d.transform));
+                for (int i = 0; i < buttons; i++)
+                {
+                    int index = i;
+                    Inspector.Create<Button>("DialogButton" + i, d.transform, b => b.onClick.AddListener(() => { d.OnClicked(index); d.DestroySelf(); }));
+                }
                 if (setup != null) setup(d);
             }).gameObject;
         }
@@ -127,7 +135,7 @@ namespace LORBEVIA.Host
             {
                 d.Set("parent", d.transform).Set("backPanel", Inspector.Create<RectTransform>("BackPanel", d.transform).gameObject);
                 d.Set("commonDialog", DialogPrefab<CommonDialogSetter>("CommonDialog"));
-                d.Set("singleDialog", DialogPrefab<CommonDialogSetter>("SingleDialog"));
+                d.Set("singleDialog", DialogPrefab<CommonDialogSetter>("SingleDialog", null, 1));
                 d.Set("okCloseDialog", DialogPrefab<CommonDialogSetter>("OkCloseDialog"));
                 d.Set("itemScrollDialog", DialogPrefab<ScrollDialogSetter>("ItemScrollDialog", s =>
                     s.Set("contentsParent", Inspector.Create<RectTransform>("Contents", s.transform)).Set("iconList", ItemIcons())

@@ -1,8 +1,8 @@
 // The host's side of the engine stand-in (not a Unity API): it plays Unity's player loop. It keeps the live
 // objects, calls the life-cycle messages in Unity's order (Awake and OnEnable when created active, Start before
 // the first Update, Update, coroutines, LateUpdate, OnGUI, end of frame, OnDisable/OnDestroy), runs coroutines
-// and Invoke, and lets the host step frames, run until a condition, set input, click an IMGUI label, set
-// isDebugBuild and send the application's pause (OnApplicationPause).
+// and Invoke, and lets the host step frames, run until a condition, set input, press a Button, click an IMGUI
+// label, set isDebugBuild and send the application's pause (OnApplicationPause).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,6 +51,20 @@ namespace UnityEngine
 
         /// <summary>Clicks the IMGUI button or toggle with this label during the next OnGUI.</summary>
         public static void Click(string label) { pendingClicks.Add(label); }
+
+        /// <summary>
+        /// The player's tap on the Button (or Toggle) of this name that is shown and interactable, the newest if several:
+        /// its onClick runs (a Toggle flips). False if no such control is shown.
+        /// </summary>
+        public static bool Press(string name)
+        {
+            var control = AllGameObjects().Where(o => o.name == name && o.activeInHierarchy)
+                .Select(o => o.GetComponent<UI.Selectable>()).LastOrDefault(c => c != null && c.IsInteractable());
+            if (control is UI.Button button) Guard(() => button.onClick.Invoke());
+            else if (control is UI.Toggle toggle) Guard(() => toggle.isOn = !toggle.isOn);
+            else return false;
+            return true;
+        }
 
         /// <summary>Steps the player loop by the given number of frames.</summary>
         public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) Frame(); }

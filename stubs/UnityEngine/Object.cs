@@ -179,6 +179,33 @@ namespace UnityEngine
             foreach (var f in SerializedFields(src.GetType())) f.SetValue(dst, CloneValue(f.GetValue(src), map));
         }
 
+        // A listener on a method of an object of the copied tree, or a lambda that captures such objects, calls the
+        // copies: the lambda's captured variables are copied with those references remapped.
+        public static Delegate CloneListener(Delegate d, Dictionary<Object, Object> map)
+        {
+            object target = CloneCapture(d.Target, map, 0);
+            return ReferenceEquals(target, d.Target) ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
+        }
+
+        private static object CloneCapture(object target, Dictionary<Object, Object> map, int depth)
+        {
+            if (target is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            if (target == null || depth > 3 || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return target;
+            object copy = null;
+            foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                object value = f.GetValue(target), mapped = CloneCapture(value, map, depth + 1);
+                if (ReferenceEquals(mapped, value)) continue;
+                if (copy == null)
+                {
+                    copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(target.GetType());
+                    foreach (var g in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) g.SetValue(copy, g.GetValue(target));
+                }
+                f.SetValue(copy, mapped);
+            }
+            return copy ?? target;
+        }
+
         public static object CloneValue(object v, Dictionary<Object, Object> map)
         {
             if (v == null) return null;
@@ -197,7 +224,7 @@ namespace UnityEngine
                 foreach (var e in (IList)v) nl.Add(CloneValue(e, map));
                 return nl;
             }
-            if (v is UnityEngine.Events.UnityEventBase) return Activator.CreateInstance(t);
+            if (v is UnityEngine.Events.UnityEventBase ev) return ev.CloneWith(d => CloneListener(d, map));
             if (t.IsDefined(typeof(SerializableAttribute), false))
             {
                 var n = NewInstance(t);

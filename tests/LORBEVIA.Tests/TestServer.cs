@@ -58,12 +58,10 @@ namespace LORBEVIA.Tests
             return sequencer != null && sequencer.IsLoading ? null : UnityEngine.Object.FindObjectsOfType<CommonDialogSetter>().LastOrDefault();
         }
 
-        /// <summary>Presses the dialog's button of this index: the prefab's button calls OnClicked and closes the dialog.</summary>
+        /// <summary>Presses the newest dialog's button of this index.</summary>
         public static void ClickDialog(int index)
         {
-            CommonDialogSetter dialog = Dialog();
-            dialog.OnClicked(index);
-            dialog.DestroySelf();
+            Xunit.Assert.True(HostPlayer.Press("DialogButton" + index));
             HostPlayer.Step();
         }
 
