@@ -2,7 +2,8 @@
 // ("TutorialBattle"), the battle ("Battle") and its rest window ("BattleRestWindow"), with what their scripts look
 // up; the battle's data assets (areas, stages, the enemy and its skills, the enemy's lines, the player's units),
 // built in code; the battle's singletons in the Common scene and the eye-catch transition on the boot scene's
-// TransitionScreen. The engine plays no clips: PlayClips calls what the battle's animations and Timelines would.
+// TransitionScreen. The units' Animators and the enemy's attack Timelines play by themselves; PlayClips still calls
+// the start jingle's and a cut-in's end (their Animators come next).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -135,7 +136,9 @@ namespace LORBEVIA.Host
             var list = Inspector.Asset<BambooUnitDataList>("BambooUnitDataList");
             GameObject prefab = Inspector.Prefab<CharacterUnitAnimator>("Unit", a =>
             {
-                a.gameObject.AddComponent<Animator>();
+                a.gameObject.AddComponent<Animator>().runtimeAnimatorController = Inspector.Controller("Unit", ("Wait", 1f, null, true, null),
+                    ("Attack", 0.5f, "Wait", false, new[] { (0.25f, "OnAttackEvent"), (0.5f, "OnFinishEvent") }),
+                    ("Dead", 0.5f, null, false, new[] { (0.5f, "OnFinishEvent") }), ("Win", 1f, null, true, null));
                 a.gameObject.AddComponent<SpriteRenderer>();
                 a.gameObject.AddComponent<SortingGroup>();
                 a.gameObject.AddComponent<NormalAppearance>();
@@ -178,12 +181,9 @@ namespace LORBEVIA.Host
                 a.gameObject.AddComponent<AttackAnimationSelector>().SkillAnimData = Array.ConvertAll(skills, skill => new AttackAnimationSelector.AnimationInfo
                 {
                     skillData = skill,
-                    director = Inspector.Create<PlayableDirector>(skill.skillName, a.transform, d =>
-                    {
-                        d.duration = 1;
-                        d.gameObject.AddComponent<TimelineAttackEvent>().Set("enemyUnitAnimator", a);
-                        d.gameObject.AddComponent<TimelineFinishEvent>().Set("enemyUnitAnimator", a);
-                    }),
+                    director = Inspector.Create<PlayableDirector>(skill.skillName, a.transform, d => d.Timeline(skill.skillName, 0,
+                        (0, 0.5, Inspector.Create<TimelineAttackEvent>("Attack", d.transform, e => e.Set("enemyUnitAnimator", a)).gameObject),
+                        (0.5, 0.5, Inspector.Create<TimelineFinishEvent>("Finish", d.transform, e => e.Set("enemyUnitAnimator", a)).gameObject))),
                 });
             }).gameObject;
         }
@@ -254,8 +254,7 @@ namespace LORBEVIA.Host
         {
             return Inspector.Create<TutorialIntroSequencer>("TutorialIntroSequencer", null, t =>
             {
-                var intro = Inspector.Create<PlayableDirector>("Intro", t.transform, d => d.duration = 2);
-                intro.Play();    // play on awake
+                var intro = Inspector.Create<PlayableDirector>("Intro", t.transform, d => d.Timeline("Intro", 2).playOnAwake = true);
                 t.Set("finishCheckEventAnimations", new[] { intro }).Set("nextSceneLoader", Loader("BattleLoader", t.transform, Inspector.SceneList(TitleScenes.Battle)));
                 t.OnFinished.AddListener(() => BattleStageHolder.Instance.SetStage(TutorialStage));
             });
@@ -374,8 +373,7 @@ namespace LORBEVIA.Host
         // ---------------- the engine's part ----------------
 
         /// <summary>
-        /// Plays what the battle's clips would call once they have run: the start jingle's event, a cut-in's end, a
-        /// character's attack and death animation events, and the enemy's attack Timeline (its attack and finish clips).
+        /// Plays what the battle's clips would call once they have run: the start jingle's event and a cut-in's end.
         /// </summary>
         public static void PlayClips()
         {
@@ -385,21 +383,6 @@ namespace LORBEVIA.Host
             foreach (var cutin in UnityEngine.Object.FindObjectsOfType<CutinController>())
             {
                 if (cutin.IsOnAnimation) cutin.OnFinishedAnimation();
-            }
-            foreach (var unit in UnityEngine.Object.FindObjectsOfType<CharacterUnitAnimator>())
-            {
-                Animator animator = unit.GetComponent<Animator>();
-                string state = animator.currentState;
-                if (state != "Attack" && state != "Dead") continue;
-                animator.Play("Wait");
-                if (state == "Attack") unit.OnAttackEvent();
-                unit.OnFinishEvent();
-            }
-            foreach (var director in UnityEngine.Object.FindObjectsOfType<PlayableDirector>())
-            {
-                if (director.state != PlayState.Playing || director.time < director.duration) continue;
-                director.GetComponent<TimelineAttackEvent>()?.OnControlTimeStop();
-                director.GetComponent<TimelineFinishEvent>()?.OnControlTimeStop();
             }
         }
     }

@@ -2,6 +2,8 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
 
 namespace LORBEVIA.Host
 {
@@ -60,6 +62,40 @@ namespace LORBEVIA.Host
             var a = ScriptableObject.CreateInstance<T>();
             a.name = name;
             return a;
+        }
+
+        /// <summary>
+        /// The director's Timeline: a control clip for each (start, duration, source), which drives the ITimeControl
+        /// scripts of source; with no clips it lasts fixedDuration. Returns the director.
+        /// </summary>
+        public static PlayableDirector Timeline(this PlayableDirector director, string name, double fixedDuration, params (double start, double duration, GameObject source)[] clips)
+        {
+            var timeline = Asset<TimelineAsset>(name);
+            timeline.fixedDuration = fixedDuration;
+            foreach (var clip in clips)
+            {
+                string id = clip.source.name + timeline.clips.Count;
+                timeline.clips.Add(new TimelineClip { start = clip.start, duration = clip.duration, displayName = id });
+                director.SetReferenceValue(id, clip.source);
+            }
+            director.playableAsset = timeline;
+            return director;
+        }
+
+        /// <summary>
+        /// An animator controller: a state for each (name, length, next state or null, looping) with its animation
+        /// events (time, function name); the first is the default state.
+        /// </summary>
+        public static RuntimeAnimatorController Controller(string name, params (string state, float length, string next, bool loop, (float time, string function)[] events)[] states)
+        {
+            var controller = new RuntimeAnimatorController { name = name };
+            controller.animationClips = Array.ConvertAll(states, s => new AnimationClip
+            {
+                name = s.state, length = s.length, wrapMode = s.loop ? WrapMode.Loop : WrapMode.Once,
+                events = Array.ConvertAll(s.events ?? new (float, string)[0], e => new AnimationEvent { time = e.time, functionName = e.function }),
+            });
+            foreach (var s in states) if (s.next != null) controller.nextStates[s.state] = s.next;
+            return controller;
         }
 
         public static SceneList SceneList(params string[] scenes)

@@ -1,8 +1,10 @@
 // Stand-in for Unity's assets and rendering/audio/animation components (Sprite, Texture2D, AudioClip, Material,
 // Renderer, SpriteRenderer, LineRenderer, Camera, Animator, AudioSource, ParticleSystem, Canvas, CanvasGroup):
-// they keep the state that is set on them and play or draw nothing, so they fire no events.
+// they keep the state that is set on them and draw nothing; only an Animator plays (its controller's clips and
+// their AnimationEvents, see Animator below).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -188,20 +190,68 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
     }
 
-    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
+    // An animator controller, as the host builds it: each clip is a state of the clip's name, the first one the
+    // default state. Unity's controller names its transitions; here nextStates[state] names the state that a
+    // non-looping state goes on to once its clip has run (none: it holds its last frame), and SetTrigger(name)
+    // goes to the state of the trigger's name, if the controller has one.
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+        public readonly Dictionary<string, string> nextStates = new Dictionary<string, string>();    // the host's, not Unity's
+        internal AnimationClip Clip(string state) { return Array.Find(animationClips, c => c.name == state); }
+    }
     public class AnimatorOverrideController : RuntimeAnimatorController { }
-    public class AnimationClip : Object { public float length { get; set; } = 1f; }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public class AnimationClip : Object
+    {
+        private readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
+        public float length { get; set; } = 1f;    // read-only in Unity, where the curves give it
+        public WrapMode wrapMode { get; set; }
+        public bool isLooping { get { return wrapMode == WrapMode.Loop; } }
+        public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList.Clear(); eventList.AddRange(value); } }
+        public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
+    }
+    // Calls functionName on the scripts of the Animator's object, with the parameter that the method takes.
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName = "";
+        public string stringParameter = "";
+        public float floatParameter;
+        public int intParameter;
+        public Object objectReferenceParameter;
+        public SendMessageOptions messageOptions;
+        public AnimationEvent() { }
+
+        internal void Send(GameObject target)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>())
+            {
+                System.Reflection.MethodInfo m = HostPlayer.FindMethod(mb.GetType(), functionName);
+                if (m == null || !mb.isActiveAndEnabled) continue;
+                received = true;
+                var p = m.GetParameters();
+                Type t = p.Length == 0 ? null : p[0].ParameterType;
+                object arg = t == typeof(string) ? stringParameter : t == typeof(float) ? floatParameter : t == typeof(int) ? (object)intParameter
+                    : t == typeof(AnimationEvent) ? this : (object)objectReferenceParameter;
+                HostPlayer.InvokeReturn(mb, functionName, arg);
+            }
+            if (!received && messageOptions == SendMessageOptions.RequireReceiver) Debug.LogError("AnimationEvent '" + functionName + "' has no receiver!");
+        }
+    }
     public struct AnimatorStateInfo
     {
         internal string stateName;
         internal float time;
+        internal AnimationClip clip;
         public bool IsTag(string tag) { return IsName(tag); }
         public bool IsName(string name) { return stateName == name || (stateName != null && stateName.EndsWith("." + name)); }
-        public float normalizedTime { get { return time; } }
-        public float length { get { return 1f; } }
+        public float normalizedTime { get { return time / length; } }
+        public float length { get { return clip != null ? clip.length : 1f; } }
         public int shortNameHash { get { return Animator.StringToHash(stateName ?? ""); } }
         public int fullPathHash { get { return shortNameHash; } }
-        public bool loop { get { return false; } }
+        public bool loop { get { return clip != null && clip.isLooping; } }
         public float speed { get { return 1f; } }
     }
     public struct AnimatorClipInfo
@@ -210,22 +260,38 @@ namespace UnityEngine
         public float weight { get { return 1f; } }
     }
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    // Keeps its parameters and the state it is told to play; no animation runs, so no animation event fires.
-    public sealed class Animator : Behaviour
+    // Keeps its parameters and plays its controller's states as the frames run (HostPlayer calls Advance after the
+    // coroutines, as Unity animates between Update and LateUpdate): a state's time runs at speed with the game time
+    // (unscaled in UnscaledTime mode), its clip's events are sent as that time passes them (a looping clip's in each
+    // cycle), and a non-looping clip goes on to its next state once its length has run. A state with no clip (or no
+    // controller) is one second long and never ends. Enabling the Animator, or setting another controller, starts
+    // the default state.
+    public sealed class Animator : Behaviour, IFramePlayed
     {
         public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public readonly List<string> triggers = new List<string>();
         public string currentState;
-        private float stateStart;
+        private float stateTime;
+        private int plays;    // counts Play calls, so an event that plays another state ends the old one's turn
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        [SerializeField] private AnimatorUpdateMode updateModeValue;    // kept by Instantiate, as Unity copies an Animator's settings
+        [SerializeField] private RuntimeAnimatorController controller;    // kept by Instantiate, as Unity copies an Animator's settings
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return controller; }
+            set { if (controller == value) return; controller = value; ((IFramePlayed)this).Enable(); }
+        }
+        [SerializeField] private AnimatorUpdateMode updateModeValue;
         public AnimatorUpdateMode updateMode { get { return updateModeValue; } set { updateModeValue = value; } }
         public bool applyRootMotion { get; set; }
         public bool isInitialized { get { return true; } }
         public int layerCount { get { return 1; } }
         public static int StringToHash(string name) { return name.GetHashCode(); }
-        public void SetTrigger(string name) { triggers.Add(name); parameters[name] = true; }
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+            parameters[name] = true;
+            if (Clip(name) != null) Play(name);
+        }
         public void SetTrigger(int id) { SetTrigger(id.ToString()); }
         public void ResetTrigger(string name) { triggers.Remove(name); parameters[name] = false; }
         public void SetBool(string name, bool v) { parameters[name] = v; }
@@ -236,20 +302,57 @@ namespace UnityEngine
         public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; stateStart = Now - normalizedTime; }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            currentState = stateName;
+            AnimationClip clip = Clip(stateName);
+            stateTime = normalizedTime * (clip != null ? clip.length : 1f);
+            plays++;
+        }
         public void Play(int hash, int layer = -1, float normalizedTime = 0f) { Play(hash.ToString(), layer, normalizedTime); }
         public void CrossFade(string stateName, float t) { Play(stateName); }
         public void CrossFadeInFixedTime(string stateName, float t) { Play(stateName); }
         public void CrossFadeInFixedTime(string stateName, float t, int layer) { Play(stateName); }
-        public void CrossFadeInFixedTime(string stateName, float t, int layer, float fixedTime) { Play(stateName); }
+        public void CrossFadeInFixedTime(string stateName, float t, int layer, float fixedTime) { Play(stateName, layer, 0f); stateTime = fixedTime; }
         public void Update(float dt) { }
         public void Rebind() { }
-        // The state's normalized time runs with the game time (unscaled time in UnscaledTime mode) at one clip length a second.
-        private float Now { get { return updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time; } }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { stateName = currentState, time = (Now - stateStart) * speed }; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { stateName = currentState, time = stateTime, clip = Clip(currentState) }; }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return new AnimatorStateInfo(); }
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) { return new AnimatorClipInfo[0]; }
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
+        {
+            AnimationClip clip = Clip(currentState);
+            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip } };
+        }
         public bool IsInTransition(int layer) { return false; }
+
+        private AnimationClip Clip(string state) { return controller == null || state == null ? null : controller.Clip(state); }
+
+        void IFramePlayed.Enable()
+        {
+            if (controller != null && controller.animationClips.Length > 0) Play(controller.animationClips[0].name);
+        }
+
+        void IFramePlayed.Advance()
+        {
+            float from = stateTime, to = from + (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+            stateTime = to;
+            AnimationClip clip = Clip(currentState);
+            if (clip == null || to <= from) return;
+            int play = plays;
+            float length = Math.Max(clip.length, 1e-4f);
+            bool ends = !clip.isLooping && from < length && to >= length;
+            AnimationEvent[] events = clip.events.OrderBy(e => e.time).ToArray();
+            for (float cycle = clip.isLooping ? (float)Math.Floor(from / length) * length : 0f; cycle < to; cycle += clip.isLooping ? length : float.PositiveInfinity)
+                foreach (AnimationEvent e in events)
+                {
+                    float at = cycle + e.time;
+                    if (at < from || at >= to && !ends) continue;
+                    e.Send(gameObject);
+                    if (play != plays || !isActiveAndEnabled) return;
+                }
+            string next;
+            if (ends && controller.nextStates.TryGetValue(currentState, out next)) Play(next);
+        }
     }
     public sealed class Animation : Behaviour
     {
@@ -273,10 +376,11 @@ namespace UnityEngine
         public int priority { get; set; } = 128;
         public float panStereo { get; set; }
         public float spatialBlend { get; set; }
-        // A clip that is not looped stops once its length has played (in real time, as audio ignores the time scale).
+        // A clip that is not looped stops once its length has played (in real time, as audio ignores the time scale);
+        // taking the clip away stops it.
         private bool playing;
         private float playStart;
-        public bool isPlaying { get { return playing && (loop || Time.realtimeSinceStartup - playStart < clip.length); } private set { playing = value; } }
+        public bool isPlaying { get { return playing && clip != null && (loop || Time.realtimeSinceStartup - playStart < clip.length); } private set { playing = value; } }
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
         public void Play() { isPlaying = clip != null; playStart = Time.realtimeSinceStartup; time = 0; }
         public void Play(ulong delay) { Play(); }

@@ -2,7 +2,8 @@
 // objects, calls the life-cycle messages in Unity's order (Awake and OnEnable when created active, Start before
 // the first Update, Update, coroutines, LateUpdate, OnGUI, end of frame, OnDisable/OnDestroy), runs coroutines
 // and Invoke, and lets the host step frames, run until a condition, set input, press a Button, click an IMGUI
-// label, set isDebugBuild and send the application's pause (OnApplicationPause).
+// label, set isDebugBuild and send the application's pause (OnApplicationPause). Animators and PlayableDirectors
+// (IFramePlayed) start when enabled and play their timed data each frame after the coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +13,13 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+    /// <summary>An engine component that plays timed data as the frames run: Animator, PlayableDirector.</summary>
+    internal interface IFramePlayed
+    {
+        void Enable();
+        void Advance();
+    }
+
     public static class HostPlayer
     {
         public const float FrameTime = 1f / 60f;
@@ -111,6 +119,7 @@ namespace UnityEngine
 
         internal static void AwakeComponent(Component c)
         {
+            if (c is IFramePlayed played && ((Behaviour)c).enabled && c.gameObject.activeInHierarchy) Guard(played.Enable);
             if (!(c is MonoBehaviour) || !Object.IsAlive(c) || !c.gameObject.activeInHierarchy) return;
             if (awoken.Add(c)) Guard(() => Invoke(c, "Awake"));
             if (((Behaviour)c).enabled && Object.IsAlive(c) && c.gameObject.activeInHierarchy) Guard(() => Invoke(c, "OnEnable"));
@@ -162,7 +171,7 @@ namespace UnityEngine
         }
 
         // ---------------- messages ----------------
-        private static MethodInfo FindMethod(Type type, string name)
+        internal static MethodInfo FindMethod(Type type, string name)
         {
             if (methods.TryGetValue((type, name), out var m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
@@ -312,6 +321,10 @@ namespace UnityEngine
             RunInvokes();
             Message("Update");
             RunCoroutines(false);
+            foreach (GameObject go in objects.ToList())
+                if (Object.IsAlive(go) && go.activeInHierarchy)
+                    foreach (Component c in go.components.ToList())
+                        if (c is IFramePlayed played && ((Behaviour)c).isActiveAndEnabled && Object.IsAlive(c)) Guard(played.Advance);
             Message("LateUpdate");
 
             shownLabels.Clear();

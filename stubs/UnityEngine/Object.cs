@@ -280,7 +280,9 @@ namespace UnityEngine
             {
                 if (enabledValue == value) return;
                 enabledValue = value;
-                if (gameObject == null || !gameObject.activeInHierarchy || !HostPlayer.IsAwake(this)) return;
+                if (gameObject == null || !gameObject.activeInHierarchy) return;
+                if (value && this is IFramePlayed played) played.Enable();
+                if (!HostPlayer.IsAwake(this)) return;
                 HostPlayer.Invoke(this, value ? "OnEnable" : "OnDisable");
             }
         }

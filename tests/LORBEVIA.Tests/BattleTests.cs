@@ -173,7 +173,7 @@ namespace LORBEVIA.Tests
             Assert.True(Play(() => unit.CurrentState == UnitController.UnitState.WaitAction));
             hp = manager.EnemyHP;
             Find<FeverTimeTapReciver>().OnTap();
-            Assert.True(Play(() => manager.EnemyHP < hp, 10));
+            Assert.True(Play(() => manager.EnemyHP < hp, 30));
             Assert.InRange(hp - manager.EnemyHP, (int)(2 * attack * 0.8f), (int)(2 * attack * 1.2f));
             Assert.Equal(0, manager.FeverCondition.CurrentPoint);
 
