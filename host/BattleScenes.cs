@@ -2,8 +2,8 @@
 // ("TutorialBattle"), the battle ("Battle") and its rest window ("BattleRestWindow"), with what their scripts look
 // up; the battle's data assets (areas, stages, the enemy and its skills, the enemy's lines, the player's units),
 // built in code; the battle's singletons in the Common scene and the eye-catch transition on the boot scene's
-// TransitionScreen. The units' Animators and the enemy's attack Timelines play by themselves; PlayClips still calls
-// the start jingle's and a cut-in's end (their Animators come next).
+// TransitionScreen; the timed data of their Animators (start jingle, cut-in, units, enemy, fever button) and of the
+// enemy's attack Timelines, which the engine plays.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -63,7 +63,7 @@ namespace LORBEVIA.Host
             Enemy.id = "Enemy01";
             Enemy.prefabName = "Enemy01";
             Enemy.characterName = "Enemy";
-            Enemy.attackInterval = 3f;
+            Enemy.attackInterval = 6f;
             Enemy.attackDelay = 1f;
             Enemy.unitType = CharacterUnitData.UnitType.Employee;
             Enemy.skills = new[] { new UseSkillInfo(skills[0], 70), new UseSkillInfo(skills[1], 30) };
@@ -176,6 +176,8 @@ namespace LORBEVIA.Host
             return Inspector.Prefab<EnemyUnitAnimator>(name, a =>
             {
                 a.gameObject.AddComponent<Animator>();
+                a.Set("animatorController", Inspector.Controller(name, ("Wait", 1f, null, true, null),
+                    ("Attack", 1f, "Wait", false, new[] { (0.5f, "OnAttackEvent"), (1f, "OnFinishEvent") }), ("EnemyEscape", 1f, null, false, null)));
                 a.gameObject.AddComponent<SpriteRenderer>();
                 a.gameObject.AddComponent<BlinkAnimation>();
                 a.gameObject.AddComponent<AttackAnimationSelector>().SkillAnimData = Array.ConvertAll(skills, skill => new AttackAnimationSelector.AnimationInfo
@@ -290,6 +292,7 @@ namespace LORBEVIA.Host
             GameObject cutinPrefab = Inspector.Prefab<CutinController>("Cutin", c =>
             {
                 c.gameObject.AddComponent<SortingGroup>();
+                c.gameObject.AddComponent<Animator>().runtimeAnimatorController = Inspector.Controller("Cutin", ("Cutin", 1f, null, false, new[] { (1f, "OnFinishedAnimation") }));
                 c.Set("soundPlayer", c.gameObject.AddComponent<SimpleSoundPlayer>());
             }).gameObject;
             var cutin = Inspector.Create<CutinCreator>("CutinCreator", t, c => c.Set("battlePauseManager", pause)
@@ -311,11 +314,13 @@ namespace LORBEVIA.Host
             var feverButton = Inspector.Create<Button>("FeverButton", t);
             var gauge = Inspector.Create<SkillGaugeUI>("SkillGauge", t, g => g.Set("skillButton", feverButton)
                 .Set("gauge", g.gameObject.AddComponent<GaugeSetter>().Set("gauge", Image("Fill", g.transform))));
-            var tapView = Inspector.Create<FeverTimeTapReciver>("TapView", t, r => r.Set("battleManager", manager)).gameObject;
+            var tapView = Inspector.Create<FeverTimeTapReciver>("TapView", t, r => r.Set("battleManager", manager).gameObject.AddComponent<Button>().onClick.AddListener(r.OnTap)).gameObject;
             tapView.SetActive(false);
             var fever = Inspector.Create<FeverPointCondition>("FeverPointCondition", t, f => f.Set("battleManager", manager).Set("gauge", gauge)
                 .Set("feverView", feverView).Set("tapView", tapView).Set("cutinCreator", cutin).Set("bgmName", "bgm_fever"));
-            feverButton.gameObject.AddComponent<FeverTimeButton>().Set("battleManager", manager).Set("feverPointCondition", fever).Set("animator", feverButton.gameObject.AddComponent<Animator>());
+            var feverAnimator = feverButton.gameObject.AddComponent<Animator>();
+            feverAnimator.runtimeAnimatorController = Inspector.Controller("FeverButton", ("Default", 1f, null, true, null), ("OnGaugeTap", 0.5f, null, false, null));
+            feverButton.onClick.AddListener(feverButton.gameObject.AddComponent<FeverTimeButton>().Set("battleManager", manager).Set("feverPointCondition", fever).Set("animator", feverAnimator).OnClicked);
 
             Transform dropLayer = node("DropItemLayer");
             GameObject resume = Inspector.Prefab<DropItemResume>("DropResume", d =>
@@ -336,7 +341,8 @@ namespace LORBEVIA.Host
                 .Set("dropResumeCreator", d.gameObject.AddComponent<DropResumeCreator>().Set("itemPrefab", resume).Set("dropItemLayer", dropLayer)
                     .Set("spawnBaseOffset", new Vector3(0f, 1f, 0f)).Set("dropBaseOffset", new Vector3(1.5f, -2f, 0f))));
 
-            var jingle = Inspector.Create<SimpleEventReciver>("StartJingle", t);
+            var jingle = Inspector.Create<SimpleEventReciver>("StartJingle", t, j => j.gameObject.AddComponent<Animator>().runtimeAnimatorController =
+                Inspector.Controller("StartJingle", ("Jingle", 1.5f, null, false, new[] { (1.5f, "ReciveEvent") })));
             jingle.gameObject.SetActive(false);
             // On the manager's object: the result scenes look the sequencer up there.
             var sequencer = manager.gameObject.AddComponent<BattleSequencer>().Set("battleManager", manager).Set("battleEventTrigger", trigger)
@@ -368,22 +374,6 @@ namespace LORBEVIA.Host
                 onFinish.AddListener(Loader("StageSelectLoader", w.transform, Inspector.SceneList(StageSelect)).LoadSceneList);
                 w.Set("onFinish", onFinish);
             });
-        }
-
-        // ---------------- the engine's part ----------------
-
-        /// <summary>
-        /// Plays what the battle's clips would call once they have run: the start jingle's event and a cut-in's end.
-        /// </summary>
-        public static void PlayClips()
-        {
-            var sequencer = UnityEngine.Object.FindObjectOfType<BattleSequencer>();
-            var jingle = sequencer == null ? null : (SimpleEventReciver)sequencer.Get("startJingle");
-            if (jingle != null && jingle.gameObject.activeInHierarchy) jingle.ReciveEvent();
-            foreach (var cutin in UnityEngine.Object.FindObjectsOfType<CutinController>())
-            {
-                if (cutin.IsOnAnimation) cutin.OnFinishedAnimation();
-            }
         }
     }
 }

@@ -1,7 +1,7 @@
 // The host's part of the battle result scenes ("BattleResultWin", "BattleResultLose"), added over the battle: the
 // result processor with its server connection, the reward list, the jingle and auto-tap timer, and where finishing
-// leads (the stage select, or the scene bound to the stage). The result's animation calls SetReward; the tap (or the
-// timer's auto-tap) sends the result. On the lose scene the sent result shows the retry, continue and give-up buttons.
+// leads (the stage select, or the scene bound to the stage). The result's animation calls SetReward at its end; the
+// tap (or the timer's auto-tap) sends the result. On the lose scene the sent result shows the retry, continue and give-up buttons.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -31,6 +31,7 @@ namespace LORBEVIA.Host
             return Inspector.Create<ResultViewProcessor>("ResultView", null, r =>
             {
                 GameObject go = r.gameObject;
+                go.AddComponent<Animator>().runtimeAnimatorController = Inspector.Controller("Result", ("Result", 1f, null, false, new[] { (1f, "SetReward") }));
                 go.AddComponent<ServerConnectionHandler>();
                 go.AddComponent<SimpleSceneLoader>();
                 var window = Inspector.Create<ItemScrollWindow>("RewardWindow", r.transform, w => w.Set("titleText", Inspector.Create<Text>("Title", w.transform))

@@ -36,10 +36,10 @@ namespace LORBEVIA.Tests
             });
         }
 
-        /// <summary>Plays the battle's clips each frame until the condition holds.</summary>
+        /// <summary>Steps frames (the battle's animations and Timelines play) until the condition holds, at most two minutes.</summary>
         internal static bool Play(System.Func<bool> condition, int frames = 60 * 120)
         {
-            return HostPlayer.RunUntil(() => { BattleScenes.PlayClips(); return condition(); }, frames);
+            return HostPlayer.RunUntil(condition, frames);
         }
 
         /// <summary>Starts the stage's battle and plays it until it is going (its lines said, the start jingle done).</summary>
@@ -168,11 +168,11 @@ namespace LORBEVIA.Tests
             Assert.Equal(1, manager.FeverCondition.CurrentPoint);
 
             manager.SetFever();
-            Object.FindObjectOfType<FeverTimeButton>().OnClicked();
+            Assert.True(HostPlayer.Press("FeverButton"));
             Assert.True(Play(() => manager.IsFeverTime));
             Assert.True(Play(() => unit.CurrentState == UnitController.UnitState.WaitAction));
             hp = manager.EnemyHP;
-            Find<FeverTimeTapReciver>().OnTap();
+            Assert.True(HostPlayer.Press("TapView"));
             Assert.True(Play(() => manager.EnemyHP < hp, 30));
             Assert.InRange(hp - manager.EnemyHP, (int)(2 * attack * 0.8f), (int)(2 * attack * 1.2f));
             Assert.Equal(0, manager.FeverCondition.CurrentPoint);
@@ -275,10 +275,7 @@ namespace LORBEVIA.Tests
             Assert.True(Play(() => serif.text == "OnTuttorialEvent_1 line"));
             Assert.True(manager.IsTutorialBattle);
             Assert.Equal(200, manager.FeverCondition.CurrentPoint);
-            var button = Find<FeverTimeButton>();
-            Assert.NotNull(button);
-
-            button.OnClicked();
+            Assert.True(HostPlayer.Press("FeverButton"));
             Assert.True(Play(() => manager.IsFeverTime));
             Assert.True(Play(() => serif.text == "OnTuttorialEvent_2 line"));
             Assert.True(Play(() => Active(TitleScenes.Home)));

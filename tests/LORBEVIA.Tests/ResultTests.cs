@@ -16,18 +16,23 @@ namespace LORBEVIA.Tests
             return ((ItemScrollWindow)result.GetComponent<BattleRewardSetter>().Get("itemWindw")).GetComponentsInChildren<Text>().Skip(1).Select(t => t.text).ToArray();
         }
 
+        /// <summary>Steps frames until the result's animation has listed its rewards.</summary>
+        private static ResultViewProcessor Listed(ResultViewProcessor result)
+        {
+            Assert.True(HostPlayer.RunUntil(() => ListedRewards(result).Length > 0, 120));
+            return result;
+        }
+
         /// <summary>The result scene once the battle has ended and the result's animation has listed the rewards.</summary>
         private static ResultViewProcessor Result(string scene)
         {
             Assert.True(Play(() => Loaded(scene)));
             HostPlayer.Step();
-            var result = Find<ResultViewProcessor>();
-            result.SetReward();
-            return result;
+            return Listed(Find<ResultViewProcessor>());
         }
 
         [Fact]
-        public void Won_result_lists_the_rewards_sends_them_opens_the_next_stage_and_returns_to_the_stage_select()
+        public void Won_results_of_two_stages_in_one_run_list_the_rewards_send_them_open_the_next_stage_and_return_to_the_stage_select()
         {
             Fight(1, "Unit00001", "Unit00002", "Unit00003");
             int gold = Item("ITEM_GOLD"), resume = Item("ITEM_RESUME");
@@ -49,6 +54,15 @@ namespace LORBEVIA.Tests
             var panels = Object.FindObjectsOfType<StageSelectPanel>().OrderBy(p => p.FrontStageData.stageNo).ToArray();
             Assert.All(panels, p => Assert.Equal(1, p.FrontStageData.areaNo));    // the stage select opens on the battle's area
             Assert.Equal(new[] { true, true, false }, panels.Select(p => p.GetComponent<Button>().interactable));
+
+            // The next stage in the same run: its eye-catch plays, the frames fight it to a win, its result is listed and sent.
+            panels[1].SelectStage();
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            Assert.Same(BattleScenes.Stage(1, 2), Find<BattleManager>().StageInfo);
+            Result(BattleScenes.WinResult);
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
+            Assert.Equal(new[] { StageStatus.FrontCleared, StageStatus.FrontCleared, StageStatus.Open },
+                Enumerable.Range(1, 3).Select(s => (StageStatus)Save.serverDataStages.Find(d => d.area_id == 1 && d.stage_id == s).status));
             Assert.Empty(HostPlayer.Exceptions);
         }
 
@@ -65,8 +79,7 @@ namespace LORBEVIA.Tests
                 BattleStageHolder.Instance.SetStage(BattleScenes.Stage(1, 1, re));
                 Tickets.ResetTemporaryData();
                 (Tickets.TemporaryPaidTicketCount, Tickets.TemporaryNormalTicketsCount, Tickets.RewardNormalTicketCount) = (paid, normal, adv);
-                result = ResultScenes.Result(true);
-                result.SetReward();
+                result = Listed(ResultScenes.Result(true));
                 return (result.IsFirstClear, string.Join(", ", ListedRewards(result)));
             };
             Assert.Equal((true, "ITEM_GOLD × 30, ITEM_RESUME × 3, ITEM_RESUME × 1"), reward(false, StageStatus.Open, 0, 0, 0));
