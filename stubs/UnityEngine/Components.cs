@@ -193,7 +193,7 @@ namespace UnityEngine
     // An animator controller, as the host builds it: each clip is a state of the clip's name, the first one the
     // default state. Unity's controller names its transitions; here nextStates[state] names the state that a
     // non-looping state goes on to once its clip has run (none: it holds its last frame), and SetTrigger(name)
-    // goes to the state of the trigger's name, if the controller has one.
+    // goes to the state of the trigger's name, if the controller has one. (host/Inspector.Controller builds one.)
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
