@@ -180,12 +180,16 @@ namespace LORBEVIA.Host
                     ("Attack", 1f, "Wait", false, new[] { (0.5f, "OnAttackEvent"), (1f, "OnFinishEvent") }), ("EnemyEscape", 1f, null, false, null)));
                 a.gameObject.AddComponent<SpriteRenderer>();
                 a.gameObject.AddComponent<BlinkAnimation>();
+                var time = a.gameObject.AddComponent<TimeCommands>();
+                // Each skill's Timeline hits at 0.5 s and ends at 1 s; a skill on all units also holds the battle and the others' animations meanwhile.
                 a.gameObject.AddComponent<AttackAnimationSelector>().SkillAnimData = Array.ConvertAll(skills, skill => new AttackAnimationSelector.AnimationInfo
                 {
                     skillData = skill,
-                    director = Inspector.Create<PlayableDirector>(skill.skillName, a.transform, d => d.Timeline(skill.skillName, 0,
-                        (0, 0.5, Inspector.Create<TimelineAttackEvent>("Attack", d.transform, e => e.Set("enemyUnitAnimator", a)).gameObject),
-                        (0.5, 0.5, Inspector.Create<TimelineFinishEvent>("Finish", d.transform, e => e.Set("enemyUnitAnimator", a)).gameObject))),
+                    director = Inspector.Create<PlayableDirector>(skill.skillName, a.transform, d => d.Timeline(skill.skillName, 0, new[] {
+                        (0.0, 0.5, Inspector.Create<TimelineAttackEvent>("Attack", d.transform, e => e.Set("enemyUnitAnimator", a)).gameObject),
+                        (0.5, 0.5, Inspector.Create<TimelineFinishEvent>("Finish", d.transform, e => e.Set("enemyUnitAnimator", a)).gameObject),
+                        (0.0, 1.0, Inspector.Create<TimelineTimeCommands>("Hold", d.transform, c => c.Set("command", time).gameObject.AddComponent<TimelineBattleWaitCommand>()).gameObject),
+                    }.Take(skill.targetCount > 1 ? 3 : 2).ToArray())),
                 });
             }).gameObject;
         }
@@ -292,7 +296,9 @@ namespace LORBEVIA.Host
             GameObject cutinPrefab = Inspector.Prefab<CutinController>("Cutin", c =>
             {
                 c.gameObject.AddComponent<SortingGroup>();
-                c.gameObject.AddComponent<Animator>().runtimeAnimatorController = Inspector.Controller("Cutin", ("Cutin", 1f, null, false, new[] { (1f, "OnFinishedAnimation") }));
+                // The clip's end: the cut-in is over and its object hides (SimpleEventReciver deactivates it), so the next cut-in plays again.
+                c.gameObject.AddComponent<SimpleEventReciver>();
+                c.gameObject.AddComponent<Animator>().runtimeAnimatorController = Inspector.Controller("Cutin", ("Cutin", 1f, null, false, new[] { (1f, "OnFinishedAnimation"), (1f, "ReciveEvent") }));
                 c.Set("soundPlayer", c.gameObject.AddComponent<SimpleSoundPlayer>());
             }).gameObject;
             var cutin = Inspector.Create<CutinCreator>("CutinCreator", t, c => c.Set("battlePauseManager", pause)
