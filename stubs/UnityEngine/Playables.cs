@@ -2,9 +2,10 @@
 // TimelineAsset of control clips, as Unity's Timeline does, over the frames (HostPlayer calls Advance after the
 // coroutines): its time runs with the game time at its speed; a clip calls OnControlTimeStart on the ITimeControl
 // scripts of its source GameObject when the time reaches its start, SetTime (the clip's local time) each frame
-// while it runs, and OnControlTimeStop when the time passes its end or the director stops. At the asset's
-// duration the wrap mode (extrapolationMode) stops the director (None), holds it (Hold) or starts over (Loop).
-// playOnAwake plays it whenever it is enabled. Also UnityEngine.Rendering.SortingGroup, which keeps its order.
+// while it runs, and OnControlTimeStop when the time passes its end (or is set outside it) or the director stops.
+// At the asset's duration the wrap mode (extrapolationMode) stops the director (None), holds it (Hold) or starts
+// over (Loop). playOnAwake (false unless the host sets it) plays it whenever it is enabled. Also
+// UnityEngine.Rendering.SortingGroup, which keeps its order.
 //
 // How the host builds a Timeline (Unity's asset has tracks of clips whose ControlPlayableAsset names its
 // sourceGameObject by an exposed reference that each director resolves):
@@ -146,16 +147,18 @@ namespace UnityEngine.Playables
             foreach (TimelineClip clip in timeline.clips.OrderBy(c => c.start).ToArray())
             {
                 bool meets = clip.start <= to && clip.end > from || clip.start >= from && clip.start <= to;
-                if (!meets) continue;
-                if (!running.Contains(clip))
+                if (meets && !running.Contains(clip))
                 {
                     running.Add(clip);
                     foreach (ITimeControl script in Scripts(clip)) script.OnControlTimeStart();
                     if (play != plays) return false;
                 }
-                foreach (ITimeControl script in Scripts(clip)) script.SetTime(Math.Min(to, clip.end) - clip.start);
-                if (play != plays) return false;
-                if (to >= clip.end)
+                if (meets)
+                {
+                    foreach (ITimeControl script in Scripts(clip)) script.SetTime(Math.Min(to, clip.end) - clip.start);
+                    if (play != plays) return false;
+                }
+                if (meets ? to >= clip.end : running.Contains(clip))    // passed its end, or the time was set outside it
                 {
                     StopClip(clip);
                     if (play != plays) return false;
