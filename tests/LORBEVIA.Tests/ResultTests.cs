@@ -23,12 +23,16 @@ namespace LORBEVIA.Tests
             return result;
         }
 
-        /// <summary>The result scene once the battle has ended and the result's animation has listed the rewards.</summary>
+        /// <summary>
+        /// The battle's result scene once the battle has ended and the result's animation has listed the rewards (an
+        /// earlier battle's result scene of the run stays loaded: SceneSequencer unloads only the scenes it changed to).
+        /// </summary>
         private static ResultViewProcessor Result(string scene)
         {
-            Assert.True(Play(() => Loaded(scene)));
+            var earlier = Object.FindObjectsOfType<ResultViewProcessor>();
+            Assert.True(Play(() => Loaded(scene) && Object.FindObjectsOfType<ResultViewProcessor>().Length > earlier.Length));
             HostPlayer.Step();
-            return Listed(Find<ResultViewProcessor>());
+            return Listed(Object.FindObjectsOfType<ResultViewProcessor>().Except(earlier).Single());
         }
 
         [Fact]
@@ -66,29 +70,36 @@ namespace LORBEVIA.Tests
             Assert.Empty(HostPlayer.Exceptions);
         }
 
+        /// <summary>Starts the stage's battle, as the stage select does once the server agrees, and plays it to its result's listed rewards.</summary>
+        private static ResultViewProcessor Battle(StageData stage, string scene)
+        {
+            BattleScenes.StartBattle(stage);
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            return Result(scene);
+        }
+
         [Fact]
         public void First_clear_follows_the_stage_status_before_the_battle_rewards_list_what_was_earned_and_a_bound_stage_leads_to_its_scene()
         {
-            Fight(1, "Unit00001", "Unit00002", "Unit00003");
-            Assert.True(Play(() => Loaded(BattleScenes.WinResult)));
-            var status = Save.serverDataStages.Find(d => d.area_id == 1 && d.stage_id == 1);
-            ResultViewProcessor result = null;
-            System.Func<bool, StageStatus, int, int, int, (bool, string)> reward = (re, stageStatus, paid, normal, adv) =>
+            NewPlayerWithUnits(false, "Unit00001", "Unit00002", "Unit00003");
+            // Front, front again, re-air, re-air again: each sent result moves the stage on (open, front-cleared, cleared).
+            System.Action<bool, bool, string> won = (re, first, rewards) =>
             {
-                status.status = (int)stageStatus;
-                BattleStageHolder.Instance.SetStage(BattleScenes.Stage(1, 1, re));
-                Tickets.ResetTemporaryData();
-                (Tickets.TemporaryPaidTicketCount, Tickets.TemporaryNormalTicketsCount, Tickets.RewardNormalTicketCount) = (paid, normal, adv);
-                result = Listed(ResultScenes.Result(true));
-                return (result.IsFirstClear, string.Join(", ", ListedRewards(result)));
+                var result = Battle(BattleScenes.Stage(1, 1, re), BattleScenes.WinResult);
+                string tickets = string.Concat(new[] { (Tickets.TemporaryPaidTicketCount, "ITEM_GOLD × "), (Tickets.TemporaryNormalTicketsCount, "ITEM_RESUME × ") }
+                    .Where(e => e.Item1 > 0).Select(e => ", " + e.Item2 + e.Item1));    // then the battle's tickets, a count of 0 not listed
+                Assert.Equal((first, rewards + tickets), (result.IsFirstClear, string.Join(", ", ListedRewards(result))));
+                Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
             };
-            Assert.Equal((true, "ITEM_GOLD × 30, ITEM_RESUME × 3, ITEM_RESUME × 1"), reward(false, StageStatus.Open, 0, 0, 0));
-            Assert.Equal((false, "ITEM_RESUME × 1, ITEM_GOLD × 5, ITEM_RESUME × 7"), reward(false, StageStatus.FrontCleared, 5, 7, 0));
-            Assert.Equal((true, "ITEM_GOLD × 50, ITEM_RESUME × 2, ITEM_RESUME × 4"), reward(true, StageStatus.FrontCleared, 0, 0, 4));
-            Assert.Equal((false, "ITEM_RESUME × 2"), reward(true, StageStatus.Cleared, 0, 0, 0));
+            won(false, true, "ITEM_GOLD × 30, ITEM_RESUME × 3, ITEM_RESUME × 1");
+            won(false, false, "ITEM_RESUME × 1");
+            won(true, true, "ITEM_GOLD × 50, ITEM_RESUME × 2");
+            won(true, false, "ITEM_RESUME × 2");
 
-            BattleStageHolder.Instance.SetStage(BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea));
-            result.GetComponent<BattleResultSequencer>().OnBattleFinish();
+            OnServer(p => p.GetStage(BattleScenes.AreaCount, BattleScenes.StagesPerArea).status = (int)StageStatus.Open);
+            Battle(BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea), BattleScenes.LoseResult);
+            Assert.True(HostPlayer.RunUntil(() => GameObject.Find("Menu") != null, 600));
+            Press("GiveUp");
             Assert.True(HostPlayer.RunUntil(() => Active(DownloadScenes.Ending), 3600));
             Assert.Empty(HostPlayer.Exceptions);
         }
@@ -103,7 +114,7 @@ namespace LORBEVIA.Tests
 
         private static void Press(string button)
         {
-            GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+            Assert.True(HostPlayer.Press(button));
             HostPlayer.Step();
         }
 
