@@ -211,7 +211,8 @@ namespace UnityEngine
         public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList.Clear(); eventList.AddRange(value); } }
         public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
     }
-    // Calls functionName on the scripts of the Animator's object, with the parameter that the method takes.
+    // Calls functionName on the scripts of the Animator's object (as SendMessage, disabled ones too), with the
+    // parameter that the method takes.
     public sealed class AnimationEvent
     {
         public float time;
@@ -229,7 +230,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>())
             {
                 System.Reflection.MethodInfo m = HostPlayer.FindMethod(mb.GetType(), functionName);
-                if (m == null || !mb.isActiveAndEnabled) continue;
+                if (m == null) continue;
                 received = true;
                 var p = m.GetParameters();
                 Type t = p.Length == 0 ? null : p[0].ParameterType;
