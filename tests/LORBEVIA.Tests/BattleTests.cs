@@ -73,6 +73,12 @@ namespace LORBEVIA.Tests
                 p.GetStage(1, 2).status = (int)StageStatus.Open;
                 return p.Stages.Select(s => new Format.StageData { area_id = s.area_id, stage_id = s.stage_id, status = s.status }).ToList();
             });
+            return StageSelect();
+        }
+
+        /// <summary>The logged-in player, past the tutorial, at the stage select showing area 1's stages.</summary>
+        internal static StageSelectPanel[] StageSelect()
+        {
             UserDataHolder.Instance.IsFinishedTutorial = true;
             SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(BattleScenes.StageSelect));
             Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));

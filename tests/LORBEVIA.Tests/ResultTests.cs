@@ -38,8 +38,9 @@ namespace LORBEVIA.Tests
         [Fact]
         public void Won_results_of_two_stages_in_one_run_list_the_rewards_send_them_open_the_next_stage_and_return_to_the_stage_select()
         {
-            Fight(1, "Unit00001", "Unit00002", "Unit00003");
+            NewPlayerWithUnits(false, "Unit00001", "Unit00002", "Unit00003");
             int gold = Item("ITEM_GOLD"), resume = Item("ITEM_RESUME");
+            StageSelect()[0].SelectStage();
             var result = Result(BattleScenes.WinResult);
             int paid = Tickets.TemporaryPaidTicketCount, normal = Tickets.TemporaryNormalTicketsCount;
             Assert.True(result.IsFirstClear);
