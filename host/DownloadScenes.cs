@@ -1,6 +1,6 @@
 // The host's part of the special-mode download, the expansion-file check, the ending and the support links:
-// the decryption settings in Resources, the device's first scene (ObbDownloader), the ending scene, and the
-// objects of the help pages that open links.
+// the decryption settings in Resources, the device's first scene (ObbDownloader), the ending scene, and the help
+// menu over home ("Help") whose buttons open the links.
 using UnityEngine;
 
 namespace LORBEVIA.Host
@@ -9,12 +9,15 @@ namespace LORBEVIA.Host
     {
         public const string Obb = "ObbDownload";
         public const string Ending = "Ending";
+        public const string Help = "Help";
+        public const string FaqUrl = "https://help.example/faq";
 
         public static void Install()
         {
             Resources.Register("AESConfig", Inspector.Asset<AESConfig>("AESConfig"));
             Scenes.Builders[Obb] = s => Inspector.Create<ObbDownloader>("ObbDownloader");
             Scenes.Builders[Ending] = s => Inspector.Create<EndingManager>("EndingManager");
+            Scenes.Builders[Help] = s => HelpMenu();
         }
 
         /// <summary>A scene's BGM: the normal track, or in special mode the special one (a downloaded bundle's), from Start.</summary>
@@ -24,22 +27,18 @@ namespace LORBEVIA.Host
                 b.Set("isPlayOnStart", true).Set("bgmFileName", bgm).Set("conditionedBgmFileName", specialBgm));
         }
 
-        /// <summary>The home's shop window (no special-item object): it downloads the special-mode files once the complete form asks.</summary>
-        public static ShopWindow HomeShop()
+        /// <summary>The help menu over home: its links (the FAQ page, the support mail) and its tweet, and a close button.</summary>
+        public static OpenURL HelpMenu()
         {
-            return Inspector.Create<ShopWindow>("ShopWindow");
-        }
-
-        /// <summary>A link button's OpenURL, its Android URL set.</summary>
-        public static OpenURL Link(string url)
-        {
-            return Inspector.Create<OpenURL>("OpenURL", null, o => o.Set("urlNameForAndroid", url));
-        }
-
-        /// <summary>A help page's tweet button, its message key set.</summary>
-        public static RunHelpTweet Tweet(string messageKey)
-        {
-            return Inspector.Create<RunHelpTweet>("RunHelpTweet", null, t => t.Set("messageKey", messageKey));
+            return Inspector.Create<OpenURL>("HelpMenu", null, o =>
+            {
+                Transform t = o.transform;
+                o.Set("urlNameForAndroid", FaqUrl);
+                HomeScenes.Button("FaqButton", t, o.Run);
+                HomeScenes.Button("ContactButton", t, o.BootContact);
+                HomeScenes.Button("TweetButton", t, Inspector.Create<RunHelpTweet>("RunHelpTweet", t, r => r.Set("messageKey", "HelpTweetMsg")).Run);
+                HomeScenes.Button("CloseButton", t, o.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+            });
         }
     }
 }

@@ -32,7 +32,7 @@ namespace LORBEVIA.Host
         }
 
         /// <summary>A button whose onClick calls the given handlers, as the inspector wires it.</summary>
-        private static Button Button(string name, Transform parent, params UnityEngine.Events.UnityAction[] handlers)
+        internal static Button Button(string name, Transform parent, params UnityEngine.Events.UnityAction[] handlers)
         {
             var button = Inspector.Create<Button>(name, parent);
             foreach (var handler in handlers) button.onClick.AddListener(handler);
@@ -43,23 +43,31 @@ namespace LORBEVIA.Host
         {
             var noticeLoader = Inspector.Create<SimpleSceneLoader>("InformationDialogLoader", null, l => l.Set("sceneName", Notice));
             // Both add the notice scene when notices come; the menu's Update runs first, so its forced show sets the request flag before the check reads it.
-            Connected<MenuManager>("MenuManager", m => m.Set("informationDialogLoader", noticeLoader));
+            var menu = Connected<MenuManager>("MenuManager", m => m.Set("informationDialogLoader", noticeLoader));
             Connected<HomeInformationCheck>("HomeInformationCheck", h => h.Set("informationDialogLoader", noticeLoader));
-            var viewer = Connected<HomeGachaViewer>("HomeGachaViewer", v => v.Set("gachaViewList", new[]
-            {
-                Inspector.Create<MoveUnit>("TutorialView", v.transform), Inspector.Create<MoveUnit>("GachaView", v.transform),
-                Inspector.Create<MoveUnit>("SpecialView", v.transform),
-            }));
-            Inspector.Create<CompleteFormManager>("CompleteFormManager", null, c => c.Set("gachaViewer", viewer).Set("msgScrollDialog", MsgScrollDialog()));
-            Inspector.Create<BootPurchaser>("BootPurchaser", null, b =>
-            {
-                var purchaser = Inspector.Create<Purchaser>("Purchaser", b.transform).gameObject;
-                purchaser.SetActive(false);
-                b.Set("purchaserObject", purchaser);
-            });
-            Inspector.Create<GlobalMenu>("GlobalMenu");
+            // The purchase module of the gacha pane's special item and of the completion form (Common's BootPurchaser wakes the purchaser).
+            ShopWindow shop = ShopScenes.ShopWindow(true);
+            var viewer = Connected<HomeGachaViewer>("HomeGachaViewer", v => v.Set("shopModule", shop).Set("gachaViewList", new[] { "TutorialView", "GachaView", "SpecialView" }
+                .Select(name => Inactive(Inspector.Create<MoveUnit>(name, v.transform))).ToArray()));    // Start shows the player's views
+            var form = Inspector.Create<CompleteFormManager>("CompleteFormManager", null, c => c.Set("gachaViewer", viewer).Set("msgScrollDialog", MsgScrollDialog()).Set("shopModule", shop));
+            Button("SpecialPurchaseButton", viewer.transform.Find("SpecialView"), viewer.OnSpecialPurchase);
+            Button("CompleteFormButton", viewer.transform.Find("GachaView"), form.CreateFirstDialog);
+            Transform t = menu.transform;
+            Button("InformationButton", t, menu.ShowInfomation);
+            Button("OptionButton", t, TitleScenes.Loader("OptionLoader", t, null, OptionScenes.Option).AddScene);
+            Button("HelpButton", t, TitleScenes.Loader("HelpLoader", t, null, DownloadScenes.Help).AddScene);
+            t = Inspector.Create<GlobalMenu>("GlobalMenu").transform;
+            foreach (string scene in new[] { BattleScenes.StageSelect, GachaScenes.Gacha, Collection })
+                Button(scene + "Button", t, TitleScenes.Loader(scene + "Loader", t, Inspector.SceneList(scene)).LoadSceneList);
+            Button("ShopButton", t, TitleScenes.Loader("ShopLoader", t, null, Shop).AddScene);
             Inspector.Create<HomeBGMPlayer>("HomeBGMPlayer", null, h => h.Set("mainBgmPlayer", h.gameObject.AddComponent<ConditionedBGMPlayer>()
                 .Set("isPlayOnStart", true).Set("bgmFileName", HomeBgm).Set("conditionedBgmFileName", SpecialHomeBgm)));
+        }
+
+        internal static T Inactive<T>(T component) where T : Component
+        {
+            component.gameObject.SetActive(false);
+            return component;
         }
 
         /// <summary>The completion form's dialog: a common dialog whose body is a Text in a scroll view.</summary>
@@ -91,14 +99,20 @@ namespace LORBEVIA.Host
                 a.Set("msgText", Inspector.Create<Text>("Message", a.transform));
                 // The scene closes itself when the age is set, as the inspector wires it.
                 a.onSetAgeProcFinished.AddListener(a.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+                // One button for each age band of the spending caps (under 16, under 20, 20 and over); SetAge asks to confirm.
+                foreach (int age in new[] { 15, 19, 20 }) Button("Age" + age + "Button", a.transform, () => a.SetAge(age));
             });
         }
 
         private static GameObject UnitButton(string name)
         {
-            return Inspector.Prefab<CollectionUnitButton>(name, b => b.Set("iconImage", Inspector.Create<Image>("Icon", b.transform))
-                .Set("nameText", Inspector.Create<Text>("Name", b.transform)).Set("levelText", Inspector.Create<Text>("Level", b.transform))
-                .Set("button", b.gameObject.AddComponent<Button>())).gameObject;
+            return Inspector.Prefab<CollectionUnitButton>(name, b =>
+            {
+                var button = b.gameObject.AddComponent<Button>();
+                button.onClick.AddListener(b.OnClick);
+                b.Set("iconImage", Inspector.Create<Image>("Icon", b.transform)).Set("nameText", Inspector.Create<Text>("Name", b.transform))
+                 .Set("levelText", Inspector.Create<Text>("Level", b.transform)).Set("button", button);
+            }).gameObject;
         }
 
         private static T Texts<T>(T target, params string[] fields) where T : Component
@@ -114,15 +128,20 @@ namespace LORBEVIA.Host
             var detail = Inspector.Create<CollectionUnitDetail>("CollectionUnitDetail", null, d =>
                 Texts(d, "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText")
                     .Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", positions));
-            detail.gameObject.SetActive(false);
+            Button("DetailCloseButton", detail.transform, () => detail.gameObject.SetActive(false));
+            Inactive(detail);
             var viewer = Inspector.Create<CollectionViewer>("CollectionViewer", null, v =>
                 Texts(v, "unitCounterCurrent", "unitCounterMax", "totalAtkView").Set("unitList", units).Set("positionList", positions)
                     .Set("unitDetail", detail).Set("unitIconParent", Inspector.Create<RectTransform>("Grid", v.transform)).Set("lockedPrefab", UnitButton("LockedUnit"))
                     .Set("prefabs", positions.list.ConvertAll(p => new CollectionViewer.CollectionPrefab { position = p, prefab = UnitButton("Unit" + p.rarity) }).ToArray()));
-            Inspector.Create<CollectionSortViewer>("CollectionSortViewer", null, s => s.Set("collectionView", viewer)
+            var sort = Inspector.Create<CollectionSortViewer>("CollectionSortViewer", null, s => s.Set("collectionView", viewer)
                 .Set("sortTypeImg", Inspector.Create<Image>("SortType", s.transform)).Set("sortOrderImg", Inspector.Create<Image>("SortOrder", s.transform))
                 .Set("sortTypeIcons", new[] { "Rarity", "Attack", "Count", "Id" }.Select(n => Resources.Load<Sprite>("Sprites/Sort/" + n)).ToArray())
                 .Set("sortOrderIcons", new[] { "Ascending", "Descending" }.Select(n => Resources.Load<Sprite>("Sprites/Sort/" + n)).ToArray()));
+            Button("SortTypePrevButton", sort.transform, () => sort.ChangeSortType(-1));
+            Button("SortTypeNextButton", sort.transform, () => sort.ChangeSortType(1));
+            Button("SortOrderButton", sort.transform, () => sort.ChangeSortOrder(1));
+            Button("HomeButton", viewer.transform, TitleScenes.Loader("HomeLoader", viewer.transform, Inspector.SceneList(TitleScenes.Home)).LoadSceneList);
             return viewer;
         }
     }

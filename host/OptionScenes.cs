@@ -1,5 +1,6 @@
-// The host's part of the options window's scene: OptionWindow with its sliders, toggles and purchase mask wired to
-// its handlers as the inspector wires them, the BGM it plays and the shop scene its prompt opens.
+// The host's part of the options window's scene (added over home): OptionWindow with its sliders, toggles, purchase
+// mask and close button wired to its handlers as the inspector wires them, the sound switches (SoundVolumeChanger),
+// the BGM it plays and the shop scene its prompt opens.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,10 +35,21 @@ namespace LORBEVIA.Host
                 se.onValueChanged.AddListener(w.SEValueChanged);
                 voice.onValueChanged.AddListener(w.VoiceValueChanged);
                 speed.onValueChanged.AddListener(w.SpeedValueChanged);
+                // The two form one group: turning one on turns the other off, so "SpecialOff" turns the mode off through "SpecialOn".
+                off.onValueChanged.AddListener(v => on.isOn = !v);
+                on.onValueChanged.AddListener(v => off.isOn = !v);
                 on.onValueChanged.AddListener(w.SpecialModeChanged);
                 mask.onClick.AddListener(w.OnPurchaseMask);
                 w.gameObject.AddComponent<ConditionedBGMPlayer>().Set("bgmFileName", "option").Set("conditionedBgmFileName", "option_special");
-                w.gameObject.AddComponent<SimpleSceneLoader>().Set("sceneName", Shop);
+                var loader = w.gameObject.AddComponent<SimpleSceneLoader>().Set("sceneName", Shop);
+                HomeScenes.Button("CloseButton", w.transform, loader.RemoveCurrentScene);
+                // Each sound's switch: on is full volume, off is silent.
+                foreach (SoundVolumeChanger.SoundType type in new[] { SoundVolumeChanger.SoundType.BGM, SoundVolumeChanger.SoundType.SE, SoundVolumeChanger.SoundType.Voice })
+                    Inspector.Create<Toggle>(type + "Switch", w.transform, s =>
+                    {
+                        s.SetIsOnWithoutNotify(true);
+                        s.onValueChanged.AddListener(s.gameObject.AddComponent<SoundVolumeChanger>().Set("soundType", type).ChangeVolume);
+                    });
             });
         }
 

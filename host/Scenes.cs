@@ -31,6 +31,7 @@ namespace LORBEVIA.Host
             GachaScenes.Install();
             HomeScenes.Install();
             ShopScenes.Install();
+            OptionScenes.Install();
             BattleScenes.Install();
             ResultScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>

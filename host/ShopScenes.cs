@@ -42,18 +42,37 @@ namespace LORBEVIA.Host
             Inspector.Create<GachaTicketHolder>("GachaTicketHolder");
         }
 
-        /// <summary>The shop's window; home: the home's purchase module (no special item object, no texts).</summary>
+        /// <summary>
+        /// The shop's window: a button for each coin product and one for the special item, the purchase information and
+        /// a close button; home: the home's purchase module (no special item object, no texts, no buttons).
+        /// </summary>
         public static ShopWindow ShopWindow(bool home)
         {
             return Inspector.Create<ShopWindow>(home ? "ShopModule" : "ShopWindow", null, w =>
             {
+                Transform t = w.transform;
                 w.gameObject.AddComponent<ServerConnectionHandler>();
-                w.Set("excessDialogCreator", Inspector.Create<MessageDialogCreator>("ExcessDialog", w.transform));
+                w.Set("excessDialogCreator", Inspector.Create<MessageDialogCreator>("ExcessDialog", t, c => c.Set("headerID", "PurchaseExcessHeader").Set("bodyID", "PurchaseExcessMsg")));
                 w.Set("specialItemId", SpecialItemId).Set("specialItemDialogObject", Scenes.DialogPrefab<CommonDialogSetter>("SpecialItemDialog"));
                 w.Set("reloadSceneList", Inspector.SceneList(TitleScenes.Home));
                 if (home) return;
-                w.Set("specialItemObject", Inspector.Create<RectTransform>("SpecialItem", w.transform).gameObject);
-                w.Set("numTexts", Texts(w.transform, "Num", 6)).Set("priceTexts", Texts(w.transform, "Price", 6));
+                var special = Inspector.Create<RectTransform>("SpecialItem", t);
+                HomeScenes.Button("SpecialItemButton", special, w.ShowSpecialItemDialog);
+                w.Set("specialItemObject", special.gameObject);
+                w.Set("numTexts", Texts(t, "Num", 6)).Set("priceTexts", Texts(t, "Price", 6));
+                for (int i = 0; i < 6; i++)
+                {
+                    string id = Purchaser.CoinProductID[i];
+                    HomeScenes.Button(id + "Button", t, () => w.Purchase(id));
+                }
+                var info = HomeScenes.Inactive(Inspector.Create<PurchaseInfoManager>("PurchaseInfo", t, m =>
+                {
+                    foreach (string f in new[] { "freeGoldCounter", "purchaseGoldCounter", "totalGoldCounter", "paidItemHeadText", "freeItemHeadText", "totalItemHeadText", "msgText" })
+                        m.Set(f, Inspector.Create<Text>(f, m.transform));
+                })).gameObject;
+                HomeScenes.Button("PurchaseInfoCloseButton", info.transform, () => info.SetActive(false));
+                HomeScenes.Button("PurchaseInfoButton", t, () => info.SetActive(true));
+                HomeScenes.Button("CloseButton", t, w.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
             });
         }
 

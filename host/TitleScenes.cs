@@ -21,7 +21,7 @@ namespace LORBEVIA.Host
             Scenes.Builders[Maintenance] = s => Inspector.Create<MaintenanceSequencer>("MaintenanceSequencer", null, m => m.gameObject.AddComponent<ServerConnectionHandler>());
         }
 
-        private static SimpleSceneLoader Loader(string name, Transform parent, SceneList list = null, string scene = null)
+        internal static SimpleSceneLoader Loader(string name, Transform parent, SceneList list = null, string scene = null)
         {
             return Inspector.Create<SimpleSceneLoader>(name, parent, l => l.Set("sceneList", list).Set("sceneName", scene ?? ""));
         }

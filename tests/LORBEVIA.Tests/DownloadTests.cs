@@ -33,6 +33,8 @@ namespace LORBEVIA.Tests
         {
             var server = Instance;
             string dir = NewPlayer();
+            Save.isFinishTutorial = true;    // the device's save: the tutorial is played, the title leads home
+            GameData.Instance.GetSaveLoadManager().Save();
             lock (server.SyncRoot) server.FindPlayer(GameData.Instance.GetSaveLoadManager().GetSaveData.serverDataUser.user_id).User.is_special = 1;
             server.BundleFolder = Bundles(bundles);
             Scenes.Boot(dir);
@@ -52,15 +54,21 @@ namespace LORBEVIA.Tests
             Assert.False(File.Exists(Path.Combine(dir, "005")));
             Assert.False(manager.IsDownloaded());
 
-            Instance.BundleFolder = Bundles(("005", true));    // the next pass fetches only what is missing
-            DownloadScenes.HomeShop().StartDownloadSpecialFiles();
-            Assert.True(HostPlayer.RunUntil(() => UserDataHolder.Instance.IsSpecialMode, 600));
+            // From home, the options' special mode asks to download what is missing; the title's next pass fetches only that.
+            HomeTests.GoHome();
+            Instance.BundleFolder = Bundles(("005", true));
+            OptionTests.Open();
+            Assert.True(HostPlayer.Press("SpecialOn"));
+            Assert.Contains("9MB", ((Text)Dialog().Get("body")).text);
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title) && manager.IsLoadDone(), 3600));
             Assert.True(manager.IsDownloaded());
+            Assert.True(UserDataHolder.Instance.IsSpecialMode);
 
             // In special mode a scene's BGM is the downloaded one: its decoding fails, the files go, no clip plays.
             DownloadScenes.Bgm("title", "bgm001");
             Assert.True(HostPlayer.RunUntil(() => !AssetBundleManager.Instance.IsDownloaded(), 600));
-            HostPlayer.Step(5);
+            HostPlayer.Step(120);    // the options' BGM fades out
             Assert.False(BGMPlayer.Instance.IsLoadedAudioClip("bgm001"));
             Assert.False(File.Exists(Path.Combine(dir, "001")));
             Assert.IsType<System.Collections.Generic.KeyNotFoundException>(Assert.Single(HostPlayer.Exceptions));    // BGMPlayer's missing clip, as its comment says
@@ -68,6 +76,13 @@ namespace LORBEVIA.Tests
             DownloadScenes.Bgm("title", "bgm001");    // the next scene's BGM: the normal track
             Assert.True(HostPlayer.RunUntil(() => BGMPlayer.Instance.IsPlaying(), 600));
             Assert.Equal("title", BGMPlayer.Instance.CurrentClipName);
+
+            // Back home, the options turn the special mode off.
+            HomeTests.GoHome();
+            OptionTests.Open();
+            Assert.True(HostPlayer.Press("SpecialOff"));
+            Assert.False(UserDataHolder.Instance.IsSpecialMode);
+            Assert.Equal("option", BGMPlayer.Instance.CurrentClipName);
         }
 
         [Fact]
@@ -136,18 +151,15 @@ namespace LORBEVIA.Tests
         [Fact]
         public void Support_links_open_the_url_the_mail_with_the_player_details_and_the_escaped_tweet()
         {
-            Scenes.Boot(TestData.NewFolder());
-            HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
-            GameData.Instance.GetSaveLoadManager().GetSaveData.serverDataUser.user_id = "user-7";
-            OpenURL link = DownloadScenes.Link("https://help.example/faq");
-            link.Run();
-            link.BootContact();
-            DownloadScenes.Tweet("HelpTweetMsg").Run();
+            HomeTests.AtHome();
+            Assert.True(HostPlayer.Press("HelpButton"));
+            Assert.True(HostPlayer.RunUntil(() => Find<OpenURL>() != null, 600));
+            foreach (string button in new[] { "FaqButton", "ContactButton", "TweetButton" }) Assert.True(HostPlayer.Press(button));
 
-            Assert.Equal("https://help.example/faq", HostPlayer.OpenedUrls[0]);
+            Assert.Equal(DownloadScenes.FaqUrl, HostPlayer.OpenedUrls[0]);
             string mail = Uri.UnescapeDataString(HostPlayer.OpenedUrls[1]);
             Assert.StartsWith("mailto:support@contact-desk.example?subject=【タケクエ】お問い合わせ&body=", mail);
-            Assert.Contains("UserID : user-7\nOS : " + SystemInfo.operatingSystem + "\nVersion : " + Application.version
+            Assert.Contains("UserID : " + Save.serverDataUser.user_id + "\nOS : " + SystemInfo.operatingSystem + "\nVersion : " + Application.version
                 + "\nDeviceName : " + SystemInfo.deviceModel + "\n", mail);
             Assert.Equal("http://twitter.com/intent/tweet?text=" + Uri.EscapeDataString("ヘルプ").Replace("%20", "+") + "+%26+test%0A%0A%23" + Uri.EscapeDataString("タグ"),
                 HostPlayer.OpenedUrls[2]);

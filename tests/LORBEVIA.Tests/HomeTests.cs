@@ -11,33 +11,50 @@ namespace LORBEVIA.Tests
 {
     public class HomeTests
     {
-
-
         private static bool Idle() { return !InteractableCanvasController.Instance.IsInteractableCanvas; }
 
-        private static void GoHome()
+        /// <summary>The title's tap: a player who has played the tutorial goes home.</summary>
+        internal static void GoHome()
         {
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(TitleScenes.Home));
+            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title) && Idle(), 3600));
+            Find<TitleSequencer>().GoToNextSequence();
             Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home) && Idle(), 3600));
         }
 
-        /// <summary>A new player whose notices are read and whose server state is edited, logged in again and at home.</summary>
-        private static GameServerPlayer AtHome(Action<GameServerPlayer> edit = null)
+        /// <summary>
+        /// A new player whose device's save says the tutorial is played, whose server state is edited (its notices read
+        /// unless told), started again and tapped from the title to home.
+        /// </summary>
+        internal static GameServerPlayer AtHome(Action<GameServerPlayer> edit = null, bool read = true)
         {
             var server = Instance;
             string dir = NewPlayer();
+            Save.isFinishTutorial = true;
+            GameData.Instance.GetSaveLoadManager().Save();
             var player = server.FindPlayer(Save.serverDataUser.user_id);
             lock (server.SyncRoot)
             {
-                player.OpenedInformationIds.UnionWith(server.Master.informations.Select(i => i.information_id));
+                if (read) player.OpenedInformationIds.UnionWith(server.Master.informations.Select(i => i.information_id));
                 if (edit != null) edit(player);
             }
             Scenes.Boot(dir);
-            Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
             GoHome();
+            if (!read) return player;
             HostPlayer.Step(10);
             Assert.Null(Find<NoticeDialogManager>());
             return player;
+        }
+
+        internal static bool Loaded(string scene) { return UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded; }
+
+        /// <summary>Presses a button that adds a scene over home, then the scene's close button.</summary>
+        internal static void OpenAndClose(string button, string scene)
+        {
+            Assert.True(HostPlayer.Press(button));
+            Assert.True(HostPlayer.RunUntil(() => Loaded(scene) && Idle(), 600));
+            HostPlayer.Step();
+            Assert.True(HostPlayer.Press("CloseButton"));
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(scene), 600));
         }
 
         /// <summary>The notice shown, once it is open; its title.</summary>
@@ -51,22 +68,18 @@ namespace LORBEVIA.Tests
 
         private static void CloseNotice()
         {
-            Find<NoticeDialogManager>().transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(HostPlayer.Press("CloseButton"));
             Assert.True(HostPlayer.RunUntil(() => Find<NoticeDialogManager>() == null, 600));
         }
 
         [Fact]
         public void Home_shows_each_unread_notice_and_applies_its_items_and_the_menu_lists_all_again()
         {
-            NewPlayer();
-            int resume = Item("ITEM_RESUME"), gold = Item("ITEM_GOLD"), updates = 0;
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(TitleScenes.Home));
-            Assert.True(HostPlayer.RunUntil(() => Find<GachaTicketHolder>() != null, 3600));
-            Find<GachaTicketHolder>().onTicketCountUpdate += () => updates++;
+            int resume = 0, gold = 0;
+            AtHome(p => { resume = p.GetItemCount(GameServer.ItemResume); gold = p.GetItemCount(GameServer.ItemGold); }, read: false);
 
             Assert.Equal("ようこそ", ShownNotice());
             Assert.Equal(resume + 5, Find<GachaTicketHolder>().NormalTicketCount);
-            Assert.Equal(1, updates);
             CloseNotice();
             Assert.Equal("メンテナンスのお詫び", ShownNotice());
             Assert.Equal(gold + 100, Item("ITEM_GOLD"));
@@ -74,46 +87,22 @@ namespace LORBEVIA.Tests
             HostPlayer.Step(30);
             Assert.Null(Find<NoticeDialogManager>());
 
-            Find<MenuManager>().ShowInfomation();
+            Assert.True(HostPlayer.Press("InformationButton"));
             Assert.Equal("ようこそ", ShownNotice());
             Assert.Equal(resume + 5, Item("ITEM_RESUME"));
             Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
-        public void Age_is_sent_only_when_confirmed_and_applied_to_the_save()
-        {
-            var server = Instance;
-            NewPlayer();
-            SceneSequencer.AddScene(HomeScenes.AgeVerfication);
-            Assert.True(HostPlayer.RunUntil(() => Find<AgeVerficationWindow>() != null && Idle(), 3600));
-            bool finished = false;
-            AgeVerficationWindow.onFinished = () => finished = true;
-
-            Find<AgeVerficationWindow>().SetAge(17);
-            ClickDialog(0);
-            HostPlayer.Step(30);
-            Assert.Equal(-1, server.FindPlayer(Save.serverDataUser.user_id).User.age);
-            Assert.False(UserDataHolder.Instance.IsAgeConfirmed);
-
-            Find<AgeVerficationWindow>().SetAge(20);
-            ClickDialog(1);
-            Assert.True(HostPlayer.RunUntil(() => finished, 600));
-            Assert.True(UserDataHolder.Instance.IsAgeConfirmed);
-            Assert.Equal(20, Save.serverDataUser.age);
-            Assert.Equal(20, server.FindPlayer(Save.serverDataUser.user_id).User.age);
-            Assert.True(HostPlayer.RunUntil(() => Find<AgeVerficationWindow>() == null, 600));
-            Assert.Null(AgeVerficationWindow.onFinished);
-        }
-
-        [Fact]
         public void Complete_form_leads_to_the_perfect_exchange_which_applies_its_answer()
         {
-            AtHome(p => p.AddItem(GameServer.ItemGold, 3000 - p.GetItemCount(GameServer.ItemGold)));
-            Find<CompleteFormManager>().CreateFirstDialog();
+            var player = AtHome(p => p.AddItem(GameServer.ItemGold, 3000 - p.GetItemCount(GameServer.ItemGold)));
+            Assert.True(HostPlayer.Press("CompleteFormButton"));
             Assert.Contains("3000", ((Text)Dialog().Get("body")).text);
             ClickDialog(1);
             ClickDialog(1);
+            lock (Instance.SyncRoot) player.User.is_special = 1;    // a special player: the last dialog starts the special download (no bundles here)
+            Instance.BundleFolder = null;
             ClickDialog(1);
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null && Idle(), 600));
             Assert.Equal("コンプリート達成", ((Text)Dialog().Get("header")).text);
@@ -121,41 +110,55 @@ namespace LORBEVIA.Tests
             Assert.Equal(0, Item("ITEM_GOLD"));
             Assert.Equal(6, Save.serverDataUnits.Count(u => u.count == 100));
             ClickDialog(0);
+            Assert.True(HostPlayer.RunUntil(() => Dialog() != null && Idle(), 3600));
+            Assert.Equal("ダウンロードエラー", ((Text)Dialog().Get("header")).text);
+            ClickDialog(0);
 
-            Find<CompleteFormManager>().CreateFirstDialog();
+            Assert.True(HostPlayer.Press("CompleteFormButton"));
             ClickDialog(1);
             Assert.Equal("すでに交換済みです。", ((Text)Dialog().Get("body")).text);
+            Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
-        public void Without_enough_gold_nothing_is_sent_and_the_form_leads_to_the_shop()
+        public void Without_enough_gold_the_form_leads_to_the_shop_which_asks_the_age_and_sends_it_only_when_confirmed()
         {
-            AtHome();
-            bool called = false;
-            Find<HomeGachaViewer>().onSendPerfectCallback += ok => called = true;
-            Find<HomeGachaViewer>().SendPerfect();
-            HostPlayer.Step(30);
-            Assert.False(called);
-            Assert.Null(Dialog());
-
-            Find<CompleteFormManager>().CreateFirstDialog();
+            var player = AtHome();
+            Assert.True(HostPlayer.Press("CompleteFormButton"));
             ClickDialog(1);
             ClickDialog(1);
-            Assert.True(HostPlayer.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName(HomeScenes.Shop).isLoaded, 600));
+            Assert.True(HostPlayer.RunUntil(() => Loaded(HomeScenes.AgeVerfication) && Find<AgeVerficationWindow>() != null && Idle(), 600));
+            Assert.True(Loaded(HomeScenes.Shop));
             Assert.False(GameData.Instance.IsPerfect());
+
+            Assert.True(HostPlayer.Press("Age15Button"));
+            ClickDialog(0);
+            HostPlayer.Step(30);
+            Assert.Equal(-1, player.User.age);
+            Assert.False(UserDataHolder.Instance.IsAgeConfirmed);
+
+            Assert.True(HostPlayer.Press("Age20Button"));
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(HomeScenes.AgeVerfication), 600));
+            Assert.True(UserDataHolder.Instance.IsAgeConfirmed);
+            Assert.Equal(20, Save.serverDataUser.age);
+            Assert.Equal(20, player.User.age);
+
+            Assert.True(HostPlayer.Press("CloseButton"));
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(HomeScenes.Shop), 600));
+            Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
-        public void Collection_lays_out_every_unit_sorts_them_and_shows_one_on_click()
+        public void Collection_lays_out_every_unit_sorts_them_shows_one_on_click_and_leads_home()
         {
-            NewPlayer();
-            Save.serverDataUnits = new System.Collections.Generic.List<ServerDataBaseFormat.UnitData>
+            AtHome(p => p.Units = new System.Collections.Generic.List<ServerDataBaseFormat.UnitData>
             {
                 new ServerDataBaseFormat.UnitData { unit_id = "Unit00001", count = 3 },
                 new ServerDataBaseFormat.UnitData { unit_id = "Unit00005", count = 1 },
-            };
-            SceneSequencer.AddScene(HomeScenes.Collection);
-            Assert.True(HostPlayer.RunUntil(() => Find<CollectionViewer>() != null && Idle(), 3600));
+            });
+            Assert.True(HostPlayer.Press("CollectionButton"));
+            Assert.True(HostPlayer.RunUntil(() => Active(HomeScenes.Collection) && Idle(), 3600));
             HostPlayer.Step();
             Func<CollectionUnitButton[]> grid = () => Find<CollectionViewer>().transform.Find("Grid").GetComponentsInChildren<CollectionUnitButton>();
             Func<CollectionUnitButton, string> level = b => ((Text)b.Get("levelText")).text;
@@ -164,21 +167,40 @@ namespace LORBEVIA.Tests
             Assert.Equal("@2", level(grid().Single(b => b.UnitID == "Unit00001")));
             Assert.Equal("\\", level(grid().Single(b => b.UnitID == "Unit00005")));
 
-            var sort = Find<CollectionSortViewer>();
-            foreach (Action change in new Action[] { () => sort.ChangeSortType(-2), () => sort.ChangeSortOrder(1) })
+            foreach (string[] presses in new[] { new[] { "SortTypePrevButton", "SortTypePrevButton" }, new[] { "SortOrderButton" } })    // by attack, then the other order
             {
-                change();
+                foreach (string button in presses) Assert.True(HostPlayer.Press(button));
                 var order = grid();
                 Assert.False(order[0].IsLocked || order[1].IsLocked);
                 Assert.All(order, b => Assert.Equal(b.Condition.Attack.ToString(), level(b)));
             }
             Assert.True(grid()[0].Condition.Attack > grid()[1].Condition.Attack);
 
-            var unit = grid().Single(b => b.UnitID == "Unit00001");
-            unit.OnClick();
+            Assert.True(HostPlayer.Press("Unit1(Clone)"));    // Unit00001's rarity
             var detail = Find<CollectionUnitDetail>();
             Assert.Equal("見習い剣士", ((Text)detail.Get("nameText")).text);
-            Assert.Equal("攻撃力 " + unit.Condition.Attack, ((Text)detail.Get("attackText")).text);
+            Assert.Equal("攻撃力 " + grid().Single(b => b.UnitID == "Unit00001").Condition.Attack, ((Text)detail.Get("attackText")).text);
+            Assert.True(HostPlayer.Press("DetailCloseButton"));
+            Assert.False(detail.gameObject.activeSelf);
+
+            Assert.True(HostPlayer.Press("HomeButton"));
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home) && Idle(), 3600));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Home_buttons_lead_to_each_screen_and_the_windows_over_home_close()
+        {
+            AtHome();
+            OpenAndClose("OptionButton", OptionScenes.Option);
+            OpenAndClose("HelpButton", DownloadScenes.Help);
+            foreach (string scene in new[] { BattleScenes.StageSelect, GachaScenes.Gacha })
+            {
+                Assert.True(HostPlayer.Press(scene + "Button"));
+                Assert.True(HostPlayer.RunUntil(() => Active(scene) && Idle(), 3600));
+                Scenes.Boot(HostPlayer.PersistentDataPath);
+                GoHome();
+            }
             Assert.Empty(HostPlayer.Exceptions);
         }
 

@@ -23,31 +23,28 @@ namespace LORBEVIA.Tests
             return JsonConvert.SerializeObject(new { Store = GooglePlay.Name, TransactionID = "GPA.1", Payload = payload });
         }
 
-        /// <summary>A new player at home, whose GlobalMenu has woken the purchaser.</summary>
+        /// <summary>A new player at home, whose GlobalMenu has woken the purchaser; the player's id.</summary>
         private static string AtHome()
         {
-            NewPlayer();
-            BootPurchaser.Instance.WakeupPurchaser();
+            HomeTests.AtHome();
             Assert.True(HostPlayer.RunUntil(() => Purchaser.Instance.IsInitialized(), 60));
             return Save.serverDataUser.user_id;
         }
 
-        /// <summary>The age-verification scene (issue "Home") has loaded: its window, the player's age and the confirmation.</summary>
+        /// <summary>The age-verification scene has opened: the player's age band (15, 19 or 20) and the confirmation.</summary>
         private static void ConfirmAge(int age)
         {
-            Assert.True(HostPlayer.RunUntil(() => SceneManager.GetSceneByName("AgeVerfication").isLoaded, 600));
-            Inspector.Create<AgeVerficationWindow>("AgeVerficationWindow", null, w =>
-                w.Set("msgText", Inspector.Create<Text>("Msg", w.transform)).gameObject.AddComponent<ServerConnectionHandler>()).SetAge(age);
-            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 60));
+            Assert.True(HostPlayer.RunUntil(() => Find<AgeVerficationWindow>() != null, 600));
+            Assert.True(HostPlayer.Press("Age" + age + "Button"));
             ClickDialog(1);
             Assert.True(HostPlayer.RunUntil(() => UserDataHolder.Instance.IsAgeConfirmed, 600));
         }
 
         private static ShopWindow OpenShop(int age)
         {
-            SceneSequencer.AddScene(ShopScenes.Shop);
+            Assert.True(HostPlayer.Press("ShopButton"));
             ConfirmAge(age);
-            return Find<ShopWindow>();
+            return GameObject.Find("ShopWindow").GetComponent<ShopWindow>();    // not the home's module
         }
 
         [Fact]
@@ -60,7 +57,7 @@ namespace LORBEVIA.Tests
             Assert.Equal("900+30", ((Text[])shop.Get("numTexts"))[1].text);
             int paid = GameData.Instance.GetItemPurchaseCount(), free = GameData.Instance.GetItemFreeGoldCount();
 
-            shop.Purchase("kintake_b");    // the store answers unpaid
+            Assert.True(HostPlayer.Press("kintake_bButton"));    // the store answers unpaid
             HostPlayer.Step(30);
             Assert.Null(Dialog());
             Assert.Equal(paid, GameData.Instance.GetItemPurchaseCount());
@@ -71,7 +68,7 @@ namespace LORBEVIA.Tests
             UnityPurchasing.PurchaseAnswer = PaidReceipt;
             try
             {
-                shop.Purchase("kintake_b");
+                Assert.True(HostPlayer.Press("kintake_bButton"));
                 Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
             }
             finally { UnityPurchasing.PurchaseAnswer = null; }
@@ -81,16 +78,17 @@ namespace LORBEVIA.Tests
             Assert.Equal(1, updates);
             Assert.Contains(UnityPurchasing.Confirmed, p => p.definition.id == "kintake_b");
             Assert.Single(server.FindPlayer(id).Receipts);
+            ClickDialog(0);
 
-            var info = Inspector.Create<PurchaseInfoManager>("PurchaseInfo", null, m =>
-            {
-                foreach (string f in new[] { "freeGoldCounter", "purchaseGoldCounter", "totalGoldCounter", "paidItemHeadText", "freeItemHeadText", "totalItemHeadText", "msgText" })
-                    m.Set(f, Inspector.Create<Text>(f, m.transform));
-            });
+            Assert.True(HostPlayer.Press("PurchaseInfoButton"));
             HostPlayer.Step();
+            var info = Find<PurchaseInfoManager>();
             Assert.Equal((paid + 900).ToString(), ((Text)info.Get("purchaseGoldCounter")).text);
             Assert.Equal((free + 30).ToString(), ((Text)info.Get("freeGoldCounter")).text);
             Assert.Equal((paid + free + 930).ToString(), ((Text)info.Get("totalGoldCounter")).text);
+            Assert.True(HostPlayer.Press("PurchaseInfoCloseButton"));
+            Assert.True(HostPlayer.Press("CloseButton"));
+            Assert.True(HostPlayer.RunUntil(() => !SceneManager.GetSceneByName(ShopScenes.Shop).isLoaded, 600));
         }
 
         [Fact]
@@ -98,15 +96,21 @@ namespace LORBEVIA.Tests
         {
             var server = Instance;
             string id = AtHome();
-            ShopWindow shop = OpenShop(15);
+            OpenShop(15);
             var asked = new List<string>();
             UnityPurchasing.PurchaseAnswer = p => { asked.Add(p.definition.id); return null; };
             Func<string, bool> buys = product =>    // true: the store was asked; false: the over-the-cap dialog
             {
                 asked.Clear();
-                shop.Purchase(product);
+                if (product == ShopScenes.SpecialItemId)
+                {
+                    Assert.True(HostPlayer.Press("SpecialItemButton"));
+                    ClickDialog(1);
+                }
+                else Assert.True(HostPlayer.Press(product + "Button"));
                 Assert.True(HostPlayer.RunUntil(() => asked.Count > 0 || Dialog() != null, 600));
                 if (asked.Count > 0) return true;
+                Assert.Equal(("購入制限", "今月の購入金額の上限を超えるため購入できません。"), (((Text)Dialog().Get("header")).text, ((Text)Dialog().Get("body")).text));
                 ClickDialog(0);
                 return false;
             };
@@ -139,9 +143,8 @@ namespace LORBEVIA.Tests
         {
             var server = Instance;
             string id = AtHome();
-            ShopWindow module = ShopScenes.ShopWindow(true);
-            module.PurchaseSpecialForHome();
-            ConfirmAge(18);
+            Assert.True(HostPlayer.Press("SpecialPurchaseButton"));
+            ConfirmAge(19);
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 60));    // the special item's confirmation
             UnityPurchasing.PurchaseAnswer = PaidReceipt;
             try
