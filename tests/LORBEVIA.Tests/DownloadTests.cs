@@ -13,7 +13,7 @@ namespace LORBEVIA.Tests
     public class DownloadTests
     {
         /// <summary>A folder of the server's bundles: "name_170401" zips holding bgm+name's payload, and its sign if signed.</summary>
-        private static string Bundles(params (string name, bool signed)[] bundles)
+        internal static string Bundles(params (string name, bool signed)[] bundles)
         {
             string dir = TestData.NewFolder();
             foreach (var (name, signed) in bundles)

@@ -205,15 +205,11 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Home_menu_wakes_the_purchaser_plays_its_bgm_and_flicks_the_gacha_pane()
+        public void Home_wakes_the_purchaser_plays_its_bgm_and_flicks_the_gacha_pane()
         {
             AtHome();
             Assert.True(Find<Purchaser>().IsInitialized());
             Assert.Equal(HomeScenes.HomeBgm, BGMPlayer.Instance.CurrentClipName);
-            Save.serverDataUser.is_special = 1;
-            UserDataHolder.Instance.IsSpecialMode = true;
-            HomeBGMPlayer.Play();
-            Assert.Equal(HomeScenes.SpecialHomeBgm, BGMPlayer.Instance.CurrentClipName);
 
             var view = ((MoveUnit[])Find<HomeGachaViewer>().Get("gachaViewList"))[1];
             float x = view.transform.localPosition.x;

@@ -139,10 +139,11 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Special_item_from_home_asks_the_age_then_buys_it_and_starts_the_special_download()
+        public void Special_item_from_home_asks_the_age_buys_it_downloads_the_special_files_and_reloads_home_in_special_mode()
         {
             var server = Instance;
             string id = AtHome();
+            server.BundleFolder = DownloadTests.Bundles(("001", true), ("005", true), ("019", true));
             Assert.True(HostPlayer.Press("SpecialPurchaseButton"));
             ConfirmAge(19);
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 60));    // the special item's confirmation
@@ -157,7 +158,10 @@ namespace LORBEVIA.Tests
             Assert.True(GameData.Instance.IsSpecial());
 
             ClickDialog(0);
-            Assert.NotEqual(AssetBundleManager.LoadState.Nothing, AssetBundleManager.Instance.LoadStatus);
+            Assert.True(HostPlayer.RunUntil(() => UserDataHolder.Instance.IsSpecialMode && Active(TitleScenes.Home), 3600));
+            Assert.True(AssetBundleManager.Instance.IsDownloaded());
+            Assert.Equal(HomeScenes.SpecialHomeBgm, BGMPlayer.Instance.CurrentClipName);
+            Assert.False(HostPlayer.Press("SpecialPurchaseButton"));    // the special pane is gone
         }
 
         /// <summary>Drop lotteries as an attack makes them (DropItemCreator); true once an icon dropped.</summary>
