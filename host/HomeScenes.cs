@@ -1,6 +1,6 @@
 // The host's part of the home scenes: the home ("Home": notices check, menu, gacha pane, completion form,
-// global menu, BGM), the notice dialog, the age verification dialog and the collection, with what their
-// scripts look up.
+// global menu, BGM, the shop module, and the buttons that lead to every screen), the notice dialog, the age
+// verification dialog and the collection, with what their scripts look up.
 using System;
 using System.Linq;
 using UnityEngine;
