@@ -271,7 +271,7 @@ namespace LORBEVIA.Host
         }
 
         /// <summary>
-        /// The battle: the unit slots, the enemy's HP and lines, fever, drops, the start jingle and the rest button. The objects
+        /// The battle: the unit slots, the enemy's HP and lines, fever, drops, the start jingle, the rest button and the debug window. The objects
         /// are made under an inactive root whose activation wakes them together, as a scene's objects wake.
         /// </summary>
         public static BattleManager Battle()
@@ -350,6 +350,7 @@ namespace LORBEVIA.Host
             manager.Set("characters", characters).Set("enemy", enemies).Set("enemyHP", hp).Set("damgeViewer", damage)
                 .Set("resultLoader", manager.gameObject.AddComponent<BattleResultSceneLoader>()).Set("unitHolder", manager.gameObject.AddComponent<BattleUnitHolder>())
                 .Set("feverPointCondition", fever).Set("battleUtility", utility).Set("dropItemCreator", drops).Set("battleSequencer", sequencer);
+            DebugScenes.BattleDebugMenu(manager, t);
             root.SetActive(true);
             return manager;
         }

@@ -1,146 +1,114 @@
-// The host's part of the debug screens a developer build offers: the objects each screen's code looks up, with
-// the serialized fields the inspector would give them. They are made in the active scene, next to the Common
-// scene's singletons (Scenes.Common).
-using System.Collections.Generic;
+// The host's part of what a developer build offers: Common's debug overlays (which a release build destroys), the
+// battle's debug window, and the test scenes that GameStarter's debug menu jumps to, each with the objects its code
+// looks up and the serialized fields the inspector would give them.
+using System;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace LORBEVIA.Host
 {
     public static class DebugScenes
     {
-        /// <summary>The debug overlay: IMGUIWindowOwner, the windows that register on it, and the FPS text.</summary>
-        public static Text Overlay()
+        public const string ServerApi = "DataBaseTest";
+        public const string Evlera = "TestEvleraScene";
+        public const string TweenSample = "iTweenSample";
+        public const string AnimationTester = "UnitAnimationTester";
+        public const string Parameter = "ParameterTest";
+        public const string StageSetter = "DebugBattleStageSetter";
+        public const string ScreenToWorld = "ScreenToWorldCoverter";
+
+        /// <summary>Installs the test scenes' builders.</summary>
+        public static void Install()
         {
-            Inspector.Create<IMGUIWindowOwner>("IMGUIWindowOwner");
-            Inspector.Create<FreeDebugSwitch>("FreeDebugSwitch");
-            Inspector.Create<GameTimeScaleMonitor>("GameTimeScaleMonitor");
-            Inspector.Create<SaveDataDebugWindow>("SaveDataDebugWindow");
-            Inspector.Create<BattleConditionHolder>("BattleConditionHolder");
-            return Inspector.Create<Text>("FPSText", null, t => { t.gameObject.AddComponent<CalculateFPS>(); t.gameObject.AddComponent<FPSDrawer>(); });
+            Scenes.Builders[ServerApi] = s => ServerApiTest();
+            Scenes.Builders[Evlera] = s => EvleraScene();
+            Scenes.Builders[TweenSample] = s => TweenSamples();
+            Scenes.Builders[AnimationTester] = s => AnimationTesterScene();
+            Scenes.Builders[Parameter] = s => AttackGrowth();
+            Scenes.Builders[StageSetter] = s => StageSetterScene();
+            Scenes.Builders[ScreenToWorld] = s => ScreenToWorldScene();
         }
 
-        /// <summary>A Text with the info screen T on it, whose "text" field points at it.</summary>
-        public static Text InfoText<T>() where T : MonoBehaviour
+        /// <summary>GameStarter's debug menu: a scene list for each test scene (the stage setter's with the battle it sets).</summary>
+        public static SceneList[] Lists()
         {
-            return Inspector.Create<Text>(typeof(T).Name, null, t => t.gameObject.AddComponent<T>().Set("text", t));
-        }
-
-        /// <summary>The build time stamp: BuildInformation in Resources and the Text that BuildTimeStampDrawer fills.</summary>
-        public static Text BuildTimeStamp(string revision, string date)
-        {
-            var info = Inspector.Asset<BuildInformation>(BuildInformation.resourcePath);
-            info.revision = revision;
-            info.date = date;
-            Resources.Register(BuildInformation.resourcePath, info);
-            return Inspector.Create<Text>("BuildTimeStamp", null, t => t.gameObject.AddComponent<BuildTimeStampDrawer>());
-        }
-
-        /// <summary>A UI element that logs its world position, with the main camera.</summary>
-        public static void ScreenToWorld(Vector3 position)
-        {
-            Inspector.Create<Camera>("Main Camera");
-            Inspector.Create<RectTransform>("Marker", null, r => { r.position = position; r.gameObject.AddComponent<ScreenToWorldCoverter>(); });
-        }
-
-        /// <summary>The battle's stage holder and the setter that gives it the front or back stage.</summary>
-        public static BattleStageHolder StageSetter(StageData front, StageData back, bool isFront)
-        {
-            // Common holds one; a scene without Common gets its own.
-            var holder = BattleStageHolder.Instance != null ? BattleStageHolder.Instance : Inspector.Create<BattleStageHolder>("BattleStageHolder");
-            Inspector.Create<DebugBattleStageSetter>("DebugBattleStageSetter", null, s => s.Set("frontStageData", front).Set("backStageData", back).Set("isFrontStage", isFront));
-            return holder;
-        }
-
-        /// <summary>A unit with one animated character and an enemy with an attack marker, as UnitAnimationTester looks them up.</summary>
-        public static Animator AnimationTester()
-        {
-            var unit = Inspector.Create<UnitController>("Unit");
-            Animator animator = Inspector.Create<Animator>("Character", unit.transform, a => a.gameObject.AddComponent<CharacterUnitAnimator>());
-            var enemy = Inspector.Create<UnitController>("Enemy");
-            var body = new GameObject("Body");
-            body.transform.SetParent(enemy.transform, false);
-            Inspector.Create<TargetMarker>("AttackMarker", body.transform);
-            var utility = Inspector.Create<BattleEventUtility>("BattleEventUtility");
-            Inspector.Create<UnitAnimationTester>("UnitAnimationTester", null, t => t.Set("unit", unit).Set("enemy", enemy).Set("utility", utility));
-            return animator;
-        }
-
-        /// <summary>
-        /// ParameterTest on one unit: its master data in the save (growth type, attack range, rarity), the unit and
-        /// position lists of CharacterDataRepository, and the line and text it draws on.
-        /// </summary>
-        public static LineRenderer AttackGrowth(string unitId, string growth, int atkMin, int atkMax, out Text info)
-        {
-            var save = GameData.Instance.GetSaveLoadManager().GetSaveData;
-            save.serverDataMasterUnits.Add(new ServerDataBaseFormat.MasterUnitData { unit_id = unitId, type = growth, atk_min = atkMin, atk_max = atkMax, rarity = 1 });
-            var bamboo = Inspector.Asset<BambooUnitData>(unitId);
-            bamboo.id = unitId;
-            var position = Inspector.Asset<CharacterPositionData>("Position1");
-            position.rarity = 1;
-            var units = Inspector.Asset<BambooUnitDataList>("BambooUnitDataList");
-            units.list = new List<BambooUnitData> { bamboo };
-            var positions = Inspector.Asset<CharacterPositionDataList>("CharacterPositionDataList");
-            positions.list = new List<CharacterPositionData> { position };
-            Inspector.Create<CharacterDataRepository>("CharacterDataRepository", null, r => r.Set("unitList", units).Set("positionList", positions));
-
-            var data = Inspector.Asset<CharacterUnitData>(unitId);
-            data.id = unitId;
-            data.defaultAttack = atkMin;
-            data.maxAttack = atkMax;
-            Text text = info = Inspector.Create<Text>("AtkInfo");
-            var line = Inspector.Create<LineRenderer>("Line");
-            Inspector.Create<ParameterTest>("ParameterTest", null, p => p.Set("drawer", line).Set("atkInfoText", text).Set("testData", data).Set("count", 1));
-            return line;
-        }
-
-        /// <summary>
-        /// The sound and purchase test screen: its texts and damage text prefab, the sample data it lists, its own
-        /// "GameManager" with a SaveLoadManager, and the pause and billing singletons its buttons call; the sounds it plays (by Resources path), which SEPlayer and BGMPlayer load untyped.
-        /// </summary>
-        public static TestEvleraScene Evlera(string[] sounds, params string[] samples)
-        {
-            foreach (string path in sounds) Resources.Register(path, Resources.Load<AudioClip>(path));
-            var list = Inspector.Asset<SampleExcelDataList>("SampleExcelDataList");
-            foreach (string s in samples)
+            return new[]
             {
-                var item = Inspector.Asset<SampleExcelData>(s);
-                item.stringValue = s;
-                list.list.Add(item);
-            }
-            Inspector.Create<SaveLoadManager>("GameManager");
-            Inspector.Create<PauseManager>("PauseManager");
-            Inspector.Create<Purchaser>("Purchaser");
-            return Inspector.Create<TestEvleraScene>("TestEvleraScene", null, t => t
-                .Set("sampleExcelDataList", list)
-                .Set("text", Inspector.Create<Text>("Text", t.transform))
-                .Set("elapsedTimeText", Inspector.Create<Text>("ElapsedTime", t.transform))
-                .Set("damageText", Inspector.Create<Text>("DamageText").gameObject));
+                Inspector.SceneList(ServerApi), Inspector.SceneList(Evlera), Inspector.SceneList(TweenSample), Inspector.SceneList(AnimationTester),
+                Inspector.SceneList(Parameter), Inspector.SceneList(StageSetter, TitleScenes.Battle), Inspector.SceneList(ScreenToWorld),
+            };
         }
 
-        /// <summary>The iTween sample scene: a moving cube, a rotating cube and the info text.</summary>
-        public static (Transform move, Transform rotate) TweenSamples()
+        /// <summary>
+        /// Common's debug overlays: IMGUIWindowOwner with the windows that register on it, and under it the FPS, play data,
+        /// system and build stamp texts; the build's BuildInformation (the host's revision and build time) in Resources.
+        /// </summary>
+        public static void Common()
         {
-            var move = Inspector.Create<MoveSample>("MoveCube");
-            var rotate = Inspector.Create<RotateSample>("RotateCube");
-            Inspector.Create<SampleInfo>("SampleInfo");
-            return (move.transform, rotate.transform);
+            Assembly host = typeof(DebugScenes).Assembly;
+            string version = host.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion;
+            var info = Inspector.Asset<BuildInformation>(BuildInformation.resourcePath);
+            info.revision = version.Substring(version.IndexOf('+') + 1);
+            info.date = File.GetLastWriteTimeUtc(host.Location).ToString("yyyy/MM/dd HH:mm");
+            Resources.Register(BuildInformation.resourcePath, info);
+            Inspector.Create<IMGUIWindowOwner>("IMGUIWindowOwner", null, o =>
+            {
+                o.gameObject.AddComponent<FreeDebugSwitch>();
+                o.gameObject.AddComponent<GameTimeScaleMonitor>();
+                o.gameObject.AddComponent<SaveDataDebugWindow>();
+                Inspector.Create<Text>("FPSText", o.transform, t => { t.gameObject.AddComponent<CalculateFPS>(); t.gameObject.AddComponent<FPSDrawer>(); });
+                Inspector.Create<Text>("DebugInfo", o.transform, t => t.gameObject.AddComponent<ShowDebugInfo>().Set("text", t));
+                Inspector.Create<Text>("SystemInfo", o.transform, t => t.gameObject.AddComponent<ShowSystemInfo>().Set("text", t));
+                Inspector.Create<Text>("BuildTimeStamp", o.transform, t => t.gameObject.AddComponent<BuildTimeStampDrawer>());
+            });
         }
 
-        /// <summary>The server API test scene: DataBaseTest with its connection, texts and send buttons, each button wired to its send.</summary>
-        public static DataBaseTest ServerApiTest(out Dictionary<string, Button> buttons)
+        /// <summary>A Button under the parent whose press calls the handler.</summary>
+        private static Button Button(string name, Transform parent, UnityAction handler)
         {
-            var wired = new Dictionary<string, Button>();
-            var scene = Inspector.Create<DataBaseTest>("DataBaseTest", null, d =>
+            return Inspector.Create<Button>(name, parent, b => b.onClick.AddListener(handler));
+        }
+
+        /// <summary>
+        /// The battle's debug window (a release build hides it), on the battle's objects: its button opens the menu, whose
+        /// buttons call its handlers and show the unit info overlay with its info text prefab.
+        /// </summary>
+        public static BattleDebugWindow BattleDebugMenu(BattleManager manager, Transform parent)
+        {
+            GameObject text = Inspector.Prefab<Text>("CharacterInfoText", t => t.gameObject.AddComponent<CharacterInfoText>().Set("infoText", t)).gameObject;
+            return Inspector.Create<BattleDebugWindow>("BattleDebugWindow", parent, w =>
+            {
+                var info = Inspector.Create<CharacterInfoViewer>("CharacterInfoViewer", w.transform, v => v.Set("battleManager", manager).Set("textPrefab", text));
+                Transform menu = Inspector.Create<RectTransform>("DebugMenu", w.transform);
+                menu.gameObject.SetActive(false);
+                w.Set("debugMenu", menu.gameObject).Set("feverCondition", manager.FeverCondition).Set("dropItemCreator", manager.DropItems)
+                 .Set("battleManager", manager).Set("hitPointController", manager.Get("enemyHP"));
+                Button("DebugMenuButton", w.transform, w.SwitchDebugMenu);
+                Button("FeverMax", menu, w.SetFeverGaugeMax);
+                Button("InvincibleEnemy", menu, w.SwitchInvincibleEnemy);
+                Button("InvincibleCharacter", menu, w.SwitchInvincibleCharacter);
+                Button("DropAdv", menu, w.CreateDropAdvItem);
+                Button("DropGoldBamboo", menu, w.CreateDropGoldBamboo);
+                for (int i = 0; i < 6; i++)
+                {
+                    int index = i;
+                    Button("EnemyHP" + i, menu, () => w.SetEnemyHP(index));
+                }
+                Button("FriendlyFire", menu, w.FriendlyFire);
+                Button("CharacterInfo", menu, info.ChangeVisible);
+            });
+        }
+
+        /// <summary>The server API test scene: DataBaseTest with its connection, texts and send buttons, each button named after its API and wired to its send.</summary>
+        public static DataBaseTest ServerApiTest()
+        {
+            return Inspector.Create<DataBaseTest>("DataBaseTest", null, d =>
             {
                 d.gameObject.AddComponent<ServerConnectionHandler>();
-                System.Func<string, UnityEngine.Events.UnityAction, Button> button = (name, send) =>
-                {
-                    var b = Inspector.Create<Button>(name, d.transform);
-                    b.onClick.AddListener(send);
-                    wired[name] = b;
-                    return b;
-                };
+                Func<string, UnityAction, Button> button = (name, send) => Button(name, d.transform, send);
                 d.Set("userCreateButton", button("user/create", d.SendUserCreate)).Set("userLoginButton", button("user/login", d.SendUserLogin));
                 d.Set("otherButtons", new[]
                 {
@@ -154,25 +122,95 @@ namespace LORBEVIA.Host
                     d.Set(text, Inspector.Create<Text>(text, d.transform));
                 }
             });
-            buttons = wired;
-            return scene;
         }
 
         /// <summary>
-        /// The battle's debug menu and unit info overlay, on the battle scene's objects: the window with its closed menu
-        /// and the fever, drop and HP controllers it calls, and the overlay with its info text prefab.
+        /// The sound and purchase test screen: its texts and damage text prefab, the sample data it lists, its own
+        /// "GameManager" with a SaveLoadManager and its own purchaser (Common's sleeps till the home wakes it); its
+        /// buttons, with the sounds they name.
         /// </summary>
-        public static BattleDebugWindow BattleDebugMenu(BattleManager manager, out CharacterInfoViewer info)
+        public static TestEvleraScene EvleraScene()
         {
-            GameObject text = Inspector.Prefab<Text>("CharacterInfoText", t => t.gameObject.AddComponent<CharacterInfoText>().Set("infoText", t)).gameObject;
-            info = Inspector.Create<CharacterInfoViewer>("CharacterInfoViewer", null, v => v.Set("battleManager", manager).Set("textPrefab", text));
-            return Inspector.Create<BattleDebugWindow>("BattleDebugWindow", null, w =>
+            var list = Inspector.Asset<SampleExcelDataList>("SampleExcelDataList");
+            foreach (string s in new[] { "Sample1", "Sample2" })
             {
-                var menu = Inspector.Create<RectTransform>("DebugMenu", w.transform).gameObject;
-                menu.SetActive(false);
-                w.Set("debugMenu", menu).Set("feverCondition", manager.FeverCondition).Set("dropItemCreator", manager.DropItems)
-                 .Set("battleManager", manager).Set("hitPointController", manager.Get("enemyHP"));
+                var item = Inspector.Asset<SampleExcelData>(s);
+                item.stringValue = s;
+                list.list.Add(item);
+            }
+            Inspector.Create<SaveLoadManager>("GameManager");
+            Inspector.Create<Purchaser>("Purchaser");
+            return Inspector.Create<TestEvleraScene>("TestEvleraScene", null, t =>
+            {
+                t.Set("sampleExcelDataList", list).Set("text", Inspector.Create<Text>("Text", t.transform))
+                 .Set("elapsedTimeText", Inspector.Create<Text>("ElapsedTime", t.transform)).Set("damageText", Inspector.Prefab<Text>("DamageText").gameObject);
+                Button("PlaySE", t.transform, () => t.PlaySE("se_attack,se_damage"));
+                Button("PlayLoopSE", t.transform, () => t.PlayLoopSE("se_loop"));
+                Button("StopLoopSE", t.transform, t.StopLoopSE);
+                Button("PlayBGM", t.transform, () => t.PlayBGM("bgm_title"));
+                Button("PlayBGMCross", t.transform, () => t.PlayBGMCross("bgm_battle"));
+                Button("StopBGM", t.transform, t.StopBGM);
+                Button("Pause", t.transform, t.Pause);
+                Button("UnPause", t.transform, t.UnPause);
+                Button("HightSpeed", t.transform, t.HightSpeed);
+                Button("LowSpeed", t.transform, t.LowSpeed);
+                Button("Purchase", t.transform, t.Purchase);
             });
+        }
+
+        /// <summary>The iTween sample scene: a moving cube, a rotating cube and the info text.</summary>
+        public static void TweenSamples()
+        {
+            Inspector.Create<MoveSample>("MoveCube");
+            Inspector.Create<RotateSample>("RotateCube");
+            Inspector.Create<SampleInfo>("SampleInfo");
+        }
+
+        /// <summary>A unit with one animated character, an enemy with an attack marker, and the tester's buttons, as UnitAnimationTester looks them up.</summary>
+        public static UnitAnimationTester AnimationTesterScene()
+        {
+            var unit = Inspector.Create<UnitController>("Unit");
+            Inspector.Create<Animator>("Character", unit.transform, a => a.gameObject.AddComponent<CharacterUnitAnimator>());
+            var enemy = Inspector.Create<UnitController>("Enemy");
+            var body = new GameObject("Body");
+            body.transform.SetParent(enemy.transform, false);
+            Inspector.Create<TargetMarker>("AttackMarker", body.transform);
+            var utility = Inspector.Create<BattleEventUtility>("BattleEventUtility");
+            return Inspector.Create<UnitAnimationTester>("UnitAnimationTester", null, t =>
+            {
+                t.Set("unit", unit).Set("enemy", enemy).Set("utility", utility);
+                Button("Attack", t.transform, t.Attack);
+                Button("Dead", t.transform, t.Dead);
+                Button("Win", t.transform, t.WinAnim);
+            });
+        }
+
+        /// <summary>
+        /// ParameterTest on the game's first unit (its growth and attack range come from the master data that the login
+        /// saved), with the line and text it draws on.
+        /// </summary>
+        public static ParameterTest AttackGrowth()
+        {
+            var data = Inspector.Asset<CharacterUnitData>("Unit00001");
+            data.id = data.name;
+            data.defaultAttack = 12;
+            data.maxAttack = 120;
+            return Inspector.Create<ParameterTest>("ParameterTest", null, p => p.Set("drawer", Inspector.Create<LineRenderer>("Line", p.transform))
+                .Set("atkInfoText", Inspector.Create<Text>("AtkInfo", p.transform)).Set("testData", data).Set("count", 1));
+        }
+
+        /// <summary>The setter that gives Common's stage holder the front stage 1-1 (or its back stage) before the battle loads.</summary>
+        public static DebugBattleStageSetter StageSetterScene()
+        {
+            return Inspector.Create<DebugBattleStageSetter>("DebugBattleStageSetter", null, s =>
+                s.Set("frontStageData", BattleScenes.Stage(1, 1)).Set("backStageData", BattleScenes.Stage(1, 1, true)).Set("isFrontStage", true));
+        }
+
+        /// <summary>A UI element that logs its world position, with the main camera.</summary>
+        public static void ScreenToWorldScene()
+        {
+            Inspector.Create<Camera>("Main Camera");
+            Inspector.Create<RectTransform>("Marker", null, r => { r.position = new Vector3(1, 2, 0); r.gameObject.AddComponent<ScreenToWorldCoverter>(); });
         }
     }
 }

@@ -3,6 +3,7 @@
 // scene's objects are created when SceneManager reports it loaded.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -33,6 +34,7 @@ namespace LORBEVIA.Host
             ShopScenes.Install();
             BattleScenes.Install();
             ResultScenes.Install();
+            DebugScenes.Install();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Action<Scene> build;
@@ -43,13 +45,13 @@ namespace LORBEVIA.Host
             return UnityEngine.Object.FindObjectOfType<GameStarter>();
         }
 
-        /// <summary>The boot scene: GameStarter, and the TransitionScreen it shows the loading on.</summary>
+        /// <summary>The boot scene: GameStarter with its debug menu's scene lists (the title, then the test scenes), and the TransitionScreen it shows the loading on.</summary>
         public static void BootObjects()
         {
             var screen = Inspector.Create<TransitionScreen>("TransitionScreen", null, t =>
                 t.gameObject.AddComponent<TransitionFade>().Set("image", Inspector.Create<Image>("FadeImage", t.transform)));
             BattleScenes.EyeCatch(screen);
-            Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }));
+            Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }.Concat(DebugScenes.Lists()).ToArray()));
         }
 
         /// <summary>
@@ -109,7 +111,7 @@ namespace LORBEVIA.Host
             return table;
         }
 
-        /// <summary>The "Common" scene: the singletons that the scripts look up.</summary>
+        /// <summary>The "Common" scene: the singletons that the scripts look up, and the debug overlays.</summary>
         public static void Common()
         {
             ServerConnectionHandler handler = null;
@@ -147,6 +149,7 @@ namespace LORBEVIA.Host
             Inspector.Create<MaintenanceStarter>("MaintenanceStarter", null, m => m.Set("maintenanceScene", Inspector.SceneList(TitleScenes.Maintenance)));
             ShopScenes.Common();
             BattleScenes.CommonObjects();
+            DebugScenes.Common();
         }
     }
 }

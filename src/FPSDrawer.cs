@@ -17,13 +17,13 @@ namespace LORBEVIA
 		// Called from Unity.
 		void Start()
 		{
+			calculateFPS = GetComponent<CalculateFPS>();
+			text = GetComponent<Text>();
+
 			if (Debug.isDebugBuild == false){
 				Destroy(gameObject);
 				return;
 			}
-
-			calculateFPS = GetComponent<CalculateFPS>();
-			text = GetComponent<Text>();
 		}
 
 		// Called from Unity.

@@ -48,7 +48,7 @@ namespace LORBEVIA.Tests
             return Fight(area, false, units);
         }
 
-        private static BattleManager Fight(int area, bool debugBuild, params string[] units)
+        internal static BattleManager Fight(int area, bool debugBuild, params string[] units)
         {
             NewPlayerWithUnits(debugBuild, units);
             BattleScenes.StartBattle(BattleScenes.Stage(area, 1));
@@ -284,55 +284,6 @@ namespace LORBEVIA.Tests
             Assert.True(Play(() => Active(TitleScenes.Home)));
             Assert.False(BattleConditionHolder.Instance.IsOnBattle);
             Assert.False(Save.battleSaveData.isOnBattle);
-            Assert.Empty(HostPlayer.Exceptions);
-        }
-
-        [Fact]
-        public void Debug_menu_fills_fever_makes_sides_invincible_drops_sets_enemy_hp_and_turns_the_enemy_on_the_units()
-        {
-            var manager = Fight(2, true, "Unit00001", "Unit00002");
-            var window = DebugScenes.BattleDebugMenu(manager, out var info);
-            HostPlayer.Step();
-            Assert.False(info.gameObject.activeSelf);
-            info.ChangeVisible();
-            HostPlayer.Step();
-            var texts = info.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-            Assert.Equal(manager.Characters.Where(c => c.gameObject.activeSelf).Select(c => c.UnitParam.CharacterName + "\nATK:" + c.UnitParam.Attack), texts.Where(t => t != ""));
-
-            window.SwitchDebugMenu();
-            Assert.True(PauseManager.Instance.IsPause());
-            window.SwitchDebugMenu();
-            Assert.False(PauseManager.Instance.IsPause());
-            window.SetFeverGaugeMax();
-            Assert.Equal(200, manager.FeverCondition.CurrentPoint);
-
-            // Both sides invincible: the units' hits leave the enemy's HP, the enemy's attacks leave the units standing.
-            window.SwitchInvincibleEnemy();
-            window.SwitchInvincibleCharacter();
-            int hp = manager.EnemyHP, tickets = Tickets.TemporaryNormalTicketsCount;
-            var random = manager.EventCreator.EnemyRandom.RandomState;
-            Assert.True(Play(() => Tickets.TemporaryNormalTicketsCount >= tickets + 3 && !manager.EventCreator.EnemyRandom.RandomState.Equals(random)));
-            Assert.Equal(hp, manager.EnemyHP);
-            Assert.DoesNotContain(manager.Characters, c => c.CurrentState == UnitController.UnitState.Dead && c.gameObject.activeSelf);
-            window.SwitchInvincibleEnemy();
-            Assert.True(Play(() => manager.EnemyHP < hp));
-
-            var drops = manager.DropItems;
-            int icons = drops.AdvCreator.AdvIcons.Length, gold = drops.GoldBambooCreator.DroppedCount;
-            window.CreateDropAdvItem();
-            window.CreateDropGoldBamboo();
-            Assert.Equal(icons + 1, drops.AdvCreator.AdvIcons.Length);
-            Assert.True(drops.GoldBambooCreator.DroppedCount > gold);
-            window.SetEnemyHP(2);
-            Assert.Equal(490, manager.EnemyHP);    // 49% of 1000
-
-            window.FriendlyFire();
-            HostPlayer.Step();
-            Assert.DoesNotContain(manager.Characters, c => c.CurrentState == UnitController.UnitState.Dead && c.gameObject.activeSelf);
-            window.SwitchInvincibleCharacter();
-            window.FriendlyFire();
-            Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Lose));
-            Assert.Equal(490, manager.EnemyHP);
             Assert.Empty(HostPlayer.Exceptions);
         }
     }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using LORBEVIA.Host;
 using UnityEngine;
@@ -15,13 +14,9 @@ namespace LORBEVIA.Tests
         public void Each_send_button_reaches_the_server_and_logs_the_answer_for_a_user_created_there()
         {
             var server = Instance;
-            Scenes.Boot(TestData.NewFolder(), debugBuild: true);
-            HostPlayer.Step();
-            HostPlayer.Click("ゲーム開始");
-            HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
-            Dictionary<string, Button> buttons;
-            var scene = DebugScenes.ServerApiTest(out buttons);
-            HostPlayer.Step();
+            DebugToolTests.Jump(DebugScenes.ServerApi);
+            var scene = Find<DataBaseTest>();
+            var buttons = scene.GetComponentsInChildren<Button>().ToDictionary(b => b.name);
             Assert.False(buttons["user/login"].interactable);
 
             foreach (var pair in buttons)
@@ -31,7 +26,7 @@ namespace LORBEVIA.Tests
                     Assert.True(HostPlayer.RunUntil(() => pair.Value.interactable, 600), pair.Key + " stays off");
                 }
                 int logged = Debug.Lines.Count;
-                pair.Value.onClick.Invoke();
+                Assert.True(HostPlayer.Press(pair.Key));
                 string done = "OnCompleteSend" + string.Concat(pair.Key.Split('/', '_').Select(w => char.ToUpper(w[0]) + w.Substring(1)));
                 Assert.True(HostPlayer.RunUntil(() => Debug.Lines.Skip(logged).Contains(done), 600), done + " not logged");
                 if (pair.Key == "user/create")
