@@ -1,6 +1,7 @@
 // The start command: plays the boot scene from GameStarter, as Unity's player would, until the title scene is
-// active; prints the log. Arguments: [--debug] [--data DIR] [--tap]. --tap then plays the player's part at the title: a
-// tap, and agreeing to the terms of service when they are asked. UNITY_HOST_MAP points the game at a server here.
+// active; prints the log. Arguments: [--debug] [--data DIR] [--tap]. --tap then plays the player's part at the title: it
+// presses the title's Button, and the terms' agree Button when they are asked. Before it exits, the app is paused as
+// a device pauses a closed app, so the game saves. UNITY_HOST_MAP points the game at a server here.
 using System;
 using System.IO;
 using UnityEngine;
@@ -30,14 +31,21 @@ namespace LORBEVIA.Host
             Debug.Log(started ? "Title scene active: " + SceneManager.GetActiveScene().name : "The title scene did not become active.");
             if (started && Array.IndexOf(args, "--tap") >= 0)
             {
-                UnityEngine.Object.FindObjectOfType<TitleSequencer>().GoToNextSequence();
+                started = HostPlayer.Press(TitleScenes.TitleButton);
                 HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Title || UnityEngine.Object.FindObjectOfType<TermsOfServiceDialog>() != null, 60 * 60);
                 var terms = UnityEngine.Object.FindObjectOfType<TermsOfServiceDialog>();
-                if (terms != null) terms.Agree();
-                started = HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Title && !SceneSequencer.Instance.IsLoading, 60 * 60);
+                if (terms != null)
+                {
+                    HostPlayer.Step();
+                    Debug.Log("Terms of service: " + terms.GetComponentInChildren<UnityEngine.UI.Text>().text);
+                    started &= HostPlayer.Press(TitleScenes.AgreeButton);
+                }
+                started &= HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Title && !SceneSequencer.Instance.IsLoading, 60 * 60);
                 Debug.Log("User " + GameData.Instance.GetSaveLoadManager().GetSaveData.serverDataUser.user_id + ", logged in: "
                     + !string.IsNullOrEmpty(UserDataHolder.Instance.ServerDataAccessToken) + ", scene: " + SceneManager.GetActiveScene().name);
             }
+            // The app is closed as on a device: it goes to the background first, and the game saves.
+            HostPlayer.Pause(true);
             return started && HostPlayer.Exceptions.Count == 0 ? 0 : 1;
         }
     }

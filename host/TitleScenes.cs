@@ -1,5 +1,5 @@
 // The host's part of the title scenes: the title ("Title"), the terms-of-service dialog scene and the
-// maintenance scene, with what their scripts look up.
+// maintenance scene, with what their scripts look up and the Buttons the player presses there.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,13 +12,20 @@ namespace LORBEVIA.Host
         public const string Home = "Home";
         public const string Tutorial = "TutorialBattle";
         public const string Battle = "Battle";
+        public const string TitleButton = "TitleButton";
+        public const string AgreeButton = "AgreeButton";
+        public const string RetryButton = "RetryButton";
 
         /// <summary>Installs the builders of the title, terms-of-service and maintenance scenes.</summary>
         public static void Install()
         {
             Scenes.Builders[Scenes.Title] = s => Title();
             Scenes.Builders[TermsOfService] = s => TermsDialog();
-            Scenes.Builders[Maintenance] = s => Inspector.Create<MaintenanceSequencer>("MaintenanceSequencer", null, m => m.gameObject.AddComponent<ServerConnectionHandler>());
+            Scenes.Builders[Maintenance] = s => Inspector.Create<MaintenanceSequencer>("MaintenanceSequencer", null, m =>
+            {
+                m.gameObject.AddComponent<ServerConnectionHandler>();
+                Inspector.Create<Button>(RetryButton, m.transform, b => b.onClick.AddListener(m.OnClick));
+            });
         }
 
         private static SimpleSceneLoader Loader(string name, Transform parent, SceneList list = null, string scene = null)
@@ -35,6 +42,11 @@ namespace LORBEVIA.Host
                 t.Set("firstSceneLoader", Loader("FirstLoader", t.transform, Inspector.SceneList(Tutorial)));
                 t.Set("termsOfServiceDialogLoader", Loader("TermsLoader", t.transform, null, TermsOfService));
                 t.Set("resumeBattleSequencer", Inspector.Create<ResumeBattleSequencer>("ResumeBattleSequencer", t.transform, r => r.Set("battleScene", Inspector.SceneList(Battle))));
+                t.Set("firstBootSE", Inspector.Create<SimpleSoundPlayer>("FirstBootVoice", t.transform, p => p.Set("fileName", "v_first_boot")));
+                Inspector.Create<Text>("VersionText", t.transform, x => x.gameObject.AddComponent<VersionTextSetter>());
+                Inspector.Create<Text>("UserIDText", t.transform, x => x.gameObject.AddComponent<UserIDTextSetter>());
+                // The full-screen Button: a tap anywhere on the title goes on.
+                Inspector.Create<Button>(TitleButton, t.transform, b => b.onClick.AddListener(t.GoToNextSequence));
             });
         }
 
@@ -44,6 +56,7 @@ namespace LORBEVIA.Host
             {
                 d.gameObject.AddComponent<ServerConnectionHandler>();
                 d.Set("msgText", Inspector.Create<Text>("Message", d.transform));
+                Inspector.Create<Button>(AgreeButton, d.transform, b => b.onClick.AddListener(d.Agree));
                 // The scene closes itself when the sequence ends, as the inspector wires it.
                 d.onScequenceProcFinished.AddListener(d.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
             });

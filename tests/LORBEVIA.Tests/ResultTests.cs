@@ -143,7 +143,7 @@ namespace LORBEVIA.Tests
         {
             Scenes.Boot(dir);
             Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
-            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.Press(TitleScenes.TitleButton));
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
             Assert.Equal("中断したバトルがあります。再開しますか？", ((Text)Dialog().Get("body")).text);
         }
@@ -184,7 +184,7 @@ namespace LORBEVIA.Tests
             Restart(dir);
             ClickDialog(0);
             Assert.False(Save.battleSaveData.isOnBattle);
-            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.Press(TitleScenes.TitleButton));
             Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home), 3600));
             Assert.Empty(HostPlayer.Exceptions);
         }

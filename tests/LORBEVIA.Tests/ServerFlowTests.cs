@@ -2,6 +2,7 @@ using System.Linq;
 using LORBEVIA.Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using static LORBEVIA.Tests.TestServer;
 
@@ -11,7 +12,7 @@ namespace LORBEVIA.Tests
     {
 
         [Fact]
-        public void New_player_agrees_is_created_and_logs_in_then_a_second_start_logs_the_same_player_in()
+        public void New_player_agrees_is_created_and_logs_in_then_a_second_start_logs_the_same_player_in_without_the_terms()
         {
             var server = Instance;
             string dir = NewPlayer();
@@ -23,9 +24,14 @@ namespace LORBEVIA.Tests
             Assert.True(UserDataHolder.Instance.IsAgreeTermsOfServics);
             Assert.NotEmpty(Save.serverDataMasterUnits);
             int players = server.Players.Count;
+            HostPlayer.Pause(true);    // the app is closed
 
             Scenes.Boot(dir);
             Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
+            Assert.Equal("UserID " + id, GameObject.Find("UserIDText").GetComponent<Text>().text);
+            Assert.True(HostPlayer.Press(TitleScenes.TitleButton));
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Tutorial), 3600));
+            Assert.False(SceneManager.GetSceneByName(TitleScenes.TermsOfService).isLoaded);
             Assert.Equal(id, Save.serverDataUser.user_id);
             Assert.Equal(server.FindPlayer(id).AccessToken, UserDataHolder.Instance.ServerDataAccessToken);
             Assert.Equal(players, server.Players.Count);
@@ -38,11 +44,11 @@ namespace LORBEVIA.Tests
             var _ = Instance;
             Scenes.Boot(TestData.NewFolder());
             HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
-            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.Press(TitleScenes.TitleButton));
             HostPlayer.RunUntil(() => Find<TermsOfServiceDialog>() != null, 3600);
 
             PointAt(1);    // nothing listens there: the request fails on the network
-            Find<TermsOfServiceDialog>().Agree();
+            Assert.True(HostPlayer.Press(TitleScenes.AgreeButton));
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
             Assert.Empty(Save.serverDataUser.user_id);
 
@@ -83,15 +89,18 @@ namespace LORBEVIA.Tests
             server.Maintenance = true;
             Scenes.Boot(dir);
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
+            Assert.Equal(("メンテナンス", "ただいまメンテナンス中です。\nしばらくしてからお試しください。"), DialogText());
             ClickDialog(0);
             Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Maintenance), 3600));
 
-            Find<MaintenanceSequencer>().OnClick();
+            Assert.True(HostPlayer.Press(TitleScenes.RetryButton));
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
+            Assert.Equal(("メンテナンス", "ただいまメンテナンス中です。\nしばらくしてからお試しください。"), DialogText());
             Assert.True(Active(TitleScenes.Maintenance));
+            ClickDialog(0);
 
             server.Maintenance = false;
-            Find<MaintenanceSequencer>().OnClick();
+            Assert.True(HostPlayer.Press(TitleScenes.RetryButton));
             Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
             Assert.False(string.IsNullOrEmpty(UserDataHolder.Instance.ServerDataAccessToken));
         }

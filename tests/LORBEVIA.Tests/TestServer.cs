@@ -58,6 +58,12 @@ namespace LORBEVIA.Tests
             return sequencer != null && sequencer.IsLoading ? null : UnityEngine.Object.FindObjectsOfType<CommonDialogSetter>().LastOrDefault();
         }
 
+        /// <summary>The newest dialog's header and body texts.</summary>
+        public static (string, string) DialogText()
+        {
+            return (((UnityEngine.UI.Text)Dialog().Get("header")).text, ((UnityEngine.UI.Text)Dialog().Get("body")).text);
+        }
+
         /// <summary>Presses the newest dialog's button of this index.</summary>
         public static void ClickDialog(int index)
         {
@@ -77,9 +83,9 @@ namespace LORBEVIA.Tests
                 HostPlayer.Click("ゲーム開始");
             }
             HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
-            Find<TitleSequencer>().GoToNextSequence();
+            Xunit.Assert.True(HostPlayer.Press(TitleScenes.TitleButton));
             HostPlayer.RunUntil(() => Find<TermsOfServiceDialog>() != null, 3600);
-            Find<TermsOfServiceDialog>().Agree();
+            Xunit.Assert.True(HostPlayer.Press(TitleScenes.AgreeButton));
             HostPlayer.RunUntil(() => Active(TitleScenes.Tutorial), 3600);
             return dir;
         }
