@@ -50,7 +50,7 @@ namespace LORBEVIA.Tests
             var se = TestData.Channel(SEPlayer.Instance, "SEPlayerAudioSource_0");
             var voice = TestData.Channel(SEPlayer.Instance, "SEPlayerAudioSource_1");
             Assert.Equal("se001", se.oneShots.Single().name);
-            Assert.StartsWith("sample00", voice.oneShots.Single().name);
+            Assert.StartsWith("sample00", voice.oneShots.Last().name);    // after the title's first-boot voice
             Assert.Equal(0.3f * 0.8f, se.volume, 4);
             Assert.Equal(0.4f, voice.volume, 4);
             Assert.Equal("option", BGMPlayer.Instance.CurrentClipName);

@@ -95,7 +95,7 @@ namespace LORBEVIA.Tests
             sound.PlayOneShot("door");
             Inspector.Create<RandomSoundPlayer>("Random", null, p => p.Set("fileName", new[] { "v05" }).Set("soundTag", SEPlayer.Tag.Voice)).Play();
             Assert.Equal(new[] { "se010", "se001" }, TestData.Channel(SEPlayer.Instance, "SEPlayerAudioSource_0").oneShots.Select(c => c.name));
-            Assert.Equal(new[] { "se010", "v05" }, TestData.Channel(SEPlayer.Instance, "SEPlayerAudioSource_1").oneShots.Select(c => c.name));
+            Assert.Equal(new[] { "v_first_boot", "se010", "v05" }, TestData.Channel(SEPlayer.Instance, "SEPlayerAudioSource_1").oneShots.Select(c => c.name));    // after the title's first-boot voice
             Assert.True(SEPlayer.Instance.IsPlaying("door"));
         }
     }
