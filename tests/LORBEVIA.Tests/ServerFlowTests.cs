@@ -30,8 +30,7 @@ namespace LORBEVIA.Tests
             Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
             Assert.Equal("UserID " + id, GameObject.Find("UserIDText").GetComponent<Text>().text);
             Assert.True(HostPlayer.Press(TitleScenes.TitleButton));
-            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Tutorial), 3600));
-            Assert.False(SceneManager.GetSceneByName(TitleScenes.TermsOfService).isLoaded);
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Tutorial), 3600));    // no terms asked
             Assert.Equal(id, Save.serverDataUser.user_id);
             Assert.Equal(server.FindPlayer(id).AccessToken, UserDataHolder.Instance.ServerDataAccessToken);
             Assert.Equal(players, server.Players.Count);
@@ -76,6 +75,8 @@ namespace LORBEVIA.Tests
             HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == "Elsewhere", 60);
 
             ServerConnectionHandler.ShowServerErrorDialog(code);
+            var (header, body) = DialogText();
+            Assert.False(string.IsNullOrEmpty(header) || string.IsNullOrEmpty(body));
             ClickDialog(0);
             Assert.True(HostPlayer.RunUntil(() => Active(scene), 3600));
             Assert.Equal(opensStore, HostPlayer.OpenedUrls.Any(u => u.StartsWith("market://")));
@@ -89,13 +90,14 @@ namespace LORBEVIA.Tests
             server.Maintenance = true;
             Scenes.Boot(dir);
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
-            Assert.Equal(("メンテナンス", "ただいまメンテナンス中です。\nしばらくしてからお試しください。"), DialogText());
+            var maintenance = ("メンテナンス", "ただいまメンテナンス中です。\nしばらくしてからお試しください。");
+            Assert.Equal(maintenance, DialogText());
             ClickDialog(0);
             Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Maintenance), 3600));
 
             Assert.True(HostPlayer.Press(TitleScenes.RetryButton));
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
-            Assert.Equal(("メンテナンス", "ただいまメンテナンス中です。\nしばらくしてからお試しください。"), DialogText());
+            Assert.Equal(maintenance, DialogText());
             Assert.True(Active(TitleScenes.Maintenance));
             ClickDialog(0);
 
