@@ -1,6 +1,6 @@
 // The host's part of the special-mode download, the expansion-file check, the ending and the support links:
-// the decryption settings in Resources, the device's first scene (ObbDownloader), the ending scene, and the
-// objects of the help pages that open links.
+// the decryption settings in Resources, the device's first scene (ObbDownloader), the ending scene (its animation
+// reserves the end dialog, its Timeline leads home), and the objects of the help pages that open links.
 using UnityEngine;
 
 namespace LORBEVIA.Host
@@ -14,7 +14,16 @@ namespace LORBEVIA.Host
         {
             Resources.Register("AESConfig", Inspector.Asset<AESConfig>("AESConfig"));
             Scenes.Builders[Obb] = s => Inspector.Create<ObbDownloader>("ObbDownloader");
-            Scenes.Builders[Ending] = s => Inspector.Create<EndingManager>("EndingManager");
+            Scenes.Builders[Ending] = s => EndingScene();
+        }
+
+        /// <summary>The ending: its animation reserves the end dialog (shown on the next fade-in); its Timeline then leads home.</summary>
+        public static EndingManager EndingScene()
+        {
+            var loader = Inspector.Create<TimelineSceneLoader>("TimelineSceneLoader", null, l => l.Set("sceneList", Inspector.SceneList(TitleScenes.Home)));
+            GachaScenes.Timeline("EndingTimeline", true, 3, loader);
+            return Inspector.Create<EndingManager>("EndingManager", null, e =>
+                GachaScenes.Animate(e.gameObject, ("Ending", 3f, null, false, new[] { (1f, "ReserveEndDialog") })));
         }
 
         /// <summary>A scene's BGM: the normal track, or in special mode the special one (a downloaded bundle's), from Start.</summary>

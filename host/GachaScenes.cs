@@ -1,9 +1,13 @@
 // The host's part of the gacha scenes: the gacha screen ("Gacha": the free, paid and service draws, the ticket
-// counts, the daily service timer and the odds), the production scenes that GachaSceneSelector picks by the
-// best rarity (their timeline leads to the result list), and the result list ("GachaResult").
+// counts, the daily service timer, the odds, and the shortage dialogs that offer the shop), the production scenes
+// that GachaSceneSelector picks by the best rarity (eggs for one draw, SazaeGachaManager's units for ten; their
+// Timeline leads on), the unit productions ("GachaResultProduct": GachaResultManager adds "GachaUnitProduct" for each
+// drawn unit) and the result list ("GachaResult", its lines open the unit's detail; Back returns to the gacha).
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Playables;
 using UnityEngine.UI;
 
 namespace LORBEVIA.Host
@@ -14,6 +18,9 @@ namespace LORBEVIA.Host
         public const string Result = "GachaResult";
         /// <summary>The production when no unit was drawn (no table for the best rarity).</summary>
         public const string Normal = "GachaNormal";
+        public const string Products = "GachaResultProduct";
+        public const string UnitProduct = "GachaUnitProduct";
+        public const string ResumeShortageMsg = "GachaShortageResumeMsg";
         /// <summary>The gold of one paid draw, as GachaManager.PaidTicketConsumeCount.</summary>
         public const int PaidGold = 300;
         private static readonly string[] PositionNames = { "後衛", "真ん中", "前衛" };
@@ -28,12 +35,32 @@ namespace LORBEVIA.Host
         {
             Scenes.Builders[Gacha] = s => Lottery();
             Scenes.Builders[Result] = s => ResultList();
-            Scenes.Builders[Normal] = s => ProductionTimeline();
+            Scenes.Builders[Normal] = s => Timeline("GachaTimeline", true, 1, ProductionLoader());
+            Scenes.Builders[Products] = s => ResultProducts();
+            Scenes.Builders[UnitProduct] = s => UnitProductScene();
             for (int r = 1; r <= PositionNames.Length; r++)
             {
-                Scenes.Builders[Production(r, false)] = s => ProductionTimeline();
-                Scenes.Builders[Production(r, true)] = s => ProductionTimeline();
+                Scenes.Builders[Production(r, false)] = s => Eggs();
+                Scenes.Builders[Production(r, true)] = s => Sazae();
             }
+        }
+
+        /// <summary>A director, on a new object, whose Timeline runs the given length and at its end starts the target's control clip.</summary>
+        public static PlayableDirector Timeline(string name, bool playOnAwake, double length, Component target, Transform parent = null)
+        {
+            return Inspector.Create<PlayableDirector>(name, parent, d =>
+            {
+                d.playOnAwake = playOnAwake;
+                d.Timeline(name, 0, (length, 0.1, target.gameObject));
+            });
+        }
+
+        /// <summary>An animator on the object, playing these states (name, length, next state or null, looping, events).</summary>
+        public static Animator Animate(GameObject go, params (string state, float length, string next, bool loop, (float time, string function)[] events)[] states)
+        {
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = Inspector.Controller(go.name, states);
+            return animator;
         }
 
         private static Button NewButton(string name, UnityAction onClick, Transform parent = null)
@@ -69,17 +96,27 @@ namespace LORBEVIA.Host
         public static GachaManager Lottery()
         {
             Inspector.Create<GachaResultHolder>("GachaResultHolder");
+            Inspector.Create<GlobalMenu>("GlobalMenu");
             CharacterPositionDataList positions = BattleScenes.Positions();
             var selector = Inspector.Create<GachaSceneSelector>("GachaSceneSelector", null, s => s
                 .Set("normalScene", Inspector.SceneList(Normal))
                 .Set("rarityTable", positions.list.Select(p => new GachaSceneSelector.RarityTable {
                     position = p, tableOnce = Director(Production(p.rarity, false)),
                     tableTenth = Director(Production(p.rarity, true)), tableHundred = Director(Production(p.rarity, true)) }).ToArray()));
+            var shop = Inspector.Create<SimpleSceneLoader>("ShopLoader", null, l => l.Set("sceneName", ShopScenes.Shop));
+            var goldShortage = Inspector.Create<CommonDialogCreator>("GoldShortageDialog", null, c =>
+            {
+                c.Set("bodyID", "ShopDialogMsg");
+                c.onLeftButtonClicked.AddListener(shop.AddScene);
+            });
+            var resumeShortage = Inspector.Create<MessageDialogCreator>("ResumeShortageDialog", null, c => c.Set("bodyID", ResumeShortageMsg));
             var manager = Inspector.Create<GachaManager>("GachaManager", null, m =>
             {
                 m.gameObject.AddComponent<ServerConnectionHandler>();
                 m.Set("adEyeCatchManager", EyeCatch(m.transform));
                 m.onLotteryFinished.AddListener(selector.LoadGachaScene);
+                m.onShortageResume.AddListener(resumeShortage.CreateDialog);
+                m.onShortageGold.AddListener(goldShortage.CreateDialog);
             });
             NewButton("FreeGachaButton", manager.CreateFreeGachaDialog);
             var paid = Inspector.Create<GachaConnector>("PaidGacha", null, c => c.Set("gachaManager", manager).Set("lotteryCount", 1));
@@ -87,6 +124,7 @@ namespace LORBEVIA.Host
             {
                 c.Set("isPaidTickets", true);
                 c.onTicketsEnough.AddListener(paid.CreatePaidGachaMsg);
+                c.onTicketsShortage.AddListener(goldShortage.CreateDialog);
             });
             NewButton("PaidGachaButton", () => paidChecker.CheckTickets(PaidGold));
             var service = Inspector.Create<GachaConnector>("ServiceGacha", null, c => c.Set("gachaManager", manager));
@@ -108,11 +146,95 @@ namespace LORBEVIA.Host
             return manager;
         }
 
-        /// <summary>A production scene: its timeline ends by calling the loader (OnControlTimeStart), to the result list.</summary>
-        public static GachaTimelineSceneLoader ProductionTimeline()
+        /// <summary>The loader that ends a production: to the unit productions, or when no unit was drawn to the result list.</summary>
+        private static GachaTimelineSceneLoader ProductionLoader()
         {
-            return Inspector.Create<GachaTimelineSceneLoader>("GachaTimeline", null, l => l
-                .Set("sceneList", Inspector.SceneList(Result)).Set("resultScene", Inspector.SceneList(Result)));
+            return Inspector.Create<GachaTimelineSceneLoader>("GachaTimelineSceneLoader", null, l => l
+                .Set("sceneList", Inspector.SceneList(Products)).Set("resultScene", Inspector.SceneList(Result)));
+        }
+
+        /// <summary>One draw's production: an egg of the drawn rarity; its Timeline fades out (GachaFadeSceneLoader), whose Timeline loads on.</summary>
+        public static GachaEggHolder Eggs()
+        {
+            var fade = Timeline("FadeOut", false, 0.5, ProductionLoader());
+            var fader = Inspector.Create<GachaFadeSceneLoader>("GachaFadeSceneLoader", null, f => f.Set("director", fade));
+            Timeline("GachaTimeline", true, 1.5, fader);
+            return Inspector.Create<GachaEggHolder>("GachaEggHolder", null, h =>
+            {
+                h.Set("eggData", BattleScenes.Positions().list.Select(p => new GachaEggHolder.EggData { position = p, sprite = Resources.Load<Sprite>("Sprites/Gacha/Egg" + p.rarity) }).ToArray());
+                Inspector.Create<GachaProductChanger>("Egg", h.transform, e => e.gameObject.AddComponent<SpriteRenderer>());
+            });
+        }
+
+        /// <summary>A movement that a unit enters or passes through by; its animation's end tells GachaUnitEventReciver.</summary>
+        private static GameObject Movement(string name)
+        {
+            return Inspector.Prefab<GachaUnitEventReciver>(name, r => Animate(r.gameObject, (name, 0.5f, null, false, new[] { (0.5f, "OnAnimationFinished") }))).gameObject;
+        }
+
+        /// <summary>
+        /// Ten draws' production: SazaeGachaManager's intro animation starts the units (StartAnimation); each comes in
+        /// (a miss passes through), and once all are in its director's Timeline loads on. Skip jumps to that Timeline.
+        /// </summary>
+        public static SazaeGachaManager Sazae()
+        {
+            CharacterPositionDataList positions = BattleScenes.Positions();
+            var loader = ProductionLoader();
+            return Inspector.Create<SazaeGachaManager>("SazaeGachaManager", null, m =>
+            {
+                Animator animator = Animate(m.gameObject, ("Start", 1f, "Default", false, new[] { (1f, "StartAnimation") }),
+                    ("Default", 1f, null, true, null), ("Shake", 0.3f, "Default", false, null));
+                m.Set("positionList", positions).Set("gachaAnimator", animator).Set("director", Timeline("GachaTimeline", false, 0.5, loader, m.transform))
+                 .Set("gachaUnits", positions.list.Select(p => new SazaeGachaManager.GachaUnit { position = p,
+                     prefab = Inspector.Prefab<SpriteRenderer>("GachaUnit" + p.rarity).gameObject }).ToArray())
+                 .Set("replaceTable", positions.list.Select(p => new SazaeGachaManager.RarityProbability { position = p, probability = 1 }).ToArray())
+                 .Set("unitParent", Inspector.Create<RectTransform>("Units", m.transform)).Set("leftCounter", Inspector.Create<Text>("LeftCount", m.transform))
+                 .Set("enterMovementPrefab", Movement("Enter")).Set("throughMovementPrefab", Movement("Through")).Set("onGetUnitSE", "gacha_get");
+                NewButton("Skip", m.Skip, m.transform);
+            });
+        }
+
+        /// <summary>The unit productions: GachaResultManager adds one unit's scene after another, then goes on to the result list.</summary>
+        public static GachaResultManager ResultProducts()
+        {
+            return Inspector.Create<GachaResultManager>("GachaResultManager", null, m =>
+            {
+                m.Set("gachaResultProductSceneName", "Assets/Scenes/" + UnitProduct + ".unity").Set("backSceneList", Inspector.SceneList(Result));
+                NewButton("SkipAll", m.SkipAll, m.transform);
+            });
+        }
+
+        /// <summary>The unit's detail window (the collection's and the gacha's), hidden until a unit is shown.</summary>
+        public static CollectionUnitDetail UnitDetail()
+        {
+            var detail = Inspector.Create<CollectionUnitDetail>("CollectionUnitDetail", null, d =>
+            {
+                foreach (string field in new[] { "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText" })
+                    d.Set(field, Inspector.Create<Text>(field, d.transform));
+                d.Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", BattleScenes.Positions());
+                NewButton("CloseDetail", () => d.gameObject.SetActive(false), d.transform);
+            });
+            detail.gameObject.SetActive(false);
+            return detail;
+        }
+
+        /// <summary>One drawn unit's production: its detail, logo and background; its Timeline plays the SE, and at its end the scene removes itself.</summary>
+        public static GachaResultProductManager UnitProductScene()
+        {
+            CharacterPositionDataList positions = BattleScenes.Positions();
+            var sound = Inspector.Create<TimelinePlayablePlaySE>("SE");
+            return Inspector.Create<GachaResultProductManager>("GachaResultProductManager", null, m =>
+            {
+                var loader = m.gameObject.AddComponent<SimpleSceneLoader>();
+                m.Set("unitDetail", UnitDetail()).Set("playableDirector", Timeline("ProductTimeline", false, 2, sound, m.transform))
+                 .Set("logoImage", Inspector.Create<Image>("Logo", m.transform)).Set("backgroundParent", Inspector.Create<RectTransform>("Background", m.transform))
+                 .Set("gachaResultData", positions.list.Select(p => new GachaResultProductManager.GachaResultData { position = p,
+                     logo = Resources.Load<Sprite>("Sprites/Gacha/Logo" + p.rarity), prefab = Inspector.Prefab<Image>("Background" + p.rarity).gameObject }).ToArray())
+                 .Set("positionList", positions).Set("soundPlayer", sound).Set("normalSE", "gacha_normal").Set("rareSE", "gacha_rare")
+                 .Set("rareSoundPosition", positions.list.Last());
+                m.endEvent.AddListener(loader.RemoveCurrentScene);
+                NewButton("Skip", m.Skip, m.transform);
+            });
         }
 
         /// <summary>The result list: the drawn units by position, and the refunds of duplicates.</summary>
@@ -125,9 +247,12 @@ namespace LORBEVIA.Host
                 var level = Inspector.Create<RectTransform>("LevelDetail", d.transform);
                 d.Set("levelDeailParent", level.gameObject).Set("nameText", Inspector.Create<Text>("Name", d.transform)).Set("newText", Inspector.Create<Text>("New", d.transform))
                  .Set("levelFromText", Inspector.Create<Text>("From", level)).Set("levelToText", Inspector.Create<Text>("To", level));
+                d.gameObject.AddComponent<Button>().onClick.AddListener(d.OnClick);
             });
+            var back = Inspector.Create<SimpleSceneLoader>("BackLoader", null, l => l.Set("sceneList", Inspector.SceneList(Gacha)));
+            NewButton("Back", back.LoadSceneList);
             return Inspector.Create<GachaResultListView>("GachaResultListView", null, v => v
-                .Set("contentsParent", Inspector.Create<RectTransform>("Contents", v.transform))
+                .Set("unitDetail", UnitDetail()).Set("contentsParent", Inspector.Create<RectTransform>("Contents", v.transform))
                 .Set("positionPrefab", Inspector.Prefab<RectTransform>("PositionHeader", p => Inspector.Create<Image>("Header", p.transform)).gameObject)
                 .Set("detailPrefab", detail.gameObject)
                 .Set("positionsOrder", positions.list.AsEnumerable().Reverse().ToArray())

@@ -111,10 +111,7 @@ namespace LORBEVIA.Host
         {
             var units = BattleScenes.Units();
             var positions = BattleScenes.Positions();
-            var detail = Inspector.Create<CollectionUnitDetail>("CollectionUnitDetail", null, d =>
-                Texts(d, "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText")
-                    .Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", positions));
-            detail.gameObject.SetActive(false);
+            var detail = GachaScenes.UnitDetail();
             var viewer = Inspector.Create<CollectionViewer>("CollectionViewer", null, v =>
                 Texts(v, "unitCounterCurrent", "unitCounterMax", "totalAtkView").Set("unitList", units).Set("positionList", positions)
                     .Set("unitDetail", detail).Set("unitIconParent", Inspector.Create<RectTransform>("Grid", v.transform)).Set("lockedPrefab", UnitButton("LockedUnit"))

@@ -54,7 +54,8 @@ namespace LORBEVIA.Host
 
         /// <summary>
         /// A dialog prefab: the setter with its header and body texts, and its buttons "DialogButton0", "DialogButton1"
-        /// (one for a single dialog): a press is the setter's OnClicked(index), and the dialog closes.
+        /// (one for a single dialog): a press is the setter's OnClicked(index), and the dialog closes. Of two, the first
+        /// cancels: it passes -1 (as CommonDialogCreator and ResultViewProcessor tell a cancel by idx &lt; 0).
         /// </summary>
         public static GameObject DialogPrefab<T>(string name, Action<T> setup = null, int buttons = 2) where T : CommonDialogSetter
         {
@@ -63,7 +64,7 @@ namespace LORBEVIA.Host
                 d.Set("header", Inspector.Create<Text>("Header", d.transform)).Set("body", Inspector.Create<Text>("Body", d.transform));
                 for (int i = 0; i < buttons; i++)
                 {
-                    int index = i;
+                    int index = buttons > 1 && i == 0 ? -1 : i;
                     Inspector.Create<Button>("DialogButton" + i, d.transform, b => b.onClick.AddListener(() => { d.OnClicked(index); d.DestroySelf(); }));
                 }
                 if (setup != null) setup(d);

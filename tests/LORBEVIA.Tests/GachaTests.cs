@@ -4,7 +4,9 @@ using System.Reflection;
 using LORBEVIA.Host;
 using LORBEVIA.Server;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static LORBEVIA.Tests.BattleTests;
 using Xunit;
 using static LORBEVIA.ServerDataBaseFormat;
 using static LORBEVIA.Tests.TestServer;
@@ -24,21 +26,34 @@ namespace LORBEVIA.Tests
 
         private static void Press(string button)
         {
-            GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+            Assert.True(HostPlayer.Press(button));
             HostPlayer.Step();
         }
 
         private static string Text(object owner, string field) { return ((Text)owner.Get(field)).text; }
 
-        /// <summary>Runs until the production scene that GachaSceneSelector picked is up; its timeline loader.</summary>
-        private static GachaTimelineSceneLoader Production()
+        /// <summary>Runs the draw's production (the scene GachaSceneSelector picked) by the frames until the result list is up.</summary>
+        private static string ProductionToResultList()
         {
-            Assert.True(HostPlayer.RunUntil(() => Find<GachaTimelineSceneLoader>() != null && Dialog() == null && !SceneSequencer.Instance.IsLoading, 3600));
-            return Find<GachaTimelineSceneLoader>();
+            string production = null;
+            Assert.True(HostPlayer.RunUntil(() =>
+            {
+                string scene = SceneManager.GetActiveScene().name;
+                if (scene.StartsWith("GachaRare") || scene == GachaScenes.Normal) production = scene;
+                return Active(GachaScenes.Result);
+            }, 60 * 120));
+            HostPlayer.Step(2);
+            return production;
+        }
+
+        private static void Back()
+        {
+            Press("Back");
+            Assert.True(HostPlayer.RunUntil(() => Active(GachaScenes.Gacha), 3600));
         }
 
         [Fact]
-        public void Free_draw_spends_resume_tickets_saves_the_lots_and_lists_new_units_and_refunds()
+        public void Free_draw_spends_resume_tickets_saves_the_lots_plays_each_unit_and_lists_new_units_and_refunds_whose_lines_open_the_detail()
         {
             var server = Instance;
             NewPlayer();
@@ -51,37 +66,39 @@ namespace LORBEVIA.Tests
             var digits = (GameObject[])Find<GachaFreeCountSetter>().Get("numberObjects");
             Assert.Equal(new[] { "Number1", "Number0" }, digits.Select(d => d.GetComponent<Image>().sprite.name));
 
-            var manager = Find<GachaManager>();
-            int shortage = 0;
-            manager.onShortageResume.AddListener(() => shortage++);
-            manager.Lottery(11);
-            Assert.Equal(1, shortage);
-
+            int products = 0;
+            SceneManager.sceneLoaded += (scene, mode) => products += scene.name == GachaScenes.UnitProduct ? 1 : 0;
             Press("FreeGachaButton");
             Assert.Equal("10回まわします", Text(Dialog(), "body"));
             ClickDialog(1);
-            var timeline = Production();
+            string production = ProductionToResultList();
             Assert.Equal(10, Results.LotData.Length);
             Assert.All(Results.LotData, l => Assert.Contains(Results.ResultData, r => r.unitID == l.unitID));
-            Assert.Equal(GachaScenes.Production(Results.ResultData.Max(r => r.rarity), true), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(GachaScenes.Production(Results.ResultData.Max(r => r.rarity), true), production);
+            Assert.Equal(Results.LotData.Count(l => l.unitID != "Unit00000"), products);
             int refunds = Results.ResultData.Sum(r => r.refunds);
             Assert.True(refunds > 0 && Results.ResultData.Any(r => r.isNew));
             Assert.Equal(refunds, GachaTicketHolder.Instance.NormalTicketCount);
             Assert.Equal(player.GetItemCount(GameServer.ItemResume), Item(GameServer.ItemResume));
             Assert.All(Results.ResultData, r => Assert.Equal(r.count, Save.serverDataUnits.Single(u => u.unit_id == r.unitID).count));
 
-            timeline.OnControlTimeStart();
-            Assert.True(HostPlayer.RunUntil(() => Active(GachaScenes.Result) && Dialog() != null, 3600));
             var details = UnityEngine.Object.FindObjectsOfType<GachaResultUnitDetail>();
             Assert.Equal(Results.ResultData.Length, details.Length);
             Assert.Equal(Results.ResultData.Count(r => r.isNew), details.Count(d => ((Text)d.Get("newText")).gameObject.activeSelf || Text(d, "levelFromText") == "?"));
             var refundDialog = Assert.IsType<ScrollDialogSetter>(Dialog());
             Assert.Equal("ITEM_RESUME × " + refunds, refundDialog.GetComponentsInChildren<Text>().Last().text);
+            ClickDialog(0);
+            Press("GachaResultUnitDetail(Clone)");
+            var unitDetail = Find<CollectionUnitDetail>();
+            Assert.Equal(Text(UnityEngine.Object.FindObjectsOfType<GachaResultUnitDetail>().Last(), "nameText"), Text(unitDetail, "nameText"));
+            Press("CloseDetail");
+            Assert.Null(Find<CollectionUnitDetail>());
+            Back();
             Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
-        public void Paid_draw_checks_the_gold_spends_it_on_gacha_1_then_raises_the_gold_shortage_and_sends_nothing()
+        public void Paid_draw_checks_the_gold_spends_it_on_gacha_1_then_offers_the_shop_for_want_of_gold()
         {
             var server = Instance;
             NewPlayer();
@@ -93,22 +110,25 @@ namespace LORBEVIA.Tests
             Press("PaidGachaButton");
             Assert.Equal("金竹" + consume + "個で1回まわします", Text(Dialog(), "body"));
             ClickDialog(1);
-            Production();
+            Assert.Equal(GachaScenes.Production(Results.ResultData.Max(r => r.rarity), false), ProductionToResultList());
             Assert.Single(Results.LotData);
             Assert.Equal(0, GachaTicketHolder.Instance.PaidTicketCount);
             Assert.Equal(0, player.GetItemCount(GameServer.ItemGold));
-
-            ToGacha(server);
-            int shortage = 0, gold = 0;
-            Find<GachaTicketsChecker>().onTicketsShortage.AddListener(() => shortage++);
-            Find<GachaManager>().onShortageGold.AddListener(() => gold++);
-            Press("PaidGachaButton");
-            Find<GachaManager>().LotteryPurchase(1);
-            HostPlayer.Step(10);
-            Assert.Equal((1, 1), (shortage, gold));
             Assert.Null(Dialog());
+            Back();
+
+            Press("PaidGachaButton");
+            Assert.Equal("金竹が足りません。ショップへ移動しますか？", Text(Dialog(), "body"));
+            ClickDialog(0);
+            HostPlayer.Step(10);
+            Assert.Null(Dialog());
+            Assert.False(Loaded(ShopScenes.Shop));
+            Press("PaidGachaButton");
+            ClickDialog(1);
+            Assert.True(HostPlayer.RunUntil(() => Loaded(ShopScenes.Shop) && Find<ShopWindow>() != null, 600));
             Assert.True(Active(GachaScenes.Gacha));
             Assert.Equal(1, player.Units.Sum(u => u.count));
+            Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
@@ -122,14 +142,14 @@ namespace LORBEVIA.Tests
 
             Press("ServiceGachaButton");
             ClickDialog(1);
-            Production();
+            ProductionToResultList();
             Assert.Contains("#OnFinishPlaying", MovieReward.Instance.GetLog());
             Assert.Single(Results.LotData);
             Assert.Equal((10, 300), (Item(GameServer.ItemResume), Item(GameServer.ItemGold)));
             Assert.Equal(GameServer.FormatTime(player.ServiceLastAt), GameServer.FormatTime(DateTime.FromBinary(Save.serviceGachaLastAt)));
             Assert.True(DateTime.Now - player.ServiceLastAt < TimeSpan.FromMinutes(1));
 
-            ToGacha(server);
+            Back();
             checker = Find<ServiceGachaChecker>();
             HostPlayer.Step();
             Assert.False(((Button)checker.Get("lotteryServiceButton")).gameObject.activeSelf);
@@ -153,7 +173,7 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Draw_of_misses_only_goes_to_the_normal_production_and_the_nothing_message()
+        public void Draw_of_misses_only_goes_to_the_normal_production_and_the_nothing_message_and_then_tickets_want()
         {
             var server = Instance;
             var gacha = server.Master.gachas.Single(g => g.gacha_id == "0");
@@ -163,16 +183,21 @@ namespace LORBEVIA.Tests
             {
                 NewPlayer();
                 ToGacha(server);
-                Find<GachaManager>().Lottery(2);
-                var timeline = Production();
-                Assert.True(Active(GachaScenes.Normal));
-                timeline.OnControlTimeStart();
-                Assert.Equal(new[] { "Unit00000", "Unit00000" }, Results.LotData.Select(l => l.unitID));
+                Press("FreeGachaButton");
+                ClickDialog(1);
+                Assert.Equal(GachaScenes.Normal, ProductionToResultList());
+                Assert.Equal(Enumerable.Repeat("Unit00000", 10), Results.LotData.Select(l => l.unitID));
                 Assert.False(Results.IsExistUnitData());
-                Assert.Equal(8, Item(GameServer.ItemResume));
-                Assert.True(HostPlayer.RunUntil(() => Active(GachaScenes.Result) && Dialog() != null, 3600));
-                Assert.IsNotType<ScrollDialogSetter>(Dialog());
+                Assert.Equal(0, Item(GameServer.ItemResume));
+                Assert.Equal("ユニットは出ませんでした。", Text(Dialog(), "body"));
                 Assert.Empty(UnityEngine.Object.FindObjectsOfType<GachaResultUnitDetail>());
+                ClickDialog(0);
+                Back();
+
+                Press("FreeGachaButton");
+                Assert.Equal("ガチャチケットが足りません。", Text(Dialog(), "body"));
+                ClickDialog(0);
+                Assert.True(Active(GachaScenes.Gacha));
             }
             finally
             {
