@@ -114,23 +114,28 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Ending_shows_its_dialog_on_the_next_fade_in_once()
+        public void Last_stage_win_leads_through_the_ending_to_its_dialog_once_and_home()
         {
-            Scenes.Boot(TestData.NewFolder());
-            HostPlayer.RunUntil(() => Active(Scenes.Title), 3600);
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(DownloadScenes.Ending));
-            Assert.True(HostPlayer.RunUntil(() => Active(DownloadScenes.Ending), 3600));
+            BattleTests.NewPlayerWithUnits(false, "Unit00004", "Unit00005", "Unit00006");
+            StageData last = BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea);
+            Save.serverDataStages = BattleTests.OnServer(p =>
+            {
+                p.GetStage(last.areaNo, last.stageNo).status = (int)StageStatus.Open;
+                p.Units.ForEach(u => u.count = 100);
+                return p.Stages.ConvertAll(s => new ServerDataBaseFormat.StageData { area_id = s.area_id, stage_id = s.stage_id, status = s.status });
+            });
+            Save.serverDataUnits.ForEach(u => u.count = 100);
+            BattleScenes.StartBattle(last);
+            Assert.True(BattleTests.Play(() => Active(DownloadScenes.Ending), 60 * 600));
+            Assert.Null(Dialog());
 
-            Find<EndingManager>().ReserveEndDialog();    // as the ending scene calls it
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList("AfterEnding"));
-            Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 3600));
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home) && Dialog() != null, 3600));
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<CommonDialogSetter>());
             Assert.Equal("エンディング", ((Text)Dialog().Get("body")).text);
             ClickDialog(0);
-
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(DownloadScenes.Ending));
-            Assert.True(HostPlayer.RunUntil(() => Active(DownloadScenes.Ending), 3600));
-            HostPlayer.Step(60);
+            HostPlayer.Step(120);
             Assert.Null(Dialog());
+            Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
