@@ -1,6 +1,6 @@
 // The host's part of the special-mode download, the expansion-file check, the ending and the support links:
-// the decryption settings in Resources, the device's first scene (ObbDownloader), the ending scene (its animation
-// reserves the end dialog, its Timeline leads home), and the objects of the help pages that open links.
+// the decryption settings in Resources, the device's first scene (ObbDownloader), the ending scene, and the
+// objects of the help pages that open links.
 using UnityEngine;
 
 namespace LORBEVIA.Host

@@ -212,7 +212,7 @@ namespace LORBEVIA.Host
                 foreach (string field in new[] { "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText" })
                     d.Set(field, Inspector.Create<Text>(field, d.transform));
                 d.Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", BattleScenes.Positions());
-                NewButton("CloseDetail", () => d.gameObject.SetActive(false), d.transform);
+                NewButton("DetailCloseButton", () => d.gameObject.SetActive(false), d.transform);
             });
             detail.gameObject.SetActive(false);
             return detail;

@@ -91,7 +91,7 @@ namespace LORBEVIA.Tests
             Press("GachaResultUnitDetail(Clone)");
             var unitDetail = Find<CollectionUnitDetail>();
             Assert.Equal(Text(UnityEngine.Object.FindObjectsOfType<GachaResultUnitDetail>().Last(), "nameText"), Text(unitDetail, "nameText"));
-            Press("CloseDetail");
+            Press("DetailCloseButton");
             Assert.Null(Find<CollectionUnitDetail>());
             Back();
             Assert.Empty(HostPlayer.Exceptions);
