@@ -17,9 +17,11 @@ namespace LORBEVIA.Tests
     {
         private static GachaResultHolder Results { get { return GachaResultHolder.Instance; } }
 
+        /// <summary>A new player at home presses the gacha's button.</summary>
         private static GameServerPlayer ToGacha(GameServer server)
         {
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(GachaScenes.Gacha));
+            HomeTests.AtHome();
+            Press("GachaButton");
             Assert.True(HostPlayer.RunUntil(() => Active(GachaScenes.Gacha), 3600));
             return server.FindPlayer(Save.serverDataUser.user_id);
         }
@@ -56,7 +58,6 @@ namespace LORBEVIA.Tests
         public void Free_draw_spends_resume_tickets_saves_the_lots_plays_each_unit_and_lists_new_units_and_refunds_whose_lines_open_the_detail()
         {
             var server = Instance;
-            NewPlayer();
             var player = ToGacha(server);
             lock (server.SyncRoot)
             {
@@ -101,7 +102,6 @@ namespace LORBEVIA.Tests
         public void Paid_draw_checks_the_gold_spends_it_on_gacha_1_then_offers_the_shop_for_want_of_gold()
         {
             var server = Instance;
-            NewPlayer();
             var player = ToGacha(server);
             int consume = (int)typeof(GachaManager).GetField("PaidTicketConsumeCount", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Assert.Equal(consume, GameData.Instance.GetRequiredGachaGoldCount());
@@ -135,7 +135,6 @@ namespace LORBEVIA.Tests
         public void Service_draw_plays_the_ad_draws_one_free_unit_and_the_button_waits_until_the_next_day()
         {
             var server = Instance;
-            NewPlayer();
             var player = ToGacha(server);
             var checker = Find<ServiceGachaChecker>();
             Assert.True(((Button)checker.Get("lotteryServiceButton")).gameObject.activeSelf);
@@ -160,7 +159,6 @@ namespace LORBEVIA.Tests
         [Fact]
         public void Odds_list_each_ratio_of_the_gacha_and_its_units_by_position()
         {
-            NewPlayer();
             ToGacha(Instance);
             Press("GachaDetailButton");
             var odds = Find<GachaTableViewer>();
@@ -181,7 +179,6 @@ namespace LORBEVIA.Tests
             lock (server.SyncRoot) gacha.ratios = new System.Collections.Generic.List<MasterGachaRatioData> { new MasterGachaRatioData { category = "ハズレ", rarity = 0, ratio = 1f } };
             try
             {
-                NewPlayer();
                 ToGacha(server);
                 Press("FreeGachaButton");
                 ClickDialog(1);

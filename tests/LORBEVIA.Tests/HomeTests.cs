@@ -17,7 +17,7 @@ namespace LORBEVIA.Tests
         internal static void GoHome()
         {
             Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title) && Idle(), 3600));
-            Find<TitleSequencer>().GoToNextSequence();
+            Assert.True(HostPlayer.Press("TitleButton"));
             Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home) && Idle(), 3600));
         }
 
