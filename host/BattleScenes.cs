@@ -1,8 +1,9 @@
 // The host's part of the stage select and battle scenes: the stage select ("StageSelect"), the tutorial's intro
-// ("TutorialBattle"), the battle ("Battle") and its rest window ("BattleRestWindow"), with what their scripts look
-// up; the battle's data assets (areas, stages, the enemy and its skills, the enemy's lines, the player's units),
-// built in code; the battle's singletons in the Common scene and the eye-catch transition on the boot scene's
-// TransitionScreen. The engine plays no clips: PlayClips calls what the battle's animations and Timelines would.
+// ("TutorialBattle"), the battle ("Battle", with its ads) and its rest window ("BattleRestWindow"), with what their
+// scripts look up and the Buttons a player presses; the battle's data assets (areas, stages with their normal/special
+// songs, the enemy and its skills, the enemy's lines, the player's units), built in code; the battle's singletons in
+// the Common scene and the eye-catch transition on the boot scene's TransitionScreen. The engine plays no clips:
+// PlayClips calls what the battle's animations and Timelines would.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -34,23 +35,19 @@ namespace LORBEVIA.Host
         public static void Install()
         {
             BuildData();
+            StageSelectManager.SetDefaultArea(0, true);    // a new start of the player is a new process: the static starts anew
             Scenes.Builders[StageSelect] = s => StageSelectScene();
             Scenes.Builders[TitleScenes.Tutorial] = s => TutorialIntro();
             Scenes.Builders[TitleScenes.Battle] = s => Battle();
             Scenes.Builders[RestWindow] = s => Rest();
         }
 
+        /// <summary>The special-mode songs of AssetBundleManager's table, the special songs of the stages.</summary>
+        public static readonly string[] SpecialBgm = { "bgm001", "bgm005", "bgm019" };
+
         public static StageData Stage(int area, int stage, bool isReAir = false)
         {
             return Stages.list.Find(d => d.areaNo == area && d.stageNo == stage && d.isReAir == isReAir);
-        }
-
-        /// <summary>Starts a battle of this stage for the logged-in player, as the stage select does once the server agrees.</summary>
-        public static void StartBattle(StageData stage)
-        {
-            UserDataHolder.Instance.IsFinishedTutorial = true;
-            BattleStageHolder.Instance.SetStage(stage);
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(TitleScenes.Battle));
         }
 
         // ---------------- data ----------------
@@ -109,7 +106,7 @@ namespace LORBEVIA.Host
             data.backGroundPrefabName = "BG01";
             data.enemyData = new[] { Enemy };
             data.hp = area == 1 ? StageHP : StageHP * 10;    // area 2's enemy outlasts a few units
-            data.bgm = "bgm_battle";
+            data.bgm = area == 0 ? "bgm_battle" : "bgm_battle/" + SpecialBgm[(stage - 1) % SpecialBgm.Length];    // normal/special
             data.stageBanner = Resources.Load<Sprite>("Sprites/Banners/" + data.name);
             return data;
         }
@@ -231,22 +228,33 @@ namespace LORBEVIA.Host
                 {
                     Inspector.Create<AreaSelectPanel>("Area" + area.areaNo, areas, p =>
                     {
-                        p.gameObject.AddComponent<Button>();
+                        p.gameObject.AddComponent<Button>().onClick.AddListener(p.SelectArea);
                         p.Set("areaData", area).Set("lockedFlame", Image("Locked", p.transform));
                     });
                 }
                 GameObject panel = Inspector.Prefab<StageSelectPanel>("StagePanel", p =>
                 {
-                    p.gameObject.AddComponent<Button>();
+                    p.gameObject.AddComponent<Button>().onClick.AddListener(p.SelectStage);
                     foreach (string field in new[] { "bannerFlame", "lockedFlame", "reAirIcon", "clearIcon" }) p.Set(field, Image(field, p.transform));
                 }).gameObject;
                 m.Set("stageSelectPrefabs", Areas.list.Select(area => Inspector.Prefab<StageSelectPanelCreator>("StageView" + area.areaNo, c =>
                     c.Set("contentsParent", c.transform).Set("panelPrefab", panel).Set("stages", Enumerable.Range(1, StagesPerArea).Select(s =>
                         new StageSelectPanelCreator.StageDataSet { frontStage = Stage(area.areaNo, s), backStage = Stage(area.areaNo, s, true) }).ToArray())).gameObject).ToArray());
                 m.Set("viewParent", view).Set("areaContentsView", areas.gameObject).Set("battleScene", Inspector.SceneList(TitleScenes.Battle));
-                m.Set("flagChecker", m.gameObject.AddComponent<UnlockFlagChecker>()).Set("broadcastButton", Image("Broadcast", m.transform));
+                var broadcast = Scenes.Button("Broadcast", m.transform, m.OnReverseClicked).gameObject.AddComponent<Image>();
+                m.Set("flagChecker", m.gameObject.AddComponent<UnlockFlagChecker>()).Set("broadcastButton", broadcast);
+                Scenes.Button("Back", m.transform, m.OnBackClicked);
+                Scenes.Button("Home", m.transform, Loader("HomeLoader", m.transform, Inspector.SceneList(TitleScenes.Home)).LoadSceneList);
+                TicketCounter("FreeTickets", m.transform, true);
+                TicketCounter("PaidTickets", m.transform, false);
                 m.Set("broadcastIcons", new[] { Resources.Load<Sprite>("Sprites/Broadcast/Front"), Resources.Load<Sprite>("Sprites/Broadcast/Back") });
             });
+        }
+
+        /// <summary>The player's tickets, as the menus show them.</summary>
+        private static TicketCountViewer TicketCounter(string name, Transform parent, bool free)
+        {
+            return Inspector.Create<TicketCountViewer>(name, parent, v => v.Set("countText", Inspector.Create<Text>("Count", v.transform)).Set("isFreeTickets", free));
         }
 
         /// <summary>The tutorial's intro: its Timeline plays, then the tutorial stage is set and the battle scene loads.</summary>
@@ -257,16 +265,18 @@ namespace LORBEVIA.Host
                 var intro = Inspector.Create<PlayableDirector>("Intro", t.transform, d => d.duration = 2);
                 intro.Play();    // play on awake
                 t.Set("finishCheckEventAnimations", new[] { intro }).Set("nextSceneLoader", Loader("BattleLoader", t.transform, Inspector.SceneList(TitleScenes.Battle)));
-                t.OnFinished.AddListener(() => BattleStageHolder.Instance.SetStage(TutorialStage));
+                t.OnFinished.AddListener(t.gameObject.AddComponent<StageInfoSetter>().Set("stageData", TutorialStage).SetInfo);
             });
         }
 
-        private static T UnitSlot<T>(string name, Transform parent) where T : UnitController
+        /// <summary>A unit's slot, with the gauge of its attack interval under the gauges' layer.</summary>
+        private static T UnitSlot<T>(string name, Transform parent, Transform gauges, GameObject gauge) where T : UnitController
         {
             return Inspector.Create<T>(name, parent, u =>
             {
                 u.gameObject.AddComponent<CharacterUnit>();
                 u.Set("orderSetter", u.gameObject.AddComponent<SortOrderSetter>());
+                u.gameObject.AddComponent<IntervalGauge>().Set("parent", gauges).Set("unit", u).Set("gaugePrefab", gauge);
             });
         }
 
@@ -283,8 +293,10 @@ namespace LORBEVIA.Host
 
             Transform characterParent = node("Characters");
             Transform enemyParent = node("Enemies");
-            UnitController[] characters = Enumerable.Range(1, CharacterSlots).Select(i => (UnitController)UnitSlot<CharacterUnitController>("Character" + i, characterParent)).ToArray();
-            UnitController[] enemies = { UnitSlot<EnemyUnitController>("Enemy", enemyParent) };
+            Transform gauges = node("IntervalGauges");
+            GameObject intervalGauge = Inspector.Prefab<IntervalGaugeSetter>("IntervalGauge", g => g.Set("gauge", Image("Fill", g.transform)).Set("hook", Image("Hook", g.transform))).gameObject;
+            UnitController[] characters = Enumerable.Range(1, CharacterSlots).Select(i => (UnitController)UnitSlot<CharacterUnitController>("Character" + i, characterParent, gauges, intervalGauge)).ToArray();
+            UnitController[] enemies = { UnitSlot<EnemyUnitController>("Enemy", enemyParent, gauges, intervalGauge) };
             var manager = Inspector.Create<BattleManager>("BattleManager", t);
 
             var pause = Inspector.Create<BattlePauseManager>("BattlePauseManager", t, p => p.Set("characterUnitParent", characterParent.gameObject).Set("enemyUnitParent", enemyParent.gameObject));
@@ -325,14 +337,9 @@ namespace LORBEVIA.Host
                 d.Set("thrower", d.gameObject.AddComponent<ParabolaThrower>());
             }).gameObject;
             GameObject gold = Inspector.Prefab<DropItemGoldBamboo>("DropGoldBamboo", d => d.Set("thrower", d.gameObject.AddComponent<ParabolaThrower>())).gameObject;
-            GameObject advIcon = Inspector.Prefab<BattleAdvIcon>("AdvIcon", i =>
-            {
-                i.gameObject.AddComponent<ParabolaThrower>();
-                i.Set("mainImage", i.gameObject.AddComponent<Image>()).Set("effectImage", Image("Effect", i.transform));
-                Inspector.Create<Animator>("Animator", i.transform);
-            }).gameObject;
+            var unitHolder = manager.gameObject.AddComponent<BattleUnitHolder>();
             var drops = Inspector.Create<DropItemCreator>("DropItemCreator", t, d => d
-                .Set("advCreator", d.gameObject.AddComponent<BattleAdvCreator>().Set("advIconParent", dropLayer).Set("dropPos", dropLayer).Set("advIconPrefab", advIcon))
+                .Set("advCreator", AdvCreator(d.gameObject, dropLayer, node("AdvWindows"), manager, unitHolder, fever))
                 .Set("goldBambooCreator", d.gameObject.AddComponent<DropGoldBambooCreator>().Set("itemPrefab", gold).Set("dropItemLayer", dropLayer).Set("counterPos", new Vector3(-3f, 6f, 0f)))
                 .Set("dropResumeCreator", d.gameObject.AddComponent<DropResumeCreator>().Set("itemPrefab", resume).Set("dropItemLayer", dropLayer)
                     .Set("spawnBaseOffset", new Vector3(0f, 1f, 0f)).Set("dropBaseOffset", new Vector3(1.5f, -2f, 0f))));
@@ -343,24 +350,70 @@ namespace LORBEVIA.Host
             var sequencer = manager.gameObject.AddComponent<BattleSequencer>().Set("battleManager", manager).Set("battleEventTrigger", trigger)
                 .Set("homeScene", Inspector.SceneList(TitleScenes.Home)).Set("startJingle", jingle);
 
+            var leftUnits = Inspector.Create<LeftUnitCounter>("LeftUnitCounter", t, c => c.Set("unitHolder", unitHolder).Set("textView", Inspector.Create<Text>("Count", c.transform)));
+            unitHolder.onUpdateCount.AddListener(leftUnits.UpdateCount);
+            BattleTicketCounter("BattleFreeTickets", t, true);
+            BattleTicketCounter("BattlePaidTickets", t, false);
+
             var rest = Inspector.Create<Button>("RestButton", t);
             rest.onClick.AddListener(rest.gameObject.AddComponent<SimpleSceneLoader>().Set("sceneName", RestWindow).AddScene);
             Inspector.Create<BattleTutorialController>("BattleTutorialController", t, c => c.Set("escapeButton", rest));
 
             manager.Set("characters", characters).Set("enemy", enemies).Set("enemyHP", hp).Set("damgeViewer", damage)
-                .Set("resultLoader", manager.gameObject.AddComponent<BattleResultSceneLoader>()).Set("unitHolder", manager.gameObject.AddComponent<BattleUnitHolder>())
+                .Set("resultLoader", manager.gameObject.AddComponent<BattleResultSceneLoader>()).Set("unitHolder", unitHolder)
                 .Set("feverPointCondition", fever).Set("battleUtility", utility).Set("dropItemCreator", drops).Set("battleSequencer", sequencer);
             root.SetActive(true);
             return manager;
         }
 
-        /// <summary>The rest window, added over the battle: the stage, the items earned so far, and where finishing leads.</summary>
+        /// <summary>The tickets earned in this battle so far, in three digits that count up.</summary>
+        private static BattleTicketCountViewer BattleTicketCounter(string name, Transform parent, bool free)
+        {
+            return Inspector.Create<BattleTicketCountViewer>(name, parent, v => v.Set("isFreeTickets", free).Set("viewer", v.gameObject.AddComponent<CountUpViewer>()
+                .Set("digitTexts", Enumerable.Range(0, 3).Select(i => Inspector.Create<Text>("Digit" + i, v.transform)).ToArray())));
+        }
+
+        /// <summary>
+        /// The battle's ads: an icon that drops, whose Button opens the reward window; the window's Buttons play the ad
+        /// (MovieRewardSequencer, behind its eye-catch) or cancel; the rewards each ad type gives.
+        /// </summary>
+        private static BattleAdvCreator AdvCreator(GameObject go, Transform dropLayer, Transform windows, BattleManager manager, BattleUnitHolder unitHolder, FeverPointCondition fever)
+        {
+            var back = Inspector.Create<RectTransform>("AdvBackPanel", windows).gameObject;
+            back.SetActive(false);
+            GameObject icon = Inspector.Prefab<BattleAdvIcon>("AdvIcon", i =>
+            {
+                i.gameObject.AddComponent<ParabolaThrower>();
+                i.gameObject.AddComponent<Button>().onClick.AddListener(i.OnClicked);
+                i.Set("mainImage", i.gameObject.AddComponent<Image>()).Set("effectImage", Image("Effect", i.transform));
+                Inspector.Create<Animator>("Animator", i.transform);
+            }).gameObject;
+            GameObject window = Inspector.Prefab<AdvRewardWindow>("AdvRewardWindow", w =>
+            {
+                w.Set("rewardsIcon", Image("Icon", w.transform)).Set("contentsText", Inspector.Create<Text>("Contents", w.transform));
+                Scenes.Button("AdvPlay", w.transform, w.Play, w.DestroySelf);
+                Scenes.Button("AdvCancel", w.transform, w.Cancel, w.DestroySelf);
+            }).gameObject;
+            var rewards = new[] { BattleAdvCreator.RewardType.GoldBamboo, BattleAdvCreator.RewardType.FreeTickets, BattleAdvCreator.RewardType.FeverGaugeMax };
+            return go.AddComponent<BattleAdvCreator>().Set("advIconParent", dropLayer).Set("dropPos", dropLayer).Set("advWindowParent", windows).Set("backPanel", back)
+                .Set("advIconPrefab", icon).Set("advWindowPrefab", window)
+                .Set("battleAdvRewards", go.AddComponent<BattleAdvRewards>().Set("battleManager", manager).Set("unitHolder", unitHolder).Set("feverPointCondition", fever))
+                .Set("movieRewardSequencer", Inspector.Create<MovieRewardSequencer>("MovieRewardSequencer", windows, m =>
+                {
+                    m.gameObject.AddComponent<ServerConnectionHandler>();
+                    m.Set("adEyeCatchManager", ShopScenes.EyeCatch(m.transform));
+                }))
+                .Set("rewardsInfo", Array.ConvertAll(rewards, r => new BattleAdvCreator.RewardWindowStruct { rewardType = r, icon = Resources.Load<Sprite>("Sprites/Adv/" + r), msgID = "AdvReward" + r }));
+        }
+
+        /// <summary>The rest window, added over the battle: the stage, the items earned so far, its resume and finish Buttons, and where finishing leads.</summary>
         public static BattleRestWindow Rest()
         {
             return Inspector.Create<BattleRestWindow>("BattleRestWindow", null, w =>
             {
                 w.gameObject.AddComponent<ServerConnectionHandler>();
-                w.gameObject.AddComponent<SimpleSceneLoader>();
+                Scenes.Button("Resume", w.transform, w.UnPause, w.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+                Scenes.Button("Finish", w.transform, w.FinishBattle);
                 w.Set("stageInfoText", Inspector.Create<Text>("StageInfo", w.transform)).Set("areaTitle", Inspector.Create<Text>("AreaTitle", w.transform))
                  .Set("itemsBody", Inspector.Create<Text>("ItemsBody", w.transform)).Set("areaDataList", Areas)
                  .Set("itemWindw", Inspector.Create<ItemScrollWindow>("ItemWindow", w.transform, i => i.Set("contentsParent", i.transform).Set("iconList", Scenes.ItemIcons())))

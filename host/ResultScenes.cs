@@ -1,7 +1,8 @@
 // The host's part of the battle result scenes ("BattleResultWin", "BattleResultLose"), added over the battle: the
 // result processor with its server connection, the reward list, the jingle and auto-tap timer, and where finishing
-// leads (the stage select, or the scene bound to the stage). The result's animation calls SetReward; the tap (or the
-// timer's auto-tap) sends the result. On the lose scene the sent result shows the retry, continue and give-up buttons.
+// leads (the stage select, or the scene bound to the stage). The result's animation calls SetReward, which shows the
+// reward list with its tap Button; the tap (or the timer's auto-tap) sends the result. On the lose scene the sent
+// result shows the retry, continue and give-up buttons.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -17,13 +18,6 @@ namespace LORBEVIA.Host
         {
             Scenes.Builders[BattleScenes.WinResult] = s => Result(true);
             Scenes.Builders[BattleScenes.LoseResult] = s => Result(false);
-        }
-
-        private static Button Button(string name, Transform parent, UnityAction onClick)
-        {
-            var button = Inspector.Create<Button>(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
         }
 
         public static ResultViewProcessor Result(bool win)
@@ -46,6 +40,9 @@ namespace LORBEVIA.Host
                     .Set("bindScenes", new[] { new BattleResultSequencer.BindScene { stage = BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea), scene = Inspector.SceneList(DownloadScenes.Ending) } });
                 var timer = go.AddComponent<EventTimer>();
                 timer.OnTimerFinished.AddListener(r.StartSendResult);
+                // The tap over the listed rewards sends the result once, in the auto-tap's place.
+                var tap = Scenes.Button("Tap", window.transform, timer.StopTimer, r.StartSendResult);
+                tap.onClick.AddListener(() => tap.gameObject.SetActive(false));
                 go.AddComponent<BattleResultManager>().Set("eventTimer", timer).Set("soundPlayer", go.AddComponent<SimpleSoundPlayer>().Set("fileName", win ? "jingle_win" : "jingle_lose"));
 
                 var onSent = new UnityEvent();
@@ -58,9 +55,9 @@ namespace LORBEVIA.Host
                     var menu = Inspector.Create<RectTransform>("Menu", r.transform).gameObject;
                     menu.SetActive(false);
                     onSent.AddListener(() => menu.SetActive(true));
-                    Button("Retry", menu.transform, r.RetryOrder);
-                    Button("Continue", menu.transform, r.CreateContinueDialog);
-                    Button("GiveUp", menu.transform, () => { r.SetFinishBattle(); sequencer.OnBattleFinish(); });
+                    Scenes.Button("Retry", menu.transform, r.RetryOrder);
+                    Scenes.Button("Continue", menu.transform, r.CreateContinueDialog);
+                    Scenes.Button("GiveUp", menu.transform, r.SetFinishBattle, sequencer.OnBattleFinish);
                 }
                 r.Set("rewardSetter", rewards).Set("OnResultSendFinish", onSent).Set("sceneLoaderObject", go);
             });

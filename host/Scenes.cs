@@ -52,6 +52,12 @@ namespace LORBEVIA.Host
             Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }));
         }
 
+        /// <summary>A Button whose onClick calls the given handlers, as the inspector wires it.</summary>
+        public static Button Button(string name, Transform parent, params UnityEngine.Events.UnityAction[] handlers)
+        {
+            return Inspector.Create<Button>(name, parent, b => { foreach (var handler in handlers) b.onClick.AddListener(handler); });
+        }
+
         /// <summary>
         /// A dialog prefab: the setter with its header and body texts, and its buttons "DialogButton0", "DialogButton1"
         /// (one for a single dialog): a press is the setter's OnClicked(index), and the dialog closes.

@@ -1,6 +1,6 @@
 // The host's part of the shop and the rewarded ads: Common's purchaser (woken by BootPurchaser), ad service and
-// ticket holder; the shop scene ("Shop") and the home's shop module (ShopWindow); the battle's ad objects
-// (BattleAdvCreator with its sequencer, eye-catch, rewards, icon and window prefabs); the store's prices.
+// ticket holder; the shop scene ("Shop") and the home's shop module (ShopWindow); the eye-catch of the battle's ads
+// (their BattleAdvCreator is the battle scene's); the store's prices.
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -64,39 +64,8 @@ namespace LORBEVIA.Host
             return texts;
         }
 
-        /// <summary>The battle's ad objects, with the fever gauge that a reward fills.</summary>
-        public static BattleAdvCreator AdvCreator()
-        {
-            return Inspector.Create<BattleAdvCreator>("BattleAdvCreator", null, c =>
-            {
-                Transform t = c.transform;
-                var fever = Inspector.Create<FeverPointCondition>("FeverPointCondition", t, f => f.Set("gauge", Inspector.Create<SkillGaugeUI>("SkillGauge", f.transform, g =>
-                    g.Set("skillButton", Inspector.Create<Button>("SkillButton", g.transform))
-                     .Set("gauge", Inspector.Create<GaugeSetter>("Gauge", g.transform, s => s.Set("gauge", Inspector.Create<Image>("Fill", s.transform)))))));
-                c.Set("battleAdvRewards", Inspector.Create<BattleAdvRewards>("BattleAdvRewards", t, r => r.Set("feverPointCondition", fever)));
-                c.Set("movieRewardSequencer", Inspector.Create<MovieRewardSequencer>("MovieRewardSequencer", t, m =>
-                {
-                    m.gameObject.AddComponent<ServerConnectionHandler>();
-                    m.Set("adEyeCatchManager", EyeCatch(m.transform));
-                }));
-                c.Set("advIconParent", Inspector.Create<RectTransform>("AdvIcons", t)).Set("dropPos", Inspector.Create<RectTransform>("DropPos", t));
-                c.Set("advWindowParent", Inspector.Create<RectTransform>("AdvWindows", t));
-                var back = Inspector.Create<RectTransform>("BackPanel", t).gameObject;
-                back.SetActive(false);
-                c.Set("backPanel", back);
-                c.Set("advIconPrefab", Inspector.Prefab<BattleAdvIcon>("AdvIcon", i =>
-                {
-                    i.gameObject.AddComponent<ParabolaThrower>();
-                    i.Set("mainImage", Inspector.Create<Image>("Main", i.transform)).Set("effectImage", Inspector.Create<Image>("Effect", i.transform));
-                }).gameObject);
-                c.Set("advWindowPrefab", Inspector.Prefab<AdvRewardWindow>("AdvRewardWindow", w =>
-                    w.Set("rewardsIcon", Inspector.Create<Image>("Icon", w.transform)).Set("contentsText", Inspector.Create<Text>("Contents", w.transform))).gameObject);
-                c.Set("rewardsInfo", System.Array.ConvertAll(new[] { BattleAdvCreator.RewardType.GoldBamboo, BattleAdvCreator.RewardType.FreeTickets, BattleAdvCreator.RewardType.FeverGaugeMax },
-                    r => new BattleAdvCreator.RewardWindowStruct { rewardType = r, icon = Resources.Load<Sprite>("Sprites/Adv/" + r), msgID = "AdvReward" + r }));
-            });
-        }
-
-        private static AdEyeCatchManager EyeCatch(Transform parent)
+        /// <summary>The ad eye-catch played around a battle's ad.</summary>
+        public static AdEyeCatchManager EyeCatch(Transform parent)
         {
             var table = Inspector.Asset<AdEyeCatchTableData>("AdEyeCatchTableData");
             table.table = new[] { new AdEyeCatchTableData.Table { inAnimPrefab = EyeCatchAnim("EyeCatchIn"), outAnimPrefab = EyeCatchAnim("EyeCatchOut"),

@@ -42,7 +42,48 @@ namespace LORBEVIA.Tests
             return HostPlayer.RunUntil(() => { BattleScenes.PlayClips(); return condition(); }, frames);
         }
 
-        /// <summary>Starts the stage's battle and plays it until it is going (its lines said, the start jingle done).</summary>
+        /// <summary>The player's tap on this object's Button, as HostPlayer.Press taps one by name: only if it is shown and interactable.</summary>
+        internal static bool Tap(Component control)
+        {
+            var button = control.GetComponent<Button>();
+            if (!control.gameObject.activeInHierarchy || !button.IsInteractable()) return false;
+            button.onClick.Invoke();
+            return true;
+        }
+
+        /// <summary>Presses the area's panel at the stage select; its stage panels once the view has scrolled to them.</summary>
+        internal static StageSelectPanel[] SelectArea(int area)
+        {
+            Assert.True(HostPlayer.Press("Area" + area));
+            Assert.True(HostPlayer.RunUntil(() => !Find<MoveUnit>().IsOnAnimation, 600));
+            return Object.FindObjectsOfType<StageSelectPanel>().OrderBy(p => p.FrontStageData.stageNo).ToArray();
+        }
+
+        /// <summary>Presses the stage's panel; true once its battle scene is active.</summary>
+        internal static bool StartStage(StageSelectPanel panel)
+        {
+            Assert.True(Tap(panel));
+            return HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600);
+        }
+
+        /// <summary>
+        /// A logged-in player with these units, whose stages the server has opened as given, at the stage select. Home's button
+        /// to the stage select is another issue's: the scene is changed to it as that button will.
+        /// </summary>
+        internal static void AtStageSelect(System.Action<LORBEVIA.Server.GameServerPlayer> open, bool debugBuild, params string[] units)
+        {
+            NewPlayerWithUnits(debugBuild, units);
+            Save.serverDataStages = OnServer(p =>
+            {
+                open(p);
+                return p.Stages.Select(s => new Format.StageData { area_id = s.area_id, stage_id = s.stage_id, status = s.status }).ToList();
+            });
+            UserDataHolder.Instance.IsFinishedTutorial = true;
+            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(BattleScenes.StageSelect));
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
+        }
+
+        /// <summary>Starts the area's first stage from the stage select and plays it until it is going (its lines said, the start jingle done).</summary>
         internal static BattleManager Fight(int area, params string[] units)
         {
             return Fight(area, false, units);
@@ -50,12 +91,18 @@ namespace LORBEVIA.Tests
 
         private static BattleManager Fight(int area, bool debugBuild, params string[] units)
         {
-            NewPlayerWithUnits(debugBuild, units);
-            BattleScenes.StartBattle(BattleScenes.Stage(area, 1));
-            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            AtStageSelect(p => p.GetStage(area, 1).status = (int)StageStatus.Open, debugBuild, units);
+            Assert.True(StartStage(SelectArea(area)[0]));
             var manager = Find<BattleManager>();
             Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
             return manager;
+        }
+
+        /// <summary>The number that the battle's counter of this name shows (its texts, last digit first, or one text).</summary>
+        private static int Shown(string counter)
+        {
+            string shown = string.Concat(GameObject.Find(counter).GetComponentsInChildren<Text>().Reverse().Select(t => t.text));
+            return shown == "" ? 0 : int.Parse(shown);
         }
 
         private static Text SerifText()
@@ -66,22 +113,11 @@ namespace LORBEVIA.Tests
         /// <summary>A new player with stage 1-1 front-cleared and 1-2 open, at the stage select showing area 1's stages.</summary>
         private static StageSelectPanel[] OpenStageSelect()
         {
-            NewPlayer();
-            Save.serverDataStages = OnServer(p =>
-            {
-                p.GetStage(1, 1).status = (int)StageStatus.FrontCleared;
-                p.GetStage(1, 2).status = (int)StageStatus.Open;
-                return p.Stages.Select(s => new Format.StageData { area_id = s.area_id, stage_id = s.stage_id, status = s.status }).ToList();
-            });
-            UserDataHolder.Instance.IsFinishedTutorial = true;
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(BattleScenes.StageSelect));
-            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
-
+            AtStageSelect(p => (p.GetStage(1, 1).status, p.GetStage(1, 2).status) = ((int)StageStatus.FrontCleared, (int)StageStatus.Open), false);
             var areas = Object.FindObjectsOfType<AreaSelectPanel>().OrderBy(p => p.Area.areaNo).ToArray();
             Assert.Equal(new[] { true, false }, areas.Select(a => a.GetComponent<Button>().interactable));
-            areas[0].SelectArea();
-            Assert.True(HostPlayer.RunUntil(() => !Find<MoveUnit>().IsOnAnimation, 600));
-            return Object.FindObjectsOfType<StageSelectPanel>().OrderBy(p => p.FrontStageData.stageNo).ToArray();
+            Assert.False(HostPlayer.Press("Area2"));
+            return SelectArea(1);
         }
 
         [Fact]
@@ -91,8 +127,8 @@ namespace LORBEVIA.Tests
             Assert.Equal(new[] { true, true, false }, panels.Select(p => p.GetComponent<Button>().interactable));
             Assert.Equal(new[] { true, false, false }, panels.Select(p => ((Image)p.Get("clearIcon")).enabled));
 
-            panels[0].SelectStage();
-            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            Assert.Equal((Item("ITEM_RESUME"), Item("ITEM_GOLD")), (Shown("FreeTickets"), Shown("PaidTickets")));
+            Assert.True(StartStage(panels[0]));
             Assert.Same(BattleScenes.Stage(1, 1), BattleStageHolder.Instance.GetCurrentStageinfo());
             Assert.Equal((1, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
             var eyeCatch = Find<TransitionScreen>().GetComponentsInChildren<EyeCatchInitializer>(true).Single();
@@ -104,9 +140,9 @@ namespace LORBEVIA.Tests
         public void Stage_select_ignores_a_locked_stage_and_a_refused_start_shows_the_server_error_without_a_battle()
         {
             var panels = OpenStageSelect();
-            panels[2].SelectStage();    // locked
+            Assert.False(Tap(panels[2]));    // locked
             OnServer(p => p.GetStage(1, 2).status = (int)StageStatus.Locked);    // the server no longer agrees
-            panels[1].SelectStage();
+            Assert.True(Tap(panels[1]));
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null, 600));
             HostPlayer.Step(60);
             Assert.True(Active(BattleScenes.StageSelect));
@@ -122,7 +158,14 @@ namespace LORBEVIA.Tests
             var manager = Fight(1, "Unit00001", "Unit00002", "Unit00003");
             Text serif = SerifText();
             var said = new HashSet<string>();
-            Assert.True(Play(() => { said.Add(serif.text); return Loaded(BattleScenes.WinResult); }));
+            var gauged = new HashSet<float>();
+            Transform gauges = GameObject.Find("IntervalGauges").transform;
+            Assert.True(Play(() =>
+            {
+                said.Add(serif.text);
+                foreach (var gauge in gauges.GetComponentsInChildren<IntervalGaugeSetter>()) gauged.Add(((Image)gauge.Get("gauge")).fillAmount);
+                return Loaded(BattleScenes.WinResult);
+            }));
 
             Assert.Equal(BattleManager.Condition.Win, manager.CurrentCondition);
             Assert.Equal(0, manager.EnemyHP);
@@ -130,6 +173,8 @@ namespace LORBEVIA.Tests
             Assert.Contains("OnDead line", said);
             Assert.True(Tickets.TemporaryNormalTicketsCount > 0);
             Assert.Equal(manager.DropItems.GoldBambooCreator.DroppedCount, Tickets.TemporaryPaidTicketCount);
+            Assert.Equal((Tickets.TemporaryNormalTicketsCount, Tickets.TemporaryPaidTicketCount), (Shown("BattleFreeTickets"), Shown("BattlePaidTickets")));
+            Assert.True(gauged.Count > 3);    // the units' interval gauges filled while they waited
             Assert.False(Loaded(BattleScenes.LoseResult));
             Assert.True(BattleConditionHolder.Instance.IsOnBattle);
             Assert.Empty(HostPlayer.Exceptions);
@@ -142,6 +187,7 @@ namespace LORBEVIA.Tests
             Assert.Equal(BattleScenes.CharacterSlots, manager.Characters.Count(c => c.gameObject.activeSelf));
             Assert.Equal(1, manager.UnitHolder.LeftUnitCount);
             Assert.Equal(4, manager.UnitHolder.ActiveUnitCount);
+            Assert.Equal(4, Shown("LeftUnitCounter"));
             var fielded = manager.Characters.Select(c => c.UnitParam.UnitCondition.UnitID).ToList();
 
             Assert.True(Play(() => manager.UnitHolder.LeftUnitCount == 0));
@@ -151,6 +197,7 @@ namespace LORBEVIA.Tests
             Assert.Equal(BattleManager.Condition.Lose, manager.CurrentCondition);
             Assert.All(manager.Characters, c => Assert.Equal(UnitController.UnitState.Dead, c.CurrentState));
             Assert.Equal(0, manager.UnitHolder.ActiveUnitCount);
+            Assert.Equal(0, Shown("LeftUnitCounter"));
             Assert.True(manager.EnemyHP > 0);
             Assert.False(Loaded(BattleScenes.WinResult));
             Assert.Empty(HostPlayer.Exceptions);
@@ -223,8 +270,7 @@ namespace LORBEVIA.Tests
         {
             var manager = Fight(2, "Unit00001", "Unit00002");
             Assert.True(Play(() => Tickets.TemporaryNormalTicketsCount >= 2));
-            var rest = GameObject.Find("RestButton").GetComponent<Button>();
-            rest.onClick.Invoke();
+            Assert.True(HostPlayer.Press("RestButton"));
             Assert.True(HostPlayer.RunUntil(() => Find<BattleRestWindow>() != null, 60));
             HostPlayer.Step();
             var window = Find<BattleRestWindow>();
@@ -236,19 +282,20 @@ namespace LORBEVIA.Tests
             Assert.Contains("ITEM_RESUME × " + resume, items);
             Assert.Contains("ITEM_GOLD × " + gold, items);
 
-            window.UnPause();
+            Assert.True(HostPlayer.Press("Resume"));
             HostPlayer.Step();
             Assert.False(PauseManager.Instance.IsPause());
             Assert.NotEqual(0f, Time.timeScale);
-            window.GetComponent<SimpleSceneLoader>().RemoveCurrentScene();
-            HostPlayer.Step(3);
-            rest.onClick.Invoke();
+            Assert.True(HostPlayer.RunUntil(() => !Loaded(BattleScenes.RestWindow), 60));
+            int hp = manager.EnemyHP;
+            Assert.True(Play(() => manager.EnemyHP < hp));    // the battle goes on
+            Assert.True(HostPlayer.Press("RestButton"));
             Assert.True(HostPlayer.RunUntil(() => Find<BattleRestWindow>() != null, 60));
             HostPlayer.Step();
             resume = Tickets.TemporaryNormalTicketsCount;
             gold = Tickets.TemporaryPaidTicketCount;
             int savedResume = GameData.Instance.GetItemResumeCount();
-            Find<BattleRestWindow>().FinishBattle();
+            Assert.True(HostPlayer.Press("Finish"));
 
             Assert.True(HostPlayer.RunUntil(() => !BattleConditionHolder.Instance.IsOnBattle, 600));
             Assert.All(manager.Characters.Where(c => c.gameObject.activeSelf), c => Assert.True((bool)c.Get("isPause")));
@@ -257,9 +304,11 @@ namespace LORBEVIA.Tests
             Assert.Equal(savedResume + resume, GameData.Instance.GetItemResumeCount());
             Assert.Equal(savedResume + resume, OnServer(p => p.GetItemCount("ITEM_RESUME")));
             Assert.Equal(300 + gold, OnServer(p => p.GetItemCount("ITEM_GOLD")));
-            Assert.Equal((int)StageStatus.Locked, Save.serverDataStages.Find(s => s.area_id == 2 && s.stage_id == 1).status);
+            Assert.Equal((int)StageStatus.Open, Save.serverDataStages.Find(s => s.area_id == 2 && s.stage_id == 1).status);    // not cleared
             Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
             Assert.False(Save.battleSaveData.isOnBattle);
+            Assert.True(HostPlayer.Press("Home"));
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home), 3600));
             Assert.Empty(HostPlayer.Exceptions);
         }
 

@@ -27,7 +27,7 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Won_result_lists_the_rewards_sends_them_opens_the_next_stage_and_returns_to_the_stage_select()
+        public void Won_result_lists_the_rewards_is_tapped_to_send_them_and_the_stage_select_starts_the_opened_stage()
         {
             Fight(1, "Unit00001", "Unit00002", "Unit00003");
             int gold = Item("ITEM_GOLD"), resume = Item("ITEM_RESUME");
@@ -38,7 +38,9 @@ namespace LORBEVIA.Tests
             Assert.Equal(new[] { "ITEM_GOLD × 30", "ITEM_RESUME × 3", "ITEM_RESUME × 1" }, listed.Take(3));
             Assert.Equal(new[] { (paid, "ITEM_GOLD × " + paid), (normal, "ITEM_RESUME × " + normal) }.Where(e => e.Item1 > 0).Select(e => e.Item2), listed.Skip(3));
 
-            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));    // the auto-tap sends the result
+            Assert.True(HostPlayer.Press("Tap"));
+            Assert.False(HostPlayer.Press("Tap"));    // sent once
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 600));
             Assert.Equal(gold + 30 + paid, Item("ITEM_GOLD"));
             Assert.Equal(resume + 3 + 1 + normal, Item("ITEM_RESUME"));
             Assert.Equal(Item("ITEM_GOLD"), OnServer(p => p.GetItemCount("ITEM_GOLD")));
@@ -84,21 +86,21 @@ namespace LORBEVIA.Tests
         private static void LostResult()
         {
             Result(BattleScenes.LoseResult);
+            Press("Tap");
             Assert.True(HostPlayer.RunUntil(() => GameObject.Find("Menu") != null, 600));
             Assert.True(BattleConditionHolder.Instance.IsSendResult);
         }
 
         private static void Press(string button)
         {
-            GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+            Assert.True(HostPlayer.Press(button));
             HostPlayer.Step();
         }
 
         [Fact]
-        public void Lost_result_continues_for_gold_or_prompts_the_shop_and_retry_restarts_the_battle()
+        public void Lost_result_continues_for_gold_or_prompts_the_shop_retry_restarts_the_battle_and_give_up_ends_it()
         {
             var manager = Fight(2, "Unit00001", "Unit00002");
-            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
             LostResult();
             var gold = Save.serverDataItems.Find(i => i.item_id == "ITEM_GOLD");
             int had = gold.count;
@@ -135,6 +137,11 @@ namespace LORBEVIA.Tests
             Assert.Equal(0, Tickets.TemporaryNormalTicketsCount);
             Assert.False(BattleConditionHolder.Instance.IsSendResult);
             Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+
+            LostResult();
+            Press("GiveUp");
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
+            Assert.False(BattleConditionHolder.Instance.IsOnBattle);
             Assert.Empty(HostPlayer.Exceptions);
         }
 
@@ -153,7 +160,6 @@ namespace LORBEVIA.Tests
         {
             var manager = Fight(2, "Unit00001", "Unit00002", "Unit00003", "Unit00004");
             string dir = HostPlayer.PersistentDataPath;
-            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
             // Paused while a unit's death plays: its slot is saved empty, one unit waits.
             Assert.True(Play(() => Tickets.TemporaryNormalTicketsCount >= 2 && manager.Characters.Any(c => c.CurrentState == UnitController.UnitState.Dead)));
             HostPlayer.Pause(true);

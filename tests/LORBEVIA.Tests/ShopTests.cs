@@ -169,22 +169,25 @@ namespace LORBEVIA.Tests
             return false;
         }
 
+        /// <summary>A battle until its ad icon drops; the device's saved master draws only this category of ad reward.</summary>
+        private static BattleAdvCreator AdIcon(string category)
+        {
+            BattleAdvCreator creator = BattleTests.Fight(2, "Unit00001", "Unit00002", "Unit00003").DropItems.AdvCreator;
+            Save.serverDataMasterRewards.RemoveAll(r => r.type == "広告" && r.category != category);
+            Assert.True(BattleTests.Play(() => creator.AdvIcons.Length > 0));
+            return creator;
+        }
+
         [Fact]
         public void Ad_icon_drops_while_an_ad_is_ready_up_to_the_maximum_and_cancel_resumes_the_battle()
         {
-            AtHome();
-            BattleAdvCreator creator = ShopScenes.AdvCreator();
-            HostPlayer.Step(2);
-            Assert.True(Drops(creator));
-            Assert.Single(creator.AdvIcons);
+            BattleAdvCreator creator = AdIcon("金竹(中)");
             Assert.False(Drops(creator));    // one icon at a time
 
-            creator.AdvIcons[0].OnClicked();
+            Assert.True(HostPlayer.Press("AdvIcon(Clone)"));
             HostPlayer.Step();
             Assert.Equal(0f, Time.timeScale);
-            var window = Find<AdvRewardWindow>();
-            window.Cancel();
-            window.DestroySelf();
+            Assert.True(HostPlayer.Press("AdvCancel"));
             HostPlayer.Step(2);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(((GameObject)creator.Get("backPanel")).activeSelf);
@@ -199,21 +202,17 @@ namespace LORBEVIA.Tests
         }
 
         [Theory]
-        [InlineData(BattleAdvCreator.RewardType.GoldBamboo, 50)]
-        [InlineData(BattleAdvCreator.RewardType.FreeTickets, 5)]
-        [InlineData(BattleAdvCreator.RewardType.FeverGaugeMax, 1)]
-        public void Watching_the_ad_of_an_icon_gives_its_reward_to_the_battle(BattleAdvCreator.RewardType type, int count)
+        [InlineData(BattleAdvCreator.RewardType.GoldBamboo, "金竹(中)", 50)]
+        [InlineData(BattleAdvCreator.RewardType.FreeTickets, "履歴書(中)", 5)]
+        [InlineData(BattleAdvCreator.RewardType.FeverGaugeMax, "三倍精神MAX", 1)]
+        public void Watching_the_ad_of_an_icon_gives_its_reward_to_the_battle(BattleAdvCreator.RewardType type, string category, int count)
         {
-            AtHome();
-            BattleAdvCreator creator = ShopScenes.AdvCreator();
-            HostPlayer.Step(2);
-            creator.CreateAdvButton(new BattleAdvCreator.RewardInfo(type, count), Vector3.zero, false);
+            BattleAdvCreator creator = AdIcon(category);
             int gold = GameData.Instance.GetItemFreeGoldCount(), tickets = GameData.Instance.GetItemResumeCount();
 
-            creator.AdvIcons[0].OnClicked();
-            var window = Find<AdvRewardWindow>();
-            window.Play();
-            window.DestroySelf();
+            Assert.True(HostPlayer.Press("AdvIcon(Clone)"));
+            HostPlayer.Step();
+            Assert.True(HostPlayer.Press("AdvPlay"));
             Assert.True(HostPlayer.RunUntil(() => Dialog() is ScrollDialogSetter, 3600));
             Assert.Contains("#OnFinishPlaying", MovieReward.Instance.GetLog());
             Assert.Empty(creator.AdvIcons);
@@ -224,10 +223,11 @@ namespace LORBEVIA.Tests
             Assert.Equal(ft ? count : 0, holder.RewardNormalTicketCount);
             Assert.Equal(gold + (gb ? count : 0), GameData.Instance.GetItemFreeGoldCount());
             Assert.Equal(tickets + (ft ? count : 0), GameData.Instance.GetItemResumeCount());
-            Assert.Equal(gb || ft ? 0 : 200, Find<FeverPointCondition>().CurrentPoint);
+            if (!gb && !ft) Assert.Equal(200, Find<FeverPointCondition>().CurrentPoint);
             ClickDialog(0);
             HostPlayer.Step();
             Assert.Equal(1f, Time.timeScale);
+            Assert.Empty(HostPlayer.Exceptions);
         }
     }
 }
