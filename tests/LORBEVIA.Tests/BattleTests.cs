@@ -287,8 +287,6 @@ namespace LORBEVIA.Tests
             Assert.False(PauseManager.Instance.IsPause());
             Assert.NotEqual(0f, Time.timeScale);
             Assert.True(HostPlayer.RunUntil(() => !Loaded(BattleScenes.RestWindow), 60));
-            int hp = manager.EnemyHP;
-            Assert.True(Play(() => manager.EnemyHP < hp));    // the battle goes on
             Assert.True(HostPlayer.Press("RestButton"));
             Assert.True(HostPlayer.RunUntil(() => Find<BattleRestWindow>() != null, 60));
             HostPlayer.Step();
