@@ -169,11 +169,14 @@ namespace LORBEVIA.Tests
             return false;
         }
 
-        /// <summary>A battle until its ad icon drops; the device's saved master draws only this category of ad reward.</summary>
+        /// <summary>A battle until its ad icon drops; the device's saved master drops an ad at each attack and draws only this category of reward.</summary>
         private static BattleAdvCreator AdIcon(string category)
         {
-            BattleAdvCreator creator = BattleTests.Fight(2, "Unit00001", "Unit00002", "Unit00003").DropItems.AdvCreator;
+            BattleTests.AtStageSelect(p => p.GetStage(2, 1).status = (int)StageStatus.Open, false, "Unit00001", "Unit00002", "Unit00003");
             Save.serverDataMasterRewards.RemoveAll(r => r.type == "広告" && r.category != category);
+            Save.serverDataMasterRewards.Find(r => r.type == "ドロップ" && r.category == "広告").ratio = 100;
+            Assert.True(BattleTests.StartStage(BattleTests.SelectArea(2)[0]));
+            BattleAdvCreator creator = Find<BattleManager>().DropItems.AdvCreator;
             Assert.True(BattleTests.Play(() => creator.AdvIcons.Length > 0));
             return creator;
         }
