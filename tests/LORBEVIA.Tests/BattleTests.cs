@@ -196,7 +196,7 @@ namespace LORBEVIA.Tests
 
             Assert.Equal(BattleManager.Condition.Lose, manager.CurrentCondition);
             Assert.All(manager.Characters, c => Assert.Equal(UnitController.UnitState.Dead, c.CurrentState));
-            Assert.Equal(0, manager.UnitHolder.ActiveUnitCount);
+            Assert.True(HostPlayer.RunUntil(() => manager.UnitHolder.ActiveUnitCount == 0, 60));    // the last deaths' clips may end after the judgement
             Assert.Equal(0, Shown("LeftUnitCounter"));
             Assert.True(manager.EnemyHP > 0);
             Assert.False(Loaded(BattleScenes.WinResult));
