@@ -36,19 +36,20 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Won_results_of_two_stages_in_one_run_list_the_rewards_send_them_open_the_next_stage_and_return_to_the_stage_select()
+        public void Won_results_of_two_stages_in_one_run_are_listed_tapped_or_auto_tapped_to_their_send_and_open_the_next_stage()
         {
-            NewPlayerWithUnits(false, "Unit00001", "Unit00002", "Unit00003");
+            AtStageSelect(p => { }, false, "Unit00001", "Unit00002", "Unit00003");
             int gold = Item("ITEM_GOLD"), resume = Item("ITEM_RESUME");
-            StageSelect()[0].SelectStage();
-            var result = Result(BattleScenes.WinResult);
+            var result = Battle(BattleScenes.Stage(1, 1), BattleScenes.WinResult);
             int paid = Tickets.TemporaryPaidTicketCount, normal = Tickets.TemporaryNormalTicketsCount;
             Assert.True(result.IsFirstClear);
             string[] listed = ListedRewards(result);    // first-clear, clear, then the battle's tickets (a count of 0 is not listed)
             Assert.Equal(new[] { "ITEM_GOLD × 30", "ITEM_RESUME × 3", "ITEM_RESUME × 1" }, listed.Take(3));
             Assert.Equal(new[] { (paid, "ITEM_GOLD × " + paid), (normal, "ITEM_RESUME × " + normal) }.Where(e => e.Item1 > 0).Select(e => e.Item2), listed.Skip(3));
 
-            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));    // the auto-tap sends the result
+            Assert.True(HostPlayer.Press("Tap"));
+            Assert.False(HostPlayer.Press("Tap"));    // sent once
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 600));
             Assert.Equal(gold + 30 + paid, Item("ITEM_GOLD"));
             Assert.Equal(resume + 3 + 1 + normal, Item("ITEM_RESUME"));
             Assert.Equal(Item("ITEM_GOLD"), OnServer(p => p.GetItemCount("ITEM_GOLD")));
@@ -60,29 +61,43 @@ namespace LORBEVIA.Tests
             Assert.All(panels, p => Assert.Equal(1, p.FrontStageData.areaNo));    // the stage select opens on the battle's area
             Assert.Equal(new[] { true, true, false }, panels.Select(p => p.GetComponent<Button>().interactable));
 
-            // The next stage in the same run: its eye-catch plays, the frames fight it to a win, its result is listed and sent.
-            panels[1].SelectStage();
-            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            Assert.Empty(HostPlayer.Exceptions);
+
+            // The next stage in the same run, by a player in special mode: its battle asks for the stage's special song, which
+            // is not decoded; the frames fight it to a win without it, its result is listed and the auto-tap sends it.
+            OnServer(p => p.User.is_special = 1);    // the battle start applies the server's user
+            UserDataHolder.Instance.IsSpecialMode = true;
+            Assert.True(StartStage(panels[1]));
             Assert.Same(BattleScenes.Stage(1, 2), Find<BattleManager>().StageInfo);
+            Assert.True(HostPlayer.RunUntil(() => HostPlayer.Exceptions.Count > 0, 600));
+            Assert.Equal(BattleScenes.SpecialBgm[1], BGMPlayer.Instance.CurrentClipName);
+            Assert.IsType<System.Collections.Generic.KeyNotFoundException>(Assert.Single(HostPlayer.Exceptions));    // BGMPlayer's missing clip, as its comment says
+            Assert.False(BGMPlayer.Instance.IsLoadedAudioClip(BattleScenes.SpecialBgm[1]));
             Result(BattleScenes.WinResult);
             Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
             Assert.Equal(new[] { StageStatus.FrontCleared, StageStatus.FrontCleared, StageStatus.Open },
                 Enumerable.Range(1, 3).Select(s => (StageStatus)Save.serverDataStages.Find(d => d.area_id == 1 && d.stage_id == s).status));
-            Assert.Empty(HostPlayer.Exceptions);
+            Assert.Single(HostPlayer.Exceptions);
         }
 
-        /// <summary>Starts the stage's battle, as the stage select does once the server agrees, and plays it to its result's listed rewards.</summary>
+        /// <summary>
+        /// At the stage select, presses the stage's area panel, the broadcast button if the panels show the other side (front or
+        /// re-air), then the stage's panel; plays its battle to its result's listed rewards.
+        /// </summary>
         private static ResultViewProcessor Battle(StageData stage, string scene)
         {
-            BattleScenes.StartBattle(stage);
-            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600));
+            StageSelectPanel[] panels = SelectArea(stage.areaNo);
+            if (((Image)panels[0].Get("reAirIcon")).enabled != stage.isReAir) Assert.True(HostPlayer.Press("Broadcast"));
+            Assert.True(StartStage(panels[stage.stageNo - 1]));
+            Assert.Same(stage, Find<BattleManager>().StageInfo);
             return Result(scene);
         }
 
         [Fact]
         public void First_clear_follows_the_stage_status_before_the_battle_rewards_list_what_was_earned_and_a_bound_stage_leads_to_its_scene()
         {
-            NewPlayerWithUnits(false, "Unit00001", "Unit00002", "Unit00003");
+            int area = BattleScenes.AreaCount, last = BattleScenes.StagesPerArea;    // the last stage, bound to the ending, open with its area
+            AtStageSelect(p => (p.GetStage(area, 1).status, p.GetStage(area, last).status) = ((int)StageStatus.Open, (int)StageStatus.Open), false, "Unit00001", "Unit00002", "Unit00003");
             // Front, front again, re-air, re-air again: each sent result moves the stage on (open, front-cleared, cleared).
             System.Action<bool, bool, string> won = (re, first, rewards) =>
             {
@@ -97,8 +112,7 @@ namespace LORBEVIA.Tests
             won(true, true, "ITEM_GOLD × 50, ITEM_RESUME × 2");
             won(true, false, "ITEM_RESUME × 2");
 
-            OnServer(p => p.GetStage(BattleScenes.AreaCount, BattleScenes.StagesPerArea).status = (int)StageStatus.Open);
-            Battle(BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea), BattleScenes.LoseResult);
+            Battle(BattleScenes.Stage(area, last), BattleScenes.LoseResult);
             Assert.True(HostPlayer.RunUntil(() => GameObject.Find("Menu") != null, 600));
             Press("GiveUp");
             Assert.True(HostPlayer.RunUntil(() => Active(DownloadScenes.Ending), 3600));
@@ -109,6 +123,7 @@ namespace LORBEVIA.Tests
         private static void LostResult()
         {
             Result(BattleScenes.LoseResult);
+            Press("Tap");
             Assert.True(HostPlayer.RunUntil(() => GameObject.Find("Menu") != null, 600));
             Assert.True(BattleConditionHolder.Instance.IsSendResult);
         }
@@ -120,10 +135,9 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Lost_result_continues_for_gold_or_prompts_the_shop_and_retry_restarts_the_battle()
+        public void Lost_result_continues_for_gold_or_prompts_the_shop_retry_restarts_the_battle_and_give_up_ends_it()
         {
             var manager = Fight(2, "Unit00001", "Unit00002");
-            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
             LostResult();
             var gold = Save.serverDataItems.Find(i => i.item_id == "ITEM_GOLD");
             int had = gold.count;
@@ -160,6 +174,11 @@ namespace LORBEVIA.Tests
             Assert.Equal(0, Tickets.TemporaryNormalTicketsCount);
             Assert.False(BattleConditionHolder.Instance.IsSendResult);
             Assert.True(Play(() => manager.CurrentCondition == BattleManager.Condition.Battle));
+
+            LostResult();
+            Press("GiveUp");
+            Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
+            Assert.False(BattleConditionHolder.Instance.IsOnBattle);
             Assert.Empty(HostPlayer.Exceptions);
         }
 
@@ -178,7 +197,6 @@ namespace LORBEVIA.Tests
         {
             var manager = Fight(2, "Unit00001", "Unit00002", "Unit00003", "Unit00004");
             string dir = HostPlayer.PersistentDataPath;
-            OnServer(p => p.GetStage(2, 1).status = (int)StageStatus.Open);
             // Paused while a unit's death plays: its slot is saved empty, one unit waits.
             Assert.True(Play(() => Tickets.TemporaryNormalTicketsCount >= 2 && manager.Characters.Any(c => c.CurrentState == UnitController.UnitState.Dead)));
             HostPlayer.Pause(true);
