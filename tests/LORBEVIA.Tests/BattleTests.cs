@@ -25,17 +25,6 @@ namespace LORBEVIA.Tests
             lock (Instance.SyncRoot) return f(Instance.FindPlayer(Save.serverDataUser.user_id));
         }
 
-        /// <summary>A logged-in player who owns these units, on the server and in the save.</summary>
-        internal static void NewPlayerWithUnits(bool debugBuild, params string[] units)
-        {
-            NewPlayer(debugBuild: debugBuild);
-            Save.serverDataUnits = OnServer(p =>
-            {
-                foreach (string id in units) p.Units.Add(new Format.UnitData { unit_id = id, count = 1 });
-                return p.Units.Select(u => new Format.UnitData { unit_id = u.unit_id, count = u.count }).ToList();
-            });
-        }
-
         /// <summary>Steps frames (the battle's animations and Timelines play) until the condition holds, at most two minutes.</summary>
         internal static bool Play(System.Func<bool> condition, int frames = 60 * 120)
         {
@@ -66,20 +55,15 @@ namespace LORBEVIA.Tests
             return HostPlayer.RunUntil(() => Active(TitleScenes.Battle), 3600);
         }
 
-        /// <summary>
-        /// A logged-in player with these units, whose stages the server has opened as given, at the stage select. Home's button
-        /// to the stage select is another issue's: the scene is changed to it as that button will.
-        /// </summary>
+        /// <summary>A player with these units, whose stages the server has opened as given, pressed from home to the stage select.</summary>
         internal static void AtStageSelect(System.Action<LORBEVIA.Server.GameServerPlayer> open, bool debugBuild, params string[] units)
         {
-            NewPlayerWithUnits(debugBuild, units);
-            Save.serverDataStages = OnServer(p =>
+            HomeTests.AtHome(p =>
             {
+                foreach (string id in units) p.Units.Add(new Format.UnitData { unit_id = id, count = 1 });
                 open(p);
-                return p.Stages.Select(s => new Format.StageData { area_id = s.area_id, stage_id = s.stage_id, status = s.status }).ToList();
-            });
-            UserDataHolder.Instance.IsFinishedTutorial = true;
-            SceneSequencer.Instance.StartChangeScene(Inspector.SceneList(BattleScenes.StageSelect));
+            }, true, debugBuild);
+            Assert.True(HostPlayer.Press(BattleScenes.StageSelect + "Button"));
             Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 3600));
         }
 

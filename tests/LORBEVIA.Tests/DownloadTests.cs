@@ -131,16 +131,13 @@ namespace LORBEVIA.Tests
         [Fact]
         public void Last_stage_win_leads_through_the_ending_to_its_dialog_once_and_home()
         {
-            BattleTests.NewPlayerWithUnits(false, "Unit00004", "Unit00005", "Unit00006");
-            StageData last = BattleScenes.Stage(BattleScenes.AreaCount, BattleScenes.StagesPerArea);
-            Save.serverDataStages = BattleTests.OnServer(p =>
+            int area = BattleScenes.AreaCount, last = BattleScenes.StagesPerArea;
+            BattleTests.AtStageSelect(p =>
             {
-                p.GetStage(last.areaNo, last.stageNo).status = (int)StageStatus.Open;
+                p.GetStage(area, 1).status = p.GetStage(area, last).status = (int)StageStatus.Open;
                 p.Units.ForEach(u => u.count = 100);
-                return p.Stages.ConvertAll(s => new ServerDataBaseFormat.StageData { area_id = s.area_id, stage_id = s.stage_id, status = s.status });
-            });
-            Save.serverDataUnits.ForEach(u => u.count = 100);
-            BattleScenes.StartBattle(last);
+            }, false, "Unit00004", "Unit00005", "Unit00006");
+            Assert.True(BattleTests.StartStage(BattleTests.SelectArea(area)[last - 1]));
             Assert.True(BattleTests.Play(() => Active(DownloadScenes.Ending), 60 * 600));
             Assert.Null(Dialog());
 

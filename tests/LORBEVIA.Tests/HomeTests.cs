@@ -25,10 +25,10 @@ namespace LORBEVIA.Tests
         /// A new player whose device's save says the tutorial is played, whose server state is edited (its notices read
         /// unless told), started again and tapped from the title to home.
         /// </summary>
-        internal static GameServerPlayer AtHome(Action<GameServerPlayer> edit = null, bool read = true)
+        internal static GameServerPlayer AtHome(Action<GameServerPlayer> edit = null, bool read = true, bool debugBuild = false)
         {
             var server = Instance;
-            string dir = NewPlayer();
+            string dir = NewPlayer(debugBuild: debugBuild);
             Save.isFinishTutorial = true;
             GameData.Instance.GetSaveLoadManager().Save();
             var player = server.FindPlayer(Save.serverDataUser.user_id);
@@ -37,7 +37,12 @@ namespace LORBEVIA.Tests
                 if (read) player.OpenedInformationIds.UnionWith(server.Master.informations.Select(i => i.information_id));
                 if (edit != null) edit(player);
             }
-            Scenes.Boot(dir);
+            Scenes.Boot(dir, debugBuild);
+            if (debugBuild)
+            {
+                HostPlayer.Step();
+                HostPlayer.Click("ゲーム開始");
+            }
             GoHome();
             if (!read) return player;
             HostPlayer.Step(10);
