@@ -66,12 +66,6 @@ namespace LORBEVIA.Host
             });
         }
 
-        /// <summary>A Button under the parent whose press calls the handler.</summary>
-        private static Button Button(string name, Transform parent, UnityAction handler)
-        {
-            return Inspector.Create<Button>(name, parent, b => b.onClick.AddListener(handler));
-        }
-
         /// <summary>
         /// The battle's debug window (a release build hides it), on the battle's objects: its button opens the menu, whose
         /// buttons call its handlers and show the unit info overlay with its info text prefab.
@@ -86,19 +80,19 @@ namespace LORBEVIA.Host
                 menu.gameObject.SetActive(false);
                 w.Set("debugMenu", menu.gameObject).Set("feverCondition", manager.FeverCondition).Set("dropItemCreator", manager.DropItems)
                  .Set("battleManager", manager).Set("hitPointController", manager.Get("enemyHP"));
-                Button("DebugMenuButton", w.transform, w.SwitchDebugMenu);
-                Button("FeverMax", menu, w.SetFeverGaugeMax);
-                Button("InvincibleEnemy", menu, w.SwitchInvincibleEnemy);
-                Button("InvincibleCharacter", menu, w.SwitchInvincibleCharacter);
-                Button("DropAdv", menu, w.CreateDropAdvItem);
-                Button("DropGoldBamboo", menu, w.CreateDropGoldBamboo);
+                Scenes.Button("DebugMenuButton", w.transform, w.SwitchDebugMenu);
+                Scenes.Button("FeverMax", menu, w.SetFeverGaugeMax);
+                Scenes.Button("InvincibleEnemy", menu, w.SwitchInvincibleEnemy);
+                Scenes.Button("InvincibleCharacter", menu, w.SwitchInvincibleCharacter);
+                Scenes.Button("DropAdv", menu, w.CreateDropAdvItem);
+                Scenes.Button("DropGoldBamboo", menu, w.CreateDropGoldBamboo);
                 for (int i = 0; i < 6; i++)
                 {
                     int index = i;
-                    Button("EnemyHP" + i, menu, () => w.SetEnemyHP(index));
+                    Scenes.Button("EnemyHP" + i, menu, () => w.SetEnemyHP(index));
                 }
-                Button("FriendlyFire", menu, w.FriendlyFire);
-                Button("CharacterInfo", menu, info.ChangeVisible);
+                Scenes.Button("FriendlyFire", menu, w.FriendlyFire);
+                Scenes.Button("CharacterInfo", menu, info.ChangeVisible);
             });
         }
 
@@ -108,7 +102,7 @@ namespace LORBEVIA.Host
             return Inspector.Create<DataBaseTest>("DataBaseTest", null, d =>
             {
                 d.gameObject.AddComponent<ServerConnectionHandler>();
-                Func<string, UnityAction, Button> button = (name, send) => Button(name, d.transform, send);
+                Func<string, UnityAction, Button> button = (name, send) => Scenes.Button(name, d.transform, send);
                 d.Set("userCreateButton", button("user/create", d.SendUserCreate)).Set("userLoginButton", button("user/login", d.SendUserLogin));
                 d.Set("otherButtons", new[]
                 {
@@ -144,17 +138,17 @@ namespace LORBEVIA.Host
             {
                 t.Set("sampleExcelDataList", list).Set("text", Inspector.Create<Text>("Text", t.transform))
                  .Set("elapsedTimeText", Inspector.Create<Text>("ElapsedTime", t.transform)).Set("damageText", Inspector.Prefab<Text>("DamageText").gameObject);
-                Button("PlaySE", t.transform, () => t.PlaySE("se_attack,se_damage"));
-                Button("PlayLoopSE", t.transform, () => t.PlayLoopSE("se_loop"));
-                Button("StopLoopSE", t.transform, t.StopLoopSE);
-                Button("PlayBGM", t.transform, () => t.PlayBGM("bgm_title"));
-                Button("PlayBGMCross", t.transform, () => t.PlayBGMCross("bgm_battle"));
-                Button("StopBGM", t.transform, t.StopBGM);
-                Button("Pause", t.transform, t.Pause);
-                Button("UnPause", t.transform, t.UnPause);
-                Button("HightSpeed", t.transform, t.HightSpeed);
-                Button("LowSpeed", t.transform, t.LowSpeed);
-                Button("Purchase", t.transform, t.Purchase);
+                Scenes.Button("PlaySE", t.transform, () => t.PlaySE("se_attack,se_damage"));
+                Scenes.Button("PlayLoopSE", t.transform, () => t.PlayLoopSE("se_loop"));
+                Scenes.Button("StopLoopSE", t.transform, t.StopLoopSE);
+                Scenes.Button("PlayBGM", t.transform, () => t.PlayBGM("bgm_title"));
+                Scenes.Button("PlayBGMCross", t.transform, () => t.PlayBGMCross("bgm_battle"));
+                Scenes.Button("StopBGM", t.transform, t.StopBGM);
+                Scenes.Button("Pause", t.transform, t.Pause);
+                Scenes.Button("UnPause", t.transform, t.UnPause);
+                Scenes.Button("HightSpeed", t.transform, t.HightSpeed);
+                Scenes.Button("LowSpeed", t.transform, t.LowSpeed);
+                Scenes.Button("Purchase", t.transform, t.Purchase);
             });
         }
 
@@ -179,9 +173,9 @@ namespace LORBEVIA.Host
             return Inspector.Create<UnitAnimationTester>("UnitAnimationTester", null, t =>
             {
                 t.Set("unit", unit).Set("enemy", enemy).Set("utility", utility);
-                Button("Attack", t.transform, t.Attack);
-                Button("Dead", t.transform, t.Dead);
-                Button("Win", t.transform, t.WinAnim);
+                Scenes.Button("Attack", t.transform, t.Attack);
+                Scenes.Button("Dead", t.transform, t.Dead);
+                Scenes.Button("Win", t.transform, t.WinAnim);
             });
         }
 

@@ -43,10 +43,10 @@ namespace LORBEVIA.Host
             {
                 Transform t = o.transform;
                 o.Set("urlNameForAndroid", FaqUrl);
-                HomeScenes.Button("FaqButton", t, o.Run);
-                HomeScenes.Button("ContactButton", t, o.BootContact);
-                HomeScenes.Button("TweetButton", t, Inspector.Create<RunHelpTweet>("RunHelpTweet", t, r => r.Set("messageKey", "HelpTweetMsg")).Run);
-                HomeScenes.Button("CloseButton", t, o.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+                Scenes.Button("FaqButton", t, o.Run);
+                Scenes.Button("ContactButton", t, o.BootContact);
+                Scenes.Button("TweetButton", t, Inspector.Create<RunHelpTweet>("RunHelpTweet", t, r => r.Set("messageKey", "HelpTweetMsg")).Run);
+                Scenes.Button("CloseButton", t, o.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
             });
         }
     }

@@ -63,11 +63,6 @@ namespace LORBEVIA.Host
             return animator;
         }
 
-        private static Button NewButton(string name, UnityAction onClick, Transform parent = null)
-        {
-            return Inspector.Create<Button>(name, parent, b => b.onClick.AddListener(onClick));
-        }
-
         private static GameObject Line(string name)
         {
             return Inspector.Prefab<LineContentsSetter>(name, l => l
@@ -89,7 +84,7 @@ namespace LORBEVIA.Host
                 inAnimPrefab = Inspector.Prefab<Animator>("AdEyeCatchIn").gameObject, inAnimStateName = "In", inBGMName = "ad_in",
                 outAnimPrefab = Inspector.Prefab<Animator>("AdEyeCatchOut").gameObject, outAnimStateName = "Out", outBGMName = "ad_out" } };
             return Inspector.Create<AdEyeCatchManager>("AdEyeCatchManager", parent, a => a.Set("adEyeCatchTableData", table)
-                .Set("targetParent", a.transform).Set("skipButton", NewButton("Skip", a.RequestSkip, a.transform).gameObject));
+                .Set("targetParent", a.transform).Set("skipButton", Scenes.Button("Skip", a.transform, a.RequestSkip).gameObject));
         }
 
         /// <summary>The gacha screen. Its buttons: free draw, paid draw (after the gold check), service draw, odds.</summary>
@@ -118,7 +113,7 @@ namespace LORBEVIA.Host
                 m.onShortageResume.AddListener(resumeShortage.CreateDialog);
                 m.onShortageGold.AddListener(goldShortage.CreateDialog);
             });
-            NewButton("FreeGachaButton", manager.CreateFreeGachaDialog);
+            Scenes.Button("FreeGachaButton", null, manager.CreateFreeGachaDialog);
             var paid = Inspector.Create<GachaConnector>("PaidGacha", null, c => c.Set("gachaManager", manager).Set("lotteryCount", 1));
             var paidChecker = Inspector.Create<GachaTicketsChecker>("PaidTicketsChecker", null, c =>
             {
@@ -126,11 +121,11 @@ namespace LORBEVIA.Host
                 c.onTicketsEnough.AddListener(paid.CreatePaidGachaMsg);
                 c.onTicketsShortage.AddListener(goldShortage.CreateDialog);
             });
-            NewButton("PaidGachaButton", () => paidChecker.CheckTickets(PaidGold));
+            Scenes.Button("PaidGachaButton", null, () => paidChecker.CheckTickets(PaidGold));
             var service = Inspector.Create<GachaConnector>("ServiceGacha", null, c => c.Set("gachaManager", manager));
             Inspector.Create<ServiceGachaChecker>("ServiceGachaChecker", null, c => c
                 .Set("serviceGachaWaitTimeText", Inspector.Create<Text>("WaitTime", c.transform))
-                .Set("lotteryServiceButton", NewButton("ServiceGachaButton", service.CreateServiceGachaMsg, c.transform)));
+                .Set("lotteryServiceButton", Scenes.Button("ServiceGachaButton", c.transform, service.CreateServiceGachaMsg)));
             Inspector.Create<GachaFreeCountSetter>("FreeGachaCount", null, f => f
                 .Set("numberObjects", new[] { Inspector.Create<Image>("Digit0", f.transform).gameObject, Inspector.Create<Image>("Digit1", f.transform).gameObject })
                 .Set("numberTextures", Enumerable.Range(0, 10).Select(i => Resources.Load<Sprite>("Sprites/Gacha/Number" + i)).ToArray()));
@@ -142,7 +137,7 @@ namespace LORBEVIA.Host
                 .Set("prefabGachaNotice", Inspector.Prefab<Text>("GachaNotice", n => n.gameObject.AddComponent<RectTransform>()).gameObject)
                 .Set("positionList", positions).Set("gachaId", "0"));
             odds.gameObject.SetActive(false);
-            NewButton("GachaDetailButton", odds.ShowDetail);
+            Scenes.Button("GachaDetailButton", null, odds.ShowDetail);
             return manager;
         }
 
@@ -190,7 +185,7 @@ namespace LORBEVIA.Host
                  .Set("replaceTable", positions.list.Select(p => new SazaeGachaManager.RarityProbability { position = p, probability = 1 }).ToArray())
                  .Set("unitParent", Inspector.Create<RectTransform>("Units", m.transform)).Set("leftCounter", Inspector.Create<Text>("LeftCount", m.transform))
                  .Set("enterMovementPrefab", Movement("Enter")).Set("throughMovementPrefab", Movement("Through")).Set("onGetUnitSE", "gacha_get");
-                NewButton("Skip", m.Skip, m.transform);
+                Scenes.Button("Skip", m.transform, m.Skip);
             });
         }
 
@@ -200,7 +195,7 @@ namespace LORBEVIA.Host
             return Inspector.Create<GachaResultManager>("GachaResultManager", null, m =>
             {
                 m.Set("gachaResultProductSceneName", "Assets/Scenes/" + UnitProduct + ".unity").Set("backSceneList", Inspector.SceneList(Result));
-                NewButton("SkipAll", m.SkipAll, m.transform);
+                Scenes.Button("SkipAll", m.transform, m.SkipAll);
             });
         }
 
@@ -212,7 +207,7 @@ namespace LORBEVIA.Host
                 foreach (string field in new[] { "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText" })
                     d.Set(field, Inspector.Create<Text>(field, d.transform));
                 d.Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", BattleScenes.Positions());
-                NewButton("DetailCloseButton", () => d.gameObject.SetActive(false), d.transform);
+                Scenes.Button("DetailCloseButton", d.transform, () => d.gameObject.SetActive(false));
             });
             detail.gameObject.SetActive(false);
             return detail;
@@ -233,7 +228,7 @@ namespace LORBEVIA.Host
                  .Set("positionList", positions).Set("soundPlayer", sound).Set("normalSE", "gacha_normal").Set("rareSE", "gacha_rare")
                  .Set("rareSoundPosition", positions.list.Last());
                 m.endEvent.AddListener(loader.RemoveCurrentScene);
-                NewButton("Skip", m.Skip, m.transform);
+                Scenes.Button("Skip", m.transform, m.Skip);
             });
         }
 
@@ -250,7 +245,7 @@ namespace LORBEVIA.Host
                 d.gameObject.AddComponent<Button>().onClick.AddListener(d.OnClick);
             });
             var back = Inspector.Create<SimpleSceneLoader>("BackLoader", null, l => l.Set("sceneList", Inspector.SceneList(Gacha)));
-            NewButton("Back", back.LoadSceneList);
+            Scenes.Button("Back", null, back.LoadSceneList);
             return Inspector.Create<GachaResultListView>("GachaResultListView", null, v => v
                 .Set("unitDetail", UnitDetail()).Set("contentsParent", Inspector.Create<RectTransform>("Contents", v.transform))
                 .Set("positionPrefab", Inspector.Prefab<RectTransform>("PositionHeader", p => Inspector.Create<Image>("Header", p.transform)).gameObject)

@@ -31,14 +31,6 @@ namespace LORBEVIA.Host
             return Inspector.Create<T>(name, null, c => { c.gameObject.AddComponent<ServerConnectionHandler>(); setup(c); });
         }
 
-        /// <summary>A button whose onClick calls the given handlers, as the inspector wires it.</summary>
-        internal static Button Button(string name, Transform parent, params UnityEngine.Events.UnityAction[] handlers)
-        {
-            var button = Inspector.Create<Button>(name, parent);
-            foreach (var handler in handlers) button.onClick.AddListener(handler);
-            return button;
-        }
-
         public static void Home()
         {
             var noticeLoader = Inspector.Create<SimpleSceneLoader>("InformationDialogLoader", null, l => l.Set("sceneName", Notice));
@@ -50,16 +42,16 @@ namespace LORBEVIA.Host
             var viewer = Connected<HomeGachaViewer>("HomeGachaViewer", v => v.Set("shopModule", shop).Set("gachaViewList", new[] { "TutorialView", "GachaView", "SpecialView" }
                 .Select(name => Inactive(Inspector.Create<MoveUnit>(name, v.transform))).ToArray()));    // Start shows the player's views
             var form = Inspector.Create<CompleteFormManager>("CompleteFormManager", null, c => c.Set("gachaViewer", viewer).Set("msgScrollDialog", MsgScrollDialog()).Set("shopModule", shop));
-            Button("SpecialPurchaseButton", viewer.transform.Find("SpecialView"), viewer.OnSpecialPurchase);
-            Button("CompleteFormButton", viewer.transform.Find("GachaView"), form.CreateFirstDialog);
+            Scenes.Button("SpecialPurchaseButton", viewer.transform.Find("SpecialView"), viewer.OnSpecialPurchase);
+            Scenes.Button("CompleteFormButton", viewer.transform.Find("GachaView"), form.CreateFirstDialog);
             Transform t = menu.transform;
-            Button("InformationButton", t, menu.ShowInfomation);
-            Button("OptionButton", t, TitleScenes.Loader("OptionLoader", t, null, OptionScenes.Option).AddScene);
-            Button("HelpButton", t, TitleScenes.Loader("HelpLoader", t, null, DownloadScenes.Help).AddScene);
+            Scenes.Button("InformationButton", t, menu.ShowInfomation);
+            Scenes.Button("OptionButton", t, TitleScenes.Loader("OptionLoader", t, null, OptionScenes.Option).AddScene);
+            Scenes.Button("HelpButton", t, TitleScenes.Loader("HelpLoader", t, null, DownloadScenes.Help).AddScene);
             t = Inspector.Create<GlobalMenu>("GlobalMenu").transform;
             foreach (string scene in new[] { BattleScenes.StageSelect, GachaScenes.Gacha, Collection })
-                Button(scene + "Button", t, TitleScenes.Loader(scene + "Loader", t, Inspector.SceneList(scene)).LoadSceneList);
-            Button("ShopButton", t, TitleScenes.Loader("ShopLoader", t, null, Shop).AddScene);
+                Scenes.Button(scene + "Button", t, TitleScenes.Loader(scene + "Loader", t, Inspector.SceneList(scene)).LoadSceneList);
+            Scenes.Button("ShopButton", t, TitleScenes.Loader("ShopLoader", t, null, Shop).AddScene);
             Inspector.Create<HomeBGMPlayer>("HomeBGMPlayer", null, h => h.Set("mainBgmPlayer", h.gameObject.AddComponent<ConditionedBGMPlayer>()
                 .Set("isPlayOnStart", true).Set("bgmFileName", HomeBgm).Set("conditionedBgmFileName", SpecialHomeBgm)));
         }
@@ -88,7 +80,7 @@ namespace LORBEVIA.Host
                 n.Set("window", Inspector.Create<CommonScrollWindow>("Window", n.transform, w =>
                     w.Set("contentsView", Inspector.Create<Text>("Contents", w.transform)).Set("header", Inspector.Create<Image>("Header", w.transform))));
                 n.Set("header", Resources.Load<Sprite>("Sprites/NoticeHeader")).Set("title", Inspector.Create<Text>("Title", n.transform));
-                Button("CloseButton", n.transform, n.CloseEvent, n.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+                Scenes.Button("CloseButton", n.transform, n.CloseEvent, n.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
             });
         }
 
@@ -100,7 +92,7 @@ namespace LORBEVIA.Host
                 // The scene closes itself when the age is set, as the inspector wires it.
                 a.onSetAgeProcFinished.AddListener(a.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
                 // One button for each age band of the spending caps (under 16, under 20, 20 and over); SetAge asks to confirm.
-                foreach (int age in new[] { 15, 19, 20 }) Button("Age" + age + "Button", a.transform, () => a.SetAge(age));
+                foreach (int age in new[] { 15, 19, 20 }) Scenes.Button("Age" + age + "Button", a.transform, () => a.SetAge(age));
             });
         }
 
@@ -134,10 +126,10 @@ namespace LORBEVIA.Host
                 .Set("sortTypeImg", Inspector.Create<Image>("SortType", s.transform)).Set("sortOrderImg", Inspector.Create<Image>("SortOrder", s.transform))
                 .Set("sortTypeIcons", new[] { "Rarity", "Attack", "Count", "Id" }.Select(n => Resources.Load<Sprite>("Sprites/Sort/" + n)).ToArray())
                 .Set("sortOrderIcons", new[] { "Ascending", "Descending" }.Select(n => Resources.Load<Sprite>("Sprites/Sort/" + n)).ToArray()));
-            Button("SortTypePrevButton", sort.transform, () => sort.ChangeSortType(-1));
-            Button("SortTypeNextButton", sort.transform, () => sort.ChangeSortType(1));
-            Button("SortOrderButton", sort.transform, () => sort.ChangeSortOrder(1));
-            Button("HomeButton", viewer.transform, TitleScenes.Loader("HomeLoader", viewer.transform, Inspector.SceneList(TitleScenes.Home)).LoadSceneList);
+            Scenes.Button("SortTypePrevButton", sort.transform, () => sort.ChangeSortType(-1));
+            Scenes.Button("SortTypeNextButton", sort.transform, () => sort.ChangeSortType(1));
+            Scenes.Button("SortOrderButton", sort.transform, () => sort.ChangeSortOrder(1));
+            Scenes.Button("HomeButton", viewer.transform, TitleScenes.Loader("HomeLoader", viewer.transform, Inspector.SceneList(TitleScenes.Home)).LoadSceneList);
             return viewer;
         }
     }

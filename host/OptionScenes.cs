@@ -42,7 +42,7 @@ namespace LORBEVIA.Host
                 mask.onClick.AddListener(w.OnPurchaseMask);
                 w.gameObject.AddComponent<ConditionedBGMPlayer>().Set("bgmFileName", "option").Set("conditionedBgmFileName", "option_special");
                 var loader = w.gameObject.AddComponent<SimpleSceneLoader>().Set("sceneName", Shop);
-                HomeScenes.Button("CloseButton", w.transform, loader.RemoveCurrentScene);
+                Scenes.Button("CloseButton", w.transform, loader.RemoveCurrentScene);
                 // Each sound's switch: on is full volume, off is silent.
                 foreach (SoundVolumeChanger.SoundType type in new[] { SoundVolumeChanger.SoundType.BGM, SoundVolumeChanger.SoundType.SE, SoundVolumeChanger.SoundType.Voice })
                     Inspector.Create<Toggle>(type + "Switch", w.transform, s =>

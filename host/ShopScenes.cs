@@ -57,22 +57,22 @@ namespace LORBEVIA.Host
                 w.Set("reloadSceneList", Inspector.SceneList(TitleScenes.Home));
                 if (home) return;
                 var special = Inspector.Create<RectTransform>("SpecialItem", t);
-                HomeScenes.Button("SpecialItemButton", special, w.ShowSpecialItemDialog);
+                Scenes.Button("SpecialItemButton", special, w.ShowSpecialItemDialog);
                 w.Set("specialItemObject", special.gameObject);
                 w.Set("numTexts", Texts(t, "Num", 6)).Set("priceTexts", Texts(t, "Price", 6));
                 for (int i = 0; i < 6; i++)
                 {
                     string id = Purchaser.CoinProductID[i];
-                    HomeScenes.Button(id + "Button", t, () => w.Purchase(id));
+                    Scenes.Button(id + "Button", t, () => w.Purchase(id));
                 }
                 var info = HomeScenes.Inactive(Inspector.Create<PurchaseInfoManager>("PurchaseInfo", t, m =>
                 {
                     foreach (string f in new[] { "freeGoldCounter", "purchaseGoldCounter", "totalGoldCounter", "paidItemHeadText", "freeItemHeadText", "totalItemHeadText", "msgText" })
                         m.Set(f, Inspector.Create<Text>(f, m.transform));
                 })).gameObject;
-                HomeScenes.Button("PurchaseInfoCloseButton", info.transform, () => info.SetActive(false));
-                HomeScenes.Button("PurchaseInfoButton", t, () => info.SetActive(true));
-                HomeScenes.Button("CloseButton", t, w.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
+                Scenes.Button("PurchaseInfoCloseButton", info.transform, () => info.SetActive(false));
+                Scenes.Button("PurchaseInfoButton", t, () => info.SetActive(true));
+                Scenes.Button("CloseButton", t, w.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
             });
         }
 
