@@ -40,7 +40,7 @@ namespace LORBEVIA.Host
             Scenes.Builders[StageSelect] = s => StageSelectScene();
             Scenes.Builders[TitleScenes.Tutorial] = s => TutorialIntro();
             Scenes.Builders[TitleScenes.Battle] = s => Battle();
-            Scenes.Builders[RestWindow] = s => Rest();
+            Scenes.Added(RestWindow, () => Rest());
         }
 
         /// <summary>The special-mode songs of AssetBundleManager's table, the special songs of the stages.</summary>

@@ -17,7 +17,7 @@ namespace LORBEVIA.Host
             Resources.Register("AESConfig", Inspector.Asset<AESConfig>("AESConfig"));
             Scenes.Builders[Obb] = s => Inspector.Create<ObbDownloader>("ObbDownloader");
             Scenes.Builders[Ending] = s => EndingScene();
-            Scenes.Builders[Help] = s => HelpMenu();
+            Scenes.Added(Help, () => HelpMenu());
         }
 
         /// <summary>The ending: its animation reserves the end dialog (shown on the next fade-in); its Timeline then leads home.</summary>

@@ -37,7 +37,7 @@ namespace LORBEVIA.Host
             Scenes.Builders[Result] = s => ResultList();
             Scenes.Builders[Normal] = s => Timeline("GachaTimeline", true, 1, ProductionLoader());
             Scenes.Builders[Products] = s => ResultProducts();
-            Scenes.Builders[UnitProduct] = s => UnitProductScene();
+            Scenes.Added(UnitProduct, () => UnitProductScene());
             for (int r = 1; r <= PositionNames.Length; r++)
             {
                 Scenes.Builders[Production(r, false)] = s => Eggs();

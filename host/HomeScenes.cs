@@ -21,8 +21,8 @@ namespace LORBEVIA.Host
         public static void Install()
         {
             Scenes.Builders[TitleScenes.Home] = s => Home();
-            Scenes.Builders[Notice] = s => NoticeDialog();
-            Scenes.Builders[AgeVerfication] = s => AgeVerficationDialog();
+            Scenes.Added(Notice, () => NoticeDialog());
+            Scenes.Added(AgeVerfication, () => AgeVerficationDialog());
             Scenes.Builders[Collection] = s => CollectionScene();
         }
 

@@ -14,7 +14,7 @@ namespace LORBEVIA.Host
         /// <summary>Installs the builder of the options scene, which SceneSequencer.AddScene(Option) opens.</summary>
         public static void Install()
         {
-            Scenes.Builders[Option] = s => Window();
+            Scenes.Added(Option, () => Window());
         }
 
         public static OptionWindow Window()

@@ -16,8 +16,8 @@ namespace LORBEVIA.Host
 
         public static void Install()
         {
-            Scenes.Builders[BattleScenes.WinResult] = s => Result(true);
-            Scenes.Builders[BattleScenes.LoseResult] = s => Result(false);
+            Scenes.Added(BattleScenes.WinResult, () => Result(true));
+            Scenes.Added(BattleScenes.LoseResult, () => Result(false));
         }
 
         public static ResultViewProcessor Result(bool win)

@@ -55,6 +55,12 @@ namespace LORBEVIA.Host
             Inspector.Create<GameStarter>("GameStarter", null, g => g.Set("scenes", new[] { Inspector.SceneList(Title) }.Concat(DebugScenes.Lists()).ToArray()));
         }
 
+        /// <summary>Installs the builder of a scene that SceneSequencer.AddScene opens over another, with its SeparatedSceneSequencer: the scene leaves with the next scene change.</summary>
+        public static void Added(string scene, Action build)
+        {
+            Builders[scene] = s => { Inspector.Create<SeparatedSceneSequencer>("SeparatedSceneSequencer"); build(); };
+        }
+
         /// <summary>A Button whose onClick calls the given handlers, as the inspector wires it.</summary>
         public static Button Button(string name, Transform parent, params UnityEngine.Events.UnityAction[] handlers)
         {

@@ -22,7 +22,7 @@ namespace LORBEVIA.Host
             Fresh(typeof(Purchaser), "storeController", "extensionProvider");
             Fresh(typeof(MovieRewardSequencer), "onStartCallback", "onRewardCallback", "onClosedCallback");
             for (int i = 0; i < Prices.Length; i++) UnityPurchasing.Prices[Purchaser.CoinProductID[i]] = Prices[i];
-            Scenes.Builders[Shop] = s => ShopWindow(false);
+            Scenes.Added(Shop, () => ShopWindow(false));
         }
 
         private static void Fresh(System.Type type, params string[] fields)

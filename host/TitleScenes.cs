@@ -20,7 +20,7 @@ namespace LORBEVIA.Host
         public static void Install()
         {
             Scenes.Builders[Scenes.Title] = s => Title();
-            Scenes.Builders[TermsOfService] = s => TermsDialog();
+            Scenes.Added(TermsOfService, () => TermsDialog());
             Scenes.Builders[Maintenance] = s => Inspector.Create<MaintenanceSequencer>("MaintenanceSequencer", null, m =>
             {
                 m.gameObject.AddComponent<ServerConnectionHandler>();

@@ -23,16 +23,12 @@ namespace LORBEVIA.Tests
             return result;
         }
 
-        /// <summary>
-        /// The battle's result scene once the battle has ended and the result's animation has listed the rewards (an
-        /// earlier battle's result scene of the run stays loaded: SceneSequencer unloads only the scenes it changed to).
-        /// </summary>
+        /// <summary>The battle's result scene once the battle has ended and the result's animation has listed the rewards.</summary>
         private static ResultViewProcessor Result(string scene)
         {
-            var earlier = Object.FindObjectsOfType<ResultViewProcessor>();
-            Assert.True(Play(() => Loaded(scene) && Object.FindObjectsOfType<ResultViewProcessor>().Length > earlier.Length));
+            Assert.True(Play(() => Loaded(scene) && Find<ResultViewProcessor>() != null));
             HostPlayer.Step();
-            return Listed(Object.FindObjectsOfType<ResultViewProcessor>().Except(earlier).Single());
+            return Listed(Find<ResultViewProcessor>());
         }
 
         [Fact]
@@ -50,6 +46,7 @@ namespace LORBEVIA.Tests
             Assert.True(HostPlayer.Press("Tap"));
             Assert.False(HostPlayer.Press("Tap"));    // sent once
             Assert.True(HostPlayer.RunUntil(() => Active(BattleScenes.StageSelect), 600));
+            Assert.False(Loaded(BattleScenes.WinResult));    // the added scene leaves with the scene change
             Assert.Equal(gold + 30 + paid, Item("ITEM_GOLD"));
             Assert.Equal(resume + 3 + 1 + normal, Item("ITEM_RESUME"));
             Assert.Equal(Item("ITEM_GOLD"), OnServer(p => p.GetItemCount("ITEM_GOLD")));
