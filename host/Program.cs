@@ -1,5 +1,6 @@
 // The start command: plays the boot scene from GameStarter, as Unity's player would, until the title scene is
-// active; prints the log. Arguments: [--debug] [--data DIR] [--tap]. --tap then plays the player's part at the title: it
+// active; prints the log. With OBB_EXPANSION_PATH set it begins, as a device does, at the expansion-file check
+// ("ObbDownload"), which loads the boot scene once the file is there. Arguments: [--debug] [--data DIR] [--tap]. --tap then plays the player's part at the title: it
 // presses the title's Button, and the terms' agree Button when they are asked. Before it exits, the app is paused as
 // a device pauses a closed app, so the game saves. UNITY_HOST_MAP points the game at a server here.
 using System;

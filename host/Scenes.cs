@@ -18,8 +18,11 @@ namespace LORBEVIA.Host
         /// <summary>Scene builders by scene name; tests add their own for the scenes a job needs.</summary>
         public static readonly Dictionary<string, Action<Scene>> Builders = new Dictionary<string, Action<Scene>>();
 
-        /// <summary>A new start of the player on the given data folder: the builders installed, then the first scene (the boot scene unless told).</summary>
-        public static GameStarter Boot(string persistentDataPath, bool debugBuild = false, string firstScene = BootScene)
+        /// <summary>
+        /// A new start of the player on the given data folder: the builders installed, then the first scene: the one told, else the
+        /// device's first, the expansion-file check (which loads the boot scene) when the device has an expansion folder, else the boot scene.
+        /// </summary>
+        public static GameStarter Boot(string persistentDataPath, bool debugBuild = false, string firstScene = null)
         {
             HostPlayer.Reset();
             HostPlayer.PersistentDataPath = persistentDataPath;
@@ -41,7 +44,7 @@ namespace LORBEVIA.Host
                 Action<Scene> build;
                 if (Builders.TryGetValue(scene.name, out build)) build(scene);
             };
-            SceneManager.LoadScene(firstScene);
+            SceneManager.LoadScene(firstScene ?? (string.IsNullOrEmpty(GooglePlayDownloader.GetExpansionFilePath()) ? BootScene : DownloadScenes.Obb));
             HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == BootScene, 60);
             return UnityEngine.Object.FindObjectOfType<GameStarter>();
         }

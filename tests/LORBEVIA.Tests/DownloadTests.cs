@@ -97,7 +97,7 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Expansion_file_check_starts_the_game_waits_for_the_fetched_file_or_stays_without_storage()
+        public void Start_with_the_expansion_folder_checks_the_file_starts_the_game_waits_for_the_fetched_file_or_stays_without_storage()
         {
             string obb = TestData.NewFolder();
             Environment.SetEnvironmentVariable("OBB_EXPANSION_PATH", obb);
@@ -105,14 +105,14 @@ namespace LORBEVIA.Tests
             try
             {
                 int fetches = GooglePlayDownloader.FetchRequests;
-                Scenes.Boot(TestData.NewFolder(), firstScene: DownloadScenes.Obb);
+                Scenes.Boot(TestData.NewFolder());    // the start, with the expansion folder set, begins at the check
                 HostPlayer.Step(120);
                 Assert.Equal(DownloadScenes.Obb, SceneManager.GetActiveScene().name);
                 Assert.Equal(fetches + 1, GooglePlayDownloader.FetchRequests);
                 File.WriteAllText(Path.Combine(obb, "main.1.obb"), "obb");
                 Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
 
-                Scenes.Boot(TestData.NewFolder(), firstScene: DownloadScenes.Obb);
+                Scenes.Boot(TestData.NewFolder());
                 Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
                 Assert.Equal(fetches + 1, GooglePlayDownloader.FetchRequests);
 
