@@ -87,11 +87,11 @@ namespace LORBEVIA.Host
                 .Set("targetParent", a.transform).Set("skipButton", Scenes.Button("Skip", a.transform, a.RequestSkip).gameObject));
         }
 
-        /// <summary>The gacha screen. Its buttons: free draw, paid draw (after the gold check), service draw, odds.</summary>
+        /// <summary>The gacha screen. Its buttons: free draw, paid draws of one and ten (after the gold check), service draw, odds and their close, the global menu.</summary>
         public static GachaManager Lottery()
         {
             Inspector.Create<GachaResultHolder>("GachaResultHolder");
-            Inspector.Create<GlobalMenu>("GlobalMenu");
+            HomeScenes.Global();
             CharacterPositionDataList positions = BattleScenes.Positions();
             var selector = Inspector.Create<GachaSceneSelector>("GachaSceneSelector", null, s => s
                 .Set("normalScene", Inspector.SceneList(Normal))
@@ -114,14 +114,18 @@ namespace LORBEVIA.Host
                 m.onShortageGold.AddListener(goldShortage.CreateDialog);
             });
             Scenes.Button("FreeGachaButton", null, manager.CreateFreeGachaDialog);
-            var paid = Inspector.Create<GachaConnector>("PaidGacha", null, c => c.Set("gachaManager", manager).Set("lotteryCount", 1));
-            var paidChecker = Inspector.Create<GachaTicketsChecker>("PaidTicketsChecker", null, c =>
+            foreach (int count in new[] { 1, 10 })    // the paid draws of one and of ten, side by side
             {
-                c.Set("isPaidTickets", true);
-                c.onTicketsEnough.AddListener(paid.CreatePaidGachaMsg);
-                c.onTicketsShortage.AddListener(goldShortage.CreateDialog);
-            });
-            Scenes.Button("PaidGachaButton", null, () => paidChecker.CheckTickets(PaidGold));
+                string suffix = count == 1 ? "" : count.ToString();
+                var paid = Inspector.Create<GachaConnector>("PaidGacha" + suffix, null, c => c.Set("gachaManager", manager).Set("lotteryCount", count));
+                var paidChecker = Inspector.Create<GachaTicketsChecker>("PaidTicketsChecker" + suffix, null, c =>
+                {
+                    c.Set("isPaidTickets", true);
+                    c.onTicketsEnough.AddListener(paid.CreatePaidGachaMsg);
+                    c.onTicketsShortage.AddListener(goldShortage.CreateDialog);
+                });
+                Scenes.Button("PaidGacha" + suffix + "Button", null, () => paidChecker.CheckTickets(PaidGold * count));
+            }
             var service = Inspector.Create<GachaConnector>("ServiceGacha", null, c => c.Set("gachaManager", manager));
             Inspector.Create<ServiceGachaChecker>("ServiceGachaChecker", null, c => c
                 .Set("serviceGachaWaitTimeText", Inspector.Create<Text>("WaitTime", c.transform))
@@ -136,6 +140,7 @@ namespace LORBEVIA.Host
                 .Set("prefabPositionHeader", Inspector.Prefab<Text>("PositionHeader").gameObject)
                 .Set("prefabGachaNotice", Inspector.Prefab<Text>("GachaNotice", n => n.gameObject.AddComponent<RectTransform>()).gameObject)
                 .Set("positionList", positions).Set("gachaId", "0"));
+            Scenes.Button("GachaDetailCloseButton", odds.transform, () => odds.gameObject.SetActive(false));    // OnDisable gives the touch back
             odds.gameObject.SetActive(false);
             Scenes.Button("GachaDetailButton", null, odds.ShowDetail);
             return manager;

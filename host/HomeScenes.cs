@@ -1,6 +1,6 @@
 // The host's part of the home scenes: the home ("Home": notices check, menu, gacha pane, completion form,
-// global menu, BGM, the shop module, and the buttons that lead to every screen), the notice dialog, the age
-// verification dialog and the collection, with what their scripts look up.
+// global menu that the gacha shares, BGM, the shop module, and the buttons that lead to every screen and back to
+// the title), the notice dialog, the age verification dialog and the collection, with what their scripts look up.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -48,12 +48,22 @@ namespace LORBEVIA.Host
             Scenes.Button("InformationButton", t, menu.ShowInfomation);
             Scenes.Button("OptionButton", t, TitleScenes.Loader("OptionLoader", t, null, OptionScenes.Option).AddScene);
             Scenes.Button("HelpButton", t, TitleScenes.Loader("HelpLoader", t, null, DownloadScenes.Help).AddScene);
-            t = Inspector.Create<GlobalMenu>("GlobalMenu").transform;
-            foreach (string scene in new[] { BattleScenes.StageSelect, GachaScenes.Gacha, Collection })
-                Scenes.Button(scene + "Button", t, TitleScenes.Loader(scene + "Loader", t, Inspector.SceneList(scene)).LoadSceneList);
-            Scenes.Button("ShopButton", t, TitleScenes.Loader("ShopLoader", t, null, Shop).AddScene);
+            Scenes.Button("BackToTitleButton", t, menu.BackToTitle);
+            Global();
             Inspector.Create<HomeBGMPlayer>("HomeBGMPlayer", null, h => h.Set("mainBgmPlayer", h.gameObject.AddComponent<ConditionedBGMPlayer>()
                 .Set("isPlayOnStart", true).Set("bgmFileName", HomeBgm).Set("conditionedBgmFileName", SpecialHomeBgm)));
+        }
+
+        /// <summary>The global menu of home and the gacha: its Buttons lead to the stage select, the gacha, the collection and home, and add the shop.</summary>
+        public static GlobalMenu Global()
+        {
+            return Inspector.Create<GlobalMenu>("GlobalMenu", null, g =>
+            {
+                Transform t = g.transform;
+                foreach (string scene in new[] { BattleScenes.StageSelect, GachaScenes.Gacha, Collection, TitleScenes.Home })
+                    Scenes.Button(scene + "Button", t, TitleScenes.Loader(scene + "Loader", t, Inspector.SceneList(scene)).LoadSceneList);
+                Scenes.Button("ShopButton", t, TitleScenes.Loader("ShopLoader", t, null, Shop).AddScene);
+            });
         }
 
         internal static T Inactive<T>(T component) where T : Component

@@ -17,10 +17,10 @@ namespace LORBEVIA.Tests
     {
         private static GachaResultHolder Results { get { return GachaResultHolder.Instance; } }
 
-        /// <summary>A new player at home presses the gacha's button.</summary>
-        private static GameServerPlayer ToGacha(GameServer server)
+        /// <summary>A new player (the server state edited, if told) at home presses the gacha's button.</summary>
+        private static GameServerPlayer ToGacha(GameServer server, Action<GameServerPlayer> edit = null)
         {
-            HomeTests.AtHome();
+            HomeTests.AtHome(edit);
             Press("GachaButton");
             Assert.True(HostPlayer.RunUntil(() => Active(GachaScenes.Gacha), 3600));
             return server.FindPlayer(Save.serverDataUser.user_id);
@@ -132,6 +132,29 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
+        public void Paid_draw_of_ten_with_enough_gold_charges_ten_times_and_lists_ten_results()
+        {
+            var player = ToGacha(Instance, p => p.AddItem(GameServer.ItemGold, 10 * GachaScenes.PaidGold - p.GetItemCount(GameServer.ItemGold)));
+            Press("PaidGacha10Button");
+            Assert.Equal("金竹" + 10 * GachaScenes.PaidGold + "個で10回まわします", Text(Dialog(), "body"));
+            ClickDialog(1);
+            string production = ProductionToResultList();
+            Assert.Equal(GachaScenes.Production(Results.ResultData.Max(r => r.rarity), true), production);
+            Assert.Equal(10, Results.LotData.Length);
+            Assert.Equal((0, 0), (GachaTicketHolder.Instance.PaidTicketCount, player.GetItemCount(GameServer.ItemGold)));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
+        public void Global_menu_leads_from_the_gacha_home()
+        {
+            ToGacha(Instance);
+            Press("HomeButton");
+            Assert.True(HostPlayer.RunUntil(() => Active(TitleScenes.Home), 3600));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
         public void Service_draw_plays_the_ad_draws_one_free_unit_and_the_button_waits_until_the_next_day()
         {
             var server = Instance;
@@ -157,7 +180,7 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
-        public void Odds_list_each_ratio_of_the_gacha_and_its_units_by_position()
+        public void Odds_list_each_ratio_of_the_gacha_and_its_units_by_position_and_close_by_their_button()
         {
             ToGacha(Instance);
             Press("GachaDetailButton");
@@ -168,6 +191,9 @@ namespace LORBEVIA.Tests
             var lines = ((Transform)odds.Get("unitListViewParent")).GetComponentsInChildren<Text>().Where(t => t.GetComponent<LineContentsSetter>() == null && t.text != "");
             var expected = gacha.ratios.SelectMany(r => new[] { r.category }.Concat(Save.serverDataMasterUnits.Where(u => u.rarity == r.rarity).Select(u => u.name)));
             Assert.Equal(expected, lines.Select(t => t.text));
+            Assert.True(TouchControlManager.Instance.IsDisableTouchControl);
+            Press("GachaDetailCloseButton");
+            Assert.False(odds.gameObject.activeSelf || TouchControlManager.Instance.IsDisableTouchControl);
         }
 
         [Fact]

@@ -99,6 +99,15 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
+        public void Home_menu_leads_back_to_the_title_whose_tap_goes_home_again()
+        {
+            AtHome();
+            Assert.True(HostPlayer.Press("BackToTitleButton"));
+            GoHome();
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
         public void Complete_form_leads_to_the_perfect_exchange_which_applies_its_answer()
         {
             var player = AtHome(p => p.AddItem(GameServer.ItemGold, 3000 - p.GetItemCount(GameServer.ItemGold)));
