@@ -142,27 +142,32 @@ namespace UnityEngine
             if (!Object.IsAlive(obj)) return;
             if (obj is GameObject go)
             {
-                foreach (Transform c in go.transform.children.ToList()) DestroyNow(c.gameObject);
-                bool active = go.activeInHierarchy;
-                foreach (Component c in go.components.ToList()) DestroyComponent(c, active);
-                go.destroyed = true;
+                // As Unity: the whole hierarchy's scripts are told (OnDisable, then OnDestroy, parent first) while it still exists.
+                var tree = go.GetComponentsInChildren<Transform>(true).Select(t => (t.gameObject, t.gameObject.activeInHierarchy)).ToList();
+                foreach (var (g, active) in tree) foreach (Component c in g.components.ToList()) Disable(c, active);
+                foreach (var (g, _) in tree) foreach (Component c in g.components.ToList()) DestroyComponent(c);
+                foreach (var (g, _) in tree) { g.destroyed = true; objects.Remove(g); }
                 if (go.transform.parentValue != null) go.transform.parentValue.children.Remove(go.transform);
-                objects.Remove(go);
             }
             else if (obj is Transform t) DestroyNow(t.gameObject);
             else if (obj is Component c)
             {
-                DestroyComponent(c, c.gameObject.activeInHierarchy);
+                Disable(c, c.gameObject.activeInHierarchy);
+                DestroyComponent(c);
                 c.gameObject.components.Remove(c);
             }
             else obj.destroyed = true;
         }
 
-        private static void DestroyComponent(Component c, bool active)
+        private static void Disable(Component c, bool active)
+        {
+            if (active && c is MonoBehaviour mb && mb.enabled && awoken.Contains(c)) Guard(() => Invoke(c, "OnDisable"));
+        }
+
+        private static void DestroyComponent(Component c)
         {
             if (c is MonoBehaviour mb && awoken.Contains(c))
             {
-                if (active && mb.enabled) Guard(() => Invoke(c, "OnDisable"));
                 Guard(() => Invoke(c, "OnDestroy"));
                 StopAllCoroutines(mb);
             }

@@ -215,7 +215,21 @@ namespace LORBEVIA.Tests
             AtHome();
             Assert.True(Find<Purchaser>().IsInitialized());
             Assert.Equal(HomeScenes.HomeBgm, BGMPlayer.Instance.CurrentClipName);
+            FlickGachaPane();
+        }
 
+        [Fact]
+        public void After_a_shop_visit_home_s_panes_still_flick()
+        {
+            AtHome();
+            OpenAndClose("ShopButton", HomeScenes.Shop);
+            FlickGachaPane();
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        /// <summary>Drags home's gacha pane left, then right: it moves one pane each way.</summary>
+        private static void FlickGachaPane()
+        {
             var view = ((MoveUnit[])Find<HomeGachaViewer>().Get("gachaViewList"))[1];
             float x = view.transform.localPosition.x;
             foreach (var (from, to, moved) in new[] { (500f, 300f, x - 720), (300f, 500f, x) })
