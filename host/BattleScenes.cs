@@ -386,7 +386,8 @@ namespace LORBEVIA.Host
         }
 
         /// <summary>
-        /// The battle's ads: an icon that drops, whose Button opens the reward window; the window's Buttons play the ad
+        /// The battle's ads: an icon that drops, whose Button opens the reward window and whose Animator's disappearing clip
+        /// ends it when it is left alone; the window's Buttons play the ad
         /// (MovieRewardSequencer, behind its eye-catch) or cancel; the rewards each ad type gives.
         /// </summary>
         private static BattleAdvCreator AdvCreator(GameObject go, Transform dropLayer, Transform windows, BattleManager manager, BattleUnitHolder unitHolder, FeverPointCondition fever)
@@ -398,7 +399,8 @@ namespace LORBEVIA.Host
                 i.gameObject.AddComponent<ParabolaThrower>();
                 i.gameObject.AddComponent<Button>().onClick.AddListener(i.OnClicked);
                 i.Set("mainImage", i.gameObject.AddComponent<Image>()).Set("effectImage", Image("Effect", i.transform));
-                Inspector.Create<Animator>("Animator", i.transform);
+                Inspector.Create<Animator>("Animator", i.transform).runtimeAnimatorController =
+                    Inspector.Controller("AdvIcon", ("Show", 1f, null, true, null), ("DISAPPEAR", 0.5f, null, false, null));    // the trigger DISAPPEAR plays its state, tagged DISAPPEAR
             }).gameObject;
             GameObject window = Inspector.Prefab<AdvRewardWindow>("AdvRewardWindow", w =>
             {

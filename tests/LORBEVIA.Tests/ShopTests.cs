@@ -211,6 +211,16 @@ namespace LORBEVIA.Tests
             Assert.False(Drops(creator));
         }
 
+        [Fact]
+        public void Ad_icon_left_alone_is_gone_after_its_time()
+        {
+            BattleAdvIcon icon = AdIcon("金竹(中)").AdvIcons[0];
+            HostPlayer.Step(60 * 29);    // shown 25 s, then it blinks 5 s
+            Assert.True(icon != null);
+            Assert.True(HostPlayer.RunUntil(() => icon == null, 120));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
         [Theory]
         [InlineData(BattleAdvCreator.RewardType.GoldBamboo, "金竹(中)", 50)]
         [InlineData(BattleAdvCreator.RewardType.FreeTickets, "履歴書(中)", 5)]
