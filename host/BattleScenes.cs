@@ -140,7 +140,7 @@ namespace LORBEVIA.Host
                 a.gameObject.AddComponent<SortingGroup>();
                 a.gameObject.AddComponent<NormalAppearance>();
             }).gameObject;
-            for (int i = 1; i <= 6; i++)
+            for (int i = 1; i <= 9; i++)
             {
                 var unit = Inspector.Asset<BambooUnitData>(string.Format("Unit{0:d5}", i));
                 unit.id = unit.importName = unit.recourceName = unit.name;

@@ -113,7 +113,7 @@ namespace LORBEVIA.Tests
             Assert.Equal("コンプリート達成", ((Text)Dialog().Get("header")).text);
             Assert.True(GameData.Instance.IsPerfect());
             Assert.Equal(0, Item("ITEM_GOLD"));
-            Assert.Equal(6, Save.serverDataUnits.Count(u => u.count == 100));
+            Assert.Equal(9, Save.serverDataUnits.Count(u => u.count == 100));
             ClickDialog(0);
             Assert.True(HostPlayer.RunUntil(() => Dialog() != null && Idle(), 3600));
             Assert.Equal("ダウンロードエラー", ((Text)Dialog().Get("header")).text);
@@ -167,8 +167,8 @@ namespace LORBEVIA.Tests
             HostPlayer.Step();
             Func<CollectionUnitButton[]> grid = () => Find<CollectionViewer>().transform.Find("Grid").GetComponentsInChildren<CollectionUnitButton>();
             Func<CollectionUnitButton, string> level = b => ((Text)b.Get("levelText")).text;
-            Assert.Equal(6, grid().Length);
-            Assert.Equal(4, grid().Count(b => b.IsLocked));
+            Assert.Equal(9, grid().Length);
+            Assert.Equal(7, grid().Count(b => b.IsLocked));
             Assert.Equal("@2", level(grid().Single(b => b.UnitID == "Unit00001")));
             Assert.Equal("\\", level(grid().Single(b => b.UnitID == "Unit00005")));
 
