@@ -1,7 +1,8 @@
 // The start command: plays the boot scene from GameStarter, as Unity's player would, until the title scene is
-// active; prints the log. Arguments: [--debug] [--data DIR] [--tap]. --tap then plays the player's part at the title: it
-// presses the title's Button, and the terms' agree Button when they are asked. Before it exits, the app is paused as
-// a device pauses a closed app, so the game saves. UNITY_HOST_MAP points the game at a server here.
+// shown (after the splash, if the title lottery draws it); prints the log. Arguments: [--debug] [--data DIR] [--tap].
+// --tap then plays the player's part at the title: it presses the title's Button, and the terms' agree Button when
+// they are asked. Before it exits, the app is paused as a device pauses a closed app, so the game saves.
+// UNITY_HOST_MAP points the game at a server here.
 using System;
 using System.IO;
 using UnityEngine;
@@ -19,6 +20,8 @@ namespace LORBEVIA.Host
             Directory.CreateDirectory(data);
 
             Scenes.Boot(data, debug);
+            UnityEngine.Random.InitState(Environment.TickCount);    // as a device's start: the title lottery differs from run to run
+            Func<bool> title = () => SceneManager.GetSceneByName(Scenes.Title).isLoaded;    // the splash hands over, leaving Common the active scene
             SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene loaded: " + scene.name);
             SceneManager.activeSceneChanged += (prev, next) => Debug.Log("Active scene: " + next.name);
             if (debug)
@@ -26,13 +29,13 @@ namespace LORBEVIA.Host
                 HostPlayer.Step(2);
                 HostPlayer.Click("ゲーム開始");
             }
-            bool started = HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Title && !SceneSequencer.Instance.IsLoading, 60 * 60);
+            bool started = HostPlayer.RunUntil(() => title() && !SceneSequencer.Instance.IsLoading, 60 * 60);
             HostPlayer.Step(60);
-            Debug.Log(started ? "Title scene active: " + SceneManager.GetActiveScene().name : "The title scene did not become active.");
+            Debug.Log(started ? "Title scene shown, active scene: " + SceneManager.GetActiveScene().name : "The title scene was not shown.");
             if (started && Array.IndexOf(args, "--tap") >= 0)
             {
                 started = HostPlayer.Press(TitleScenes.TitleButton);
-                HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Title || UnityEngine.Object.FindObjectOfType<TermsOfServiceDialog>() != null, 60 * 60);
+                HostPlayer.RunUntil(() => !title() || UnityEngine.Object.FindObjectOfType<TermsOfServiceDialog>() != null, 60 * 60);
                 var terms = UnityEngine.Object.FindObjectOfType<TermsOfServiceDialog>();
                 if (terms != null)
                 {
@@ -40,7 +43,7 @@ namespace LORBEVIA.Host
                     Debug.Log("Terms of service: " + terms.GetComponentInChildren<UnityEngine.UI.Text>().text);
                     started &= HostPlayer.Press(TitleScenes.AgreeButton);
                 }
-                started &= HostPlayer.RunUntil(() => SceneManager.GetActiveScene().name != Scenes.Title && !SceneSequencer.Instance.IsLoading, 60 * 60);
+                started &= HostPlayer.RunUntil(() => !title() && !SceneSequencer.Instance.IsLoading, 60 * 60);
                 Debug.Log("User " + GameData.Instance.GetSaveLoadManager().GetSaveData.serverDataUser.user_id + ", logged in: "
                     + !string.IsNullOrEmpty(UserDataHolder.Instance.ServerDataAccessToken) + ", scene: " + SceneManager.GetActiveScene().name);
             }

@@ -114,7 +114,6 @@ namespace LORBEVIA.Host
         public static TitleSceneRateTableData TitleTable(params (string scene, float ratio)[] rows)
         {
             var table = Inspector.Asset<TitleSceneRateTableData>("TitleSceneRateTableData");
-            if (rows.Length == 0) rows = new[] { (Title, 1f) };
             table.table = Array.ConvertAll(rows, r => new TitleSceneRateTableData.Table { scene = Inspector.SceneList(r.scene), ratio = r.ratio });
             return table;
         }
@@ -126,7 +125,7 @@ namespace LORBEVIA.Host
             Inspector.Create<SceneSequencer>("SceneSequencer", null, s =>
             {
                 handler = s.gameObject.AddComponent<ServerConnectionHandler>();
-                s.Set("titleSceneRateTableData", TitleTable()).Set("conditionedTitleScene", Inspector.SceneList(Title));
+                s.Set("titleSceneRateTableData", TitleTable((Title, 0.9f), (TitleScenes.Splash, 0.1f))).Set("conditionedTitleScene", Inspector.SceneList(Title));
             });
             Inspector.Create<SaveLoadManager>("GameData", null, s => s.gameObject.AddComponent<GameData>());
             Inspector.Create<UserDataHolder>("UserDataHolder");

@@ -1,5 +1,6 @@
-// The host's part of the title scenes: the title ("Title"), the terms-of-service dialog scene and the
-// maintenance scene, with what their scripts look up and the Buttons the player presses there.
+// The host's part of the title scenes: the title ("Title"), the splash that the title lottery may draw instead
+// ("TitleSplash"), the terms-of-service dialog scene and the maintenance scene, with what their scripts look up
+// and the Buttons the player presses there.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,6 +8,8 @@ namespace LORBEVIA.Host
 {
     public static class TitleScenes
     {
+        public const string Splash = "TitleSplash";
+        public const string SplashButton = "SplashButton";
         public const string TermsOfService = "TermsOfServiceDialog";
         public const string Maintenance = "Maintenance";
         public const string Home = "Home";
@@ -20,6 +23,7 @@ namespace LORBEVIA.Host
         public static void Install()
         {
             Scenes.Builders[Scenes.Title] = s => Title();
+            Scenes.Builders[Splash] = s => TitleSplash();
             Scenes.Builders[TermsOfService] = s => TermsDialog();
             Scenes.Builders[Maintenance] = s => Inspector.Create<MaintenanceSequencer>("MaintenanceSequencer", null, m =>
             {
@@ -47,6 +51,19 @@ namespace LORBEVIA.Host
                 Inspector.Create<Text>("UserIDText", t.transform, x => x.gameObject.AddComponent<UserIDTextSetter>());
                 // The full-screen Button: a tap anywhere on the title goes on.
                 Inspector.Create<Button>(TitleButton, t.transform, b => b.onClick.AddListener(t.GoToNextSequence));
+            });
+        }
+
+        /// <summary>The splash: its song (played once), then its picture's clip, then the title; a tap anywhere skips to the title.</summary>
+        public static TitleSplashManager TitleSplash()
+        {
+            return Inspector.Create<TitleSplashManager>("TitleSplashManager", null, m =>
+            {
+                m.Set("bgmPlayer", Inspector.Create<SimpleBGMPlayer>("SplashBGM", m.transform, p => p.Set("bgmFileName", "title_splash").Set("bgmLoop", false)));
+                var splash = Inspector.Create<Animator>("Splash", m.transform, a => a.runtimeAnimatorController = Inspector.Controller("Splash", ("Splash", 2f, null, false, null)));
+                m.Set("splashObj", splash.gameObject).Set("splashAnimator", splash);
+                m.Set("sceneLoader", Loader("TitleLoader", m.transform, Inspector.SceneList(Scenes.Title)));
+                Scenes.Button(SplashButton, m.transform, m.SkipSplash);
             });
         }
 

@@ -88,7 +88,7 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Destroys every object and scene and resets time, input and settings: a new start of the player.</summary>
+        /// <summary>Destroys every object and scene and resets time, input, settings and Random (one fixed state, so a run repeats): a new start of the player.</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.ToList()) if (go.transform.parent == null && Object.IsAlive(go)) DestroyNow(go);
@@ -98,6 +98,7 @@ namespace UnityEngine
             Time.ResetAll();
             Input.ResetAll();
             Resources.ResetAll();
+            Random.InitState(0);
             Debug.isDebugBuildValue = false;
             PlayerPrefs.Reload();
         }

@@ -71,11 +71,7 @@ namespace LORBEVIA.Tests
         [Fact]
         public void Scene_sound_players_hand_their_sounds_to_the_BGM_and_SE_players()
         {
-            TestData.Common(TestData.NewFolder(), title: true);
-            Inspector.Create<SimpleBGMPlayer>("SimpleBGM", null, p => p.Set("bgmFileName", "home").Set("isPlayOnStart", true));
-            HostPlayer.Step(2);
-            Assert.Equal("home", BGMPlayer.Instance.CurrentClipName);
-
+            TestData.Common(TestData.NewFolder(), title: true);    // SimpleBGMPlayer plays the title splash's song: StartTests
             var conditioned = Inspector.Create<ConditionedBGMPlayer>("MainBGM", null, p => p.Set("bgmFileName", "stage").Set("conditionedBgmFileName", "stage_special"));
             Inspector.Create<HomeBGMPlayer>("HomeBGM", null, p => p.Set("mainBgmPlayer", conditioned));
             HostPlayer.Step();

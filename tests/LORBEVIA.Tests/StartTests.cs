@@ -69,5 +69,22 @@ namespace LORBEVIA.Tests
             sequencer.StartTitle();
             Assert.True(HostPlayer.RunUntil(() => TestServer.Active("TitleB"), 3600));
         }
+
+        [Fact]
+        public void A_returning_player_drawn_to_the_splash_hears_its_song_sees_it_and_reaches_the_title_or_taps_through()
+        {
+            string dir = TestServer.NewPlayer();
+            foreach (bool tap in new[] { false, true })
+            {
+                Scenes.Boot(dir);
+                Random.InitState(8);    // the title lottery's draw, the first of this start, falls at 0.906: the splash row
+                Assert.True(HostPlayer.RunUntil(() => BGMPlayer.Instance != null && BGMPlayer.Instance.CurrentClipName == "title_splash", 3600));
+                Assert.True(HomeTests.Loaded(TitleScenes.Splash) && !HomeTests.Loaded(Scenes.Title));
+                if (tap) Assert.True(HostPlayer.Press(TitleScenes.SplashButton));
+                else Assert.True(HostPlayer.RunUntil(() => !BGMPlayer.Instance.IsPlaying() && GameObject.Find("Splash") != null, 120));    // the song once, then the picture
+                Assert.True(HostPlayer.RunUntil(() => HomeTests.Loaded(Scenes.Title) && !HomeTests.Loaded(TitleScenes.Splash) && !SceneSequencer.Instance.IsLoading, tap ? 30 : 180));
+            }
+            Assert.Empty(HostPlayer.Exceptions);
+        }
     }
 }
