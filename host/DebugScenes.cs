@@ -111,10 +111,7 @@ namespace LORBEVIA.Host
                     button("unit/gacha", d.SendUnitGacha), button("unit/perfect", d.SendUnitPerfect), button("reward/ad", d.SendRewardAd),
                     button("reward/battle_start", d.SendRewardBattleStart), button("reward/battle_end", d.SendRewardBattleEnd),
                 });
-                foreach (string text in new[] { "responseUserInfoText", "responseUserDataText", "responseInformationListText", "responseUnitGachaText" })
-                {
-                    d.Set(text, Inspector.Create<Text>(text, d.transform));
-                }
+                HomeScenes.Texts(d, "responseUserInfoText", "responseUserDataText", "responseInformationListText", "responseUnitGachaText");
             });
         }
 

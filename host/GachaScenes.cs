@@ -207,15 +207,12 @@ namespace LORBEVIA.Host
         /// <summary>The unit's detail window (the collection's and the gacha's), hidden until a unit is shown.</summary>
         public static CollectionUnitDetail UnitDetail()
         {
-            var detail = Inspector.Create<CollectionUnitDetail>("CollectionUnitDetail", null, d =>
+            return HomeScenes.Inactive(Inspector.Create<CollectionUnitDetail>("CollectionUnitDetail", null, d =>
             {
-                foreach (string field in new[] { "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText" })
-                    d.Set(field, Inspector.Create<Text>(field, d.transform));
-                d.Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", BattleScenes.Positions());
+                HomeScenes.Texts(d, "nameText", "kanaText", "positionText", "durationServiceText", "attackText", "commentText")
+                    .Set("unitIcon", Inspector.Create<Image>("Icon", d.transform)).Set("positionList", BattleScenes.Positions());
                 Scenes.Button("DetailCloseButton", d.transform, () => d.gameObject.SetActive(false));
-            });
-            detail.gameObject.SetActive(false);
-            return detail;
+            }));
         }
 
         /// <summary>One drawn unit's production: its detail, logo and background; its Timeline plays the SE, and at its end the scene removes itself.</summary>

@@ -117,7 +117,8 @@ namespace LORBEVIA.Host
             }).gameObject;
         }
 
-        private static T Texts<T>(T target, params string[] fields) where T : Component
+        /// <summary>A Text for each named field of the target, under it.</summary>
+        internal static T Texts<T>(T target, params string[] fields) where T : Component
         {
             foreach (string field in fields) target.Set(field, Inspector.Create<Text>(field, target.transform));
             return target;

@@ -83,7 +83,7 @@ namespace LORBEVIA.Host
                 for (int i = 0; i < buttons; i++)
                 {
                     int index = buttons > 1 && i == 0 ? -1 : i;
-                    Inspector.Create<Button>("DialogButton" + i, d.transform, b => b.onClick.AddListener(() => { d.OnClicked(index); d.DestroySelf(); }));
+                    Button("DialogButton" + i, d.transform, () => d.OnClicked(index), d.DestroySelf);
                 }
                 if (setup != null) setup(d);
             }).gameObject;

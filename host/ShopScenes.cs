@@ -65,11 +65,8 @@ namespace LORBEVIA.Host
                     string id = Purchaser.CoinProductID[i];
                     Scenes.Button(id + "Button", t, () => w.Purchase(id));
                 }
-                var info = HomeScenes.Inactive(Inspector.Create<PurchaseInfoManager>("PurchaseInfo", t, m =>
-                {
-                    foreach (string f in new[] { "freeGoldCounter", "purchaseGoldCounter", "totalGoldCounter", "paidItemHeadText", "freeItemHeadText", "totalItemHeadText", "msgText" })
-                        m.Set(f, Inspector.Create<Text>(f, m.transform));
-                })).gameObject;
+                var info = HomeScenes.Inactive(Inspector.Create<PurchaseInfoManager>("PurchaseInfo", t, m => HomeScenes.Texts(m,
+                    "freeGoldCounter", "purchaseGoldCounter", "totalGoldCounter", "paidItemHeadText", "freeItemHeadText", "totalItemHeadText", "msgText"))).gameObject;
                 Scenes.Button("PurchaseInfoCloseButton", info.transform, () => info.SetActive(false));
                 Scenes.Button("PurchaseInfoButton", t, () => info.SetActive(true));
                 Scenes.Button("CloseButton", t, w.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);

@@ -28,7 +28,7 @@ namespace LORBEVIA.Host
             Scenes.Builders[Maintenance] = s => Inspector.Create<MaintenanceSequencer>("MaintenanceSequencer", null, m =>
             {
                 m.gameObject.AddComponent<ServerConnectionHandler>();
-                Inspector.Create<Button>(RetryButton, m.transform, b => b.onClick.AddListener(m.OnClick));
+                Scenes.Button(RetryButton, m.transform, m.OnClick);
             });
         }
 
@@ -50,7 +50,7 @@ namespace LORBEVIA.Host
                 Inspector.Create<Text>("VersionText", t.transform, x => x.gameObject.AddComponent<VersionTextSetter>());
                 Inspector.Create<Text>("UserIDText", t.transform, x => x.gameObject.AddComponent<UserIDTextSetter>());
                 // The full-screen Button: a tap anywhere on the title goes on.
-                Inspector.Create<Button>(TitleButton, t.transform, b => b.onClick.AddListener(t.GoToNextSequence));
+                Scenes.Button(TitleButton, t.transform, t.GoToNextSequence);
             });
         }
 
@@ -73,7 +73,7 @@ namespace LORBEVIA.Host
             {
                 d.gameObject.AddComponent<ServerConnectionHandler>();
                 d.Set("msgText", Inspector.Create<Text>("Message", d.transform));
-                Inspector.Create<Button>(AgreeButton, d.transform, b => b.onClick.AddListener(d.Agree));
+                Scenes.Button(AgreeButton, d.transform, d.Agree);
                 // The scene closes itself when the sequence ends, as the inspector wires it.
                 d.onScequenceProcFinished.AddListener(d.gameObject.AddComponent<SimpleSceneLoader>().RemoveCurrentScene);
             });
