@@ -50,16 +50,14 @@ namespace LORBEVIA.Tests
             return player;
         }
 
-        internal static bool Loaded(string scene) { return UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded; }
-
         /// <summary>Presses a button that adds a scene over home, then the scene's close button.</summary>
         internal static void OpenAndClose(string button, string scene)
         {
             Assert.True(HostPlayer.Press(button));
-            Assert.True(HostPlayer.RunUntil(() => Loaded(scene) && Idle(), 600));
+            Assert.True(HostPlayer.RunUntil(() => BattleTests.Loaded(scene) && Idle(), 600));
             HostPlayer.Step();
             Assert.True(HostPlayer.Press("CloseButton"));
-            Assert.True(HostPlayer.RunUntil(() => !Loaded(scene), 600));
+            Assert.True(HostPlayer.RunUntil(() => !BattleTests.Loaded(scene), 600));
         }
 
         /// <summary>The notice shown, once it is open; its title.</summary>
@@ -141,8 +139,8 @@ namespace LORBEVIA.Tests
             Assert.True(HostPlayer.Press("CompleteFormButton"));
             ClickDialog(1);
             ClickDialog(1);
-            Assert.True(HostPlayer.RunUntil(() => Loaded(HomeScenes.AgeVerfication) && Find<AgeVerficationWindow>() != null && Idle(), 600));
-            Assert.True(Loaded(HomeScenes.Shop));
+            Assert.True(HostPlayer.RunUntil(() => BattleTests.Loaded(HomeScenes.AgeVerfication) && Find<AgeVerficationWindow>() != null && Idle(), 600));
+            Assert.True(BattleTests.Loaded(HomeScenes.Shop));
             Assert.False(GameData.Instance.IsPerfect());
 
             Assert.True(HostPlayer.Press("Age15Button"));
@@ -153,13 +151,13 @@ namespace LORBEVIA.Tests
 
             Assert.True(HostPlayer.Press("Age20Button"));
             ClickDialog(1);
-            Assert.True(HostPlayer.RunUntil(() => !Loaded(HomeScenes.AgeVerfication), 600));
+            Assert.True(HostPlayer.RunUntil(() => !BattleTests.Loaded(HomeScenes.AgeVerfication), 600));
             Assert.True(UserDataHolder.Instance.IsAgeConfirmed);
             Assert.Equal(20, Save.serverDataUser.age);
             Assert.Equal(20, player.User.age);
 
             Assert.True(HostPlayer.Press("CloseButton"));
-            Assert.True(HostPlayer.RunUntil(() => !Loaded(HomeScenes.Shop), 600));
+            Assert.True(HostPlayer.RunUntil(() => !BattleTests.Loaded(HomeScenes.Shop), 600));
             Assert.Empty(HostPlayer.Exceptions);
         }
 

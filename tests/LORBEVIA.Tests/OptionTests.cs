@@ -64,7 +64,7 @@ namespace LORBEVIA.Tests
             Assert.True(HostPlayer.Press("PurchaseMask"));
             Assert.Equal("スペシャルモード", ((Text)Dialog().Get("header")).text);
             ClickDialog(1);
-            Assert.True(HostPlayer.RunUntil(() => HomeTests.Loaded(OptionScenes.Shop), 600));
+            Assert.True(HostPlayer.RunUntil(() => BattleTests.Loaded(OptionScenes.Shop), 600));
             Assert.Empty(HostPlayer.Exceptions);
         }
     }

@@ -79,10 +79,10 @@ namespace LORBEVIA.Tests
                 Scenes.Boot(dir);
                 Random.InitState(8);    // the title lottery's draw, the first of this start, falls at 0.906: the splash row
                 Assert.True(HostPlayer.RunUntil(() => BGMPlayer.Instance != null && BGMPlayer.Instance.CurrentClipName == "title_splash", 3600));
-                Assert.True(HomeTests.Loaded(TitleScenes.Splash) && !HomeTests.Loaded(Scenes.Title));
+                Assert.True(BattleTests.Loaded(TitleScenes.Splash) && !BattleTests.Loaded(Scenes.Title));
                 if (tap) Assert.True(HostPlayer.Press(TitleScenes.SplashButton));
                 else Assert.True(HostPlayer.RunUntil(() => !BGMPlayer.Instance.IsPlaying() && GameObject.Find("Splash") != null, 120));    // the song once, then the picture
-                Assert.True(HostPlayer.RunUntil(() => HomeTests.Loaded(Scenes.Title) && !HomeTests.Loaded(TitleScenes.Splash) && !SceneSequencer.Instance.IsLoading, tap ? 30 : 180));
+                Assert.True(HostPlayer.RunUntil(() => BattleTests.Loaded(Scenes.Title) && !BattleTests.Loaded(TitleScenes.Splash) && !SceneSequencer.Instance.IsLoading, tap ? 30 : 180));
             }
             Assert.Empty(HostPlayer.Exceptions);
         }
