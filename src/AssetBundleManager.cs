@@ -248,9 +248,10 @@ namespace LORBEVIA
                     else
                     {
                         // Nothing is written for an unsigned bundle, yet the pass goes on and can
-                        // still end in Success; IsDownloaded stays false for that file, so the
-                        // next pass fetches it again.
+                        // still end in Success; IsDownloaded stays false for that file, and the
+                        // bundle is unloaded, so the next pass fetches it again.
                         Utility.DebugLog("## Unsupported (Not signed) : "+ bundle.name);
+                        bundle.Unload(true);
                     }
 
                     uwr.Dispose();
@@ -388,6 +389,7 @@ namespace LORBEVIA
             if (request.asset == null)
             {
                 RemoveLocalFile();
+                assetBundle.Unload(true);
 
                 loadState.isDone = true;
                 yield break;
@@ -552,7 +554,7 @@ namespace LORBEVIA
             {
                 using (BinaryWriter w = new BinaryWriter(fs))
                 {
-                    w.Write(datas, 0, decryption.Length);
+                    w.Write(decryption, 0, decryption.Length);
                 }
             }
         }

@@ -202,13 +202,12 @@ public class BGMPlayer : SingletonMonoBehaviour<BGMPlayer> {
 	/// 再生中の音楽をフェードアウトさせます
 	/// </summary>
 	private IEnumerator Fadeout(float duration, int channel) {
-		// Each frame advances currentTime by Time.fixedDeltaTime, not by the frame's own delta.
-		// With a start rate of 1, a duration of 1 and a fixedDeltaTime of 0.02, the rate falls
-		// 0.02 per frame and reaches 0 after 50 frames. A duration of 0 stops the channel at once.
+		// Each frame advances currentTime by the frame's unscaled delta, so a fade lasts its duration
+		// at any frame rate and time scale. A duration of 0 stops the channel at once.
 		float currentTime = 0f;
 		float firstVol = audioVolumeFadeRate[channel];
 		while (duration > currentTime) {
-			currentTime += Time.fixedDeltaTime;
+			currentTime += Time.unscaledDeltaTime;
 			audioVolumeFadeRate[channel] = Mathf.Clamp01(firstVol * (duration - currentTime) / duration);
 			yield return null;
 		}
@@ -235,7 +234,7 @@ public class BGMPlayer : SingletonMonoBehaviour<BGMPlayer> {
 		float currentTime = 0f;
 
 		while (duration > currentTime) {
-			currentTime += Time.fixedDeltaTime;
+			currentTime += Time.unscaledDeltaTime;
 			audioVolumeFadeRate[channel] = Mathf.Clamp01(currentTime / duration);
 			yield return null;
 		}
@@ -247,6 +246,10 @@ public class BGMPlayer : SingletonMonoBehaviour<BGMPlayer> {
 	private IEnumerator AsyncLoadAndPlayAudio(string fileName, float duration, float delay, int channel, bool isLoop) {
 		//ロードする必要があればする
 		yield return StartCoroutine(AsyncLoadAudioClip(fileName));
+
+		// A newer Play or a Stop came while this track was loading: it is no longer the track to play.
+		if (this.currentClipName != fileName)
+			yield break;
 
 		//フェードイン開始
 		if (this.fadeInCoroutine != null) {
@@ -266,6 +269,10 @@ public class BGMPlayer : SingletonMonoBehaviour<BGMPlayer> {
 	}
 
 	private IEnumerator AsyncLoadAudioClip(string fileName) {
+		// A load of the same name already in progress (a preload, say) is waited for, not started again.
+		while (loadingAudioList.Contains(fileName))
+			yield return null;
+
 		if (IsLoadedAudioClip(fileName))
 			yield break;
 

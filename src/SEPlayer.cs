@@ -94,7 +94,7 @@ namespace LORBEVIA
             if (channel < 0 || labelledAudioSources.Length <= channel)
             { return; }
 
-            LoadAudioClip(SEDir, fileName);
+            LoadAudioClip((tag == Tag.SE) ? SEDir : VoiceDir, fileName);
             float vol = (tag == Tag.SE) ? GetSEVolume() : GetVoiceVolume();
             labelledAudioSources[channel].audioSource.time = time;
             labelledAudioSources[channel].audioSource.volume = vol;
@@ -197,6 +197,7 @@ namespace LORBEVIA
             {
                 lass.audioSource.clip = null;
                 lass.label = string.Empty;
+                lass.fadeRate = 1f;
 
             }
 
@@ -345,7 +346,7 @@ namespace LORBEVIA
                     float firstVol = labelledAudioSources[channel].fadeRate;
                     while (fadeOutDuration > currentTime)
                     {
-                        currentTime += Time.fixedDeltaTime;
+                        currentTime += Time.unscaledDeltaTime;
 
                         labelledAudioSources[channel].fadeRate = Mathf.Clamp01(firstVol * (fadeOutDuration - currentTime) / fadeOutDuration);
                         yield return null;
@@ -354,6 +355,7 @@ namespace LORBEVIA
 
                 audioSource.Stop();
                 labelledAudioSources[channel].label = string.Empty;
+                labelledAudioSources[channel].fadeRate = 1f;
             }
 
             if (nextClip == null)
@@ -370,7 +372,7 @@ namespace LORBEVIA
                 float currentTime = 0;
                 while (fadeInDuration > currentTime)
                 {
-                    currentTime += Time.fixedDeltaTime;
+                    currentTime += Time.unscaledDeltaTime;
                     labelledAudioSources[channel].fadeRate = Mathf.Clamp01(currentTime / fadeInDuration);
                     yield return null;
                 }

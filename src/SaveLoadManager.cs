@@ -435,6 +435,7 @@ namespace LORBEVIA
         {
             PlayerPrefs.DeleteKey(PlayerPrefsKeyEncrypt);
             PlayerPrefs.DeleteKey(PlayerPrefsKeyEncryptPass);
+            PlayerPrefs.DeleteKey(PlayerPrefsKeyPlain);
             PlayerPrefs.Save();
         }
     }

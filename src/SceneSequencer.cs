@@ -211,13 +211,15 @@ namespace LORBEVIA
 
 		public void StartChangeScene(SceneList sceneList)
 		{
-			targetSceneList = sceneList;
+			if(!IsLoading)
+				targetSceneList = sceneList;
             StartChangeSceneInner(false, false);
         }
 
 		public void StartChangeSceneSeamless(SceneList sceneList)
 		{
-			targetSceneList = sceneList;
+			if(!IsLoading)
+				targetSceneList = sceneList;
             StartChangeSceneSeamless();
 		}
 
@@ -228,6 +230,12 @@ namespace LORBEVIA
 
 		public void StartTitle()
 		{
+			if(IsLoading)
+			{
+				LogErrorFormat("SceneSequencer::StartTitle Now loading");
+				return;
+			}
+
 			//### BGMを止める
 			if(BGMPlayer.Instance != null)
 			{
@@ -459,6 +467,8 @@ namespace LORBEVIA
 		{
             bool isErrorFinish = false;
 
+            IsLoading = true;
+
             //### ローディングコールバック
             if (!InteractableCanvasController.IsNullInstance)
 			{
@@ -472,8 +482,6 @@ namespace LORBEVIA
                     InteractableCanvasController.Instance.Connecting(true);
                 }
             }
-
-            IsLoading = true;
 
 
 

@@ -203,6 +203,7 @@ namespace LORBEVIA
                 {
                     SingletonMonoBehaviour<InteractableCanvasController>.Instance.Connecting(true);
                 }
+                retryData.instance.isRunning = true;
                 retryData.instance.Post(retryData.interFace, retryData.dict, retryData.onComplete, retryData.onCompleteFailure, retryData.errorType, retryData.isAllowDuplication);
             }
         }
@@ -313,12 +314,14 @@ namespace LORBEVIA
             // OKの場合 1
             string resultCode = sr.ReadLine();
             string msg = sr.ReadLine();
-            int ret = int.Parse(resultCode);
+            // 数値でない場合は 0 (サーバーエラー)
+            int ret;
+            int.TryParse(resultCode, out ret);
             // 結果判定
             if (ret != 1)
             {
                 // 通信エラー
-                CompleteErrorResult(resultCode, msg, onComplete);
+                CompleteErrorResult(ret.ToString(), msg, onComplete);
                 return;
             }
 
@@ -412,6 +415,7 @@ namespace LORBEVIA
                         isRunning = false;
                         ShowNetworkErrorDialog(retryData, String.Empty);
                     }
+                    request.Dispose();
                     yield break;
                 }
 
@@ -446,6 +450,7 @@ namespace LORBEVIA
             {
                 CompleteErrorResult(resultCode.ToString(), String.Empty, onComplete);
             }
+            request.Dispose();
         }
 
         private int ResponseCodeToResultCode(int responseCode)

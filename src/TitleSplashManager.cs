@@ -14,6 +14,12 @@ namespace LORBEVIA
 		/// </summary>
 		public void SkipSplash ()
 		{
+			// スキップ済み、または遷移待ちに入っていれば何もしない
+			if ( coroutine == null )
+			{
+				return;
+			}
+
 			// スプラッシュのコルーチンを止める
 			StopCoroutine();
 			
@@ -24,7 +30,7 @@ namespace LORBEVIA
 				splashObj.SetActive( false );
 
 				// 次のシーンの読み込みを開始
-				StartCoroutine( LoadNextSceneAsync() );
+				sceneLoadCoroutine = StartCoroutine( LoadNextSceneAsync() );
 			}
 
 			// 次のシーンが読み込み完了したら遷移を開始
@@ -155,7 +161,7 @@ namespace LORBEVIA
 			bgmPlayer.PlayBGM();
 
 			// 音楽の再生完了を待つ
-			while (SingletonMonoBehaviour<BGMPlayer>.Instance.IsPlaying())
+			while ( ! SingletonMonoBehaviour<BGMPlayer>.IsNullInstance && SingletonMonoBehaviour<BGMPlayer>.Instance.IsPlaying())
 			{
 				yield return new WaitForSecondsRealtime( 0.1f );
 			}
@@ -166,7 +172,8 @@ namespace LORBEVIA
 			// スプラッシュアニメーションの終了を待つ
 			yield return new WaitUntil( () => splashAnimator.GetCurrentAnimatorStateInfo( 0 ).normalizedTime >= animFinishThreshold );
 
-			// 次のシーンに遷移する
+			// 次のシーンに遷移する（ここからはスキップさせない）
+			coroutine = null;
 			yield return StartCoroutine( WaitSceneLoaded() );
 		}
 

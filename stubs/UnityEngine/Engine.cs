@@ -230,8 +230,11 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type)
         {
+            // As in Unity, an asynchronous load is done on a later frame.
             var r = new ResourceRequest { asset = Load(path, type) };
-            r.Complete();
+            Action done = null;
+            done = () => { HostPlayer.frameActions.Remove(done); r.Complete(); };
+            HostPlayer.frameActions.Add(done);
             return r;
         }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }

@@ -98,6 +98,7 @@ namespace UnityEngine
             Time.ResetAll();
             Input.ResetAll();
             Resources.ResetAll();
+            AssetBundle.ResetAll();
             Random.InitState(0);
             Debug.isDebugBuildValue = false;
             PlayerPrefs.Reload();

@@ -3,7 +3,7 @@
 // host name that the code names to a server on this machine (plain http), so no line of the scripts changes
 // for it. An AssetBundle here is a plain format of this stand-in: a zip whose entries are the bundle's assets
 // (each read as a TextAsset of the entry's bytes, named without extension); the zip's comment is the bundle's
-// name, else the download's file name.
+// name, else the download's file name. As in Unity, a bundle can't be loaded while one of the same name is loaded.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +51,8 @@ namespace UnityEngine
     {
         private Dictionary<string, byte[]> assets = new Dictionary<string, byte[]>();
         private readonly List<Object> loaded = new List<Object>();
+        private static readonly List<AssetBundle> live = new List<AssetBundle>();
+        internal static void ResetAll() { live.Clear(); }
 
         internal static AssetBundle FromBytes(byte[] data, string fallbackName)
         {
@@ -63,6 +65,12 @@ namespace UnityEngine
                     {
                         using (var s = e.Open()) using (var m = new MemoryStream()) { s.CopyTo(m); b.assets[Path.GetFileNameWithoutExtension(e.FullName)] = m.ToArray(); }
                     }
+                    if (live.Exists(o => o.name == b.name))
+                    {
+                        Debug.LogError("The AssetBundle '" + b.name + "' can't be loaded because another AssetBundle with the same files is already loaded.");
+                        return null;
+                    }
+                    live.Add(b);
                     return b;
                 }
             }
@@ -93,6 +101,7 @@ namespace UnityEngine
             if (unloadAllLoadedObjects) foreach (Object o in loaded) o.destroyed = true;
             assets = new Dictionary<string, byte[]>();
             destroyed = true;
+            live.Remove(this);
         }
         public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : FromBytes(binary, ""); }
         public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
@@ -134,7 +143,8 @@ namespace UnityEngine.Networking
     public class DownloadHandlerAssetBundle : DownloadHandler
     {
         internal string fileName;
-        public AssetBundle assetBundle { get { return bytesValue == null ? null : AssetBundle.FromBytes(bytesValue, fileName); } }
+        private AssetBundle bundle;
+        public AssetBundle assetBundle { get { if (bundle == null && bytesValue != null) bundle = AssetBundle.FromBytes(bytesValue, fileName); return bundle; } }
         public static AssetBundle GetContent(UnityWebRequest www) { return (www.downloadHandler as DownloadHandlerAssetBundle)?.assetBundle; }
     }
 

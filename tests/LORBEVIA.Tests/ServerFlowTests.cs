@@ -60,6 +60,16 @@ namespace LORBEVIA.Tests
             string time = Utility.GetNowUnixTime().ToString();
             Assert.True(handler.SendData("user/login", Save.serverDataSecret, Save.serverDataUser.user_id, time, Application.version, "and", "{}"));
             Assert.False(handler.SendData("user/login", Save.serverDataSecret, Save.serverDataUser.user_id, time, Application.version, "and", "{}"));
+
+            // An answer whose first line is no number (a sign-in page's) ends the send as the server's error 0; the next send goes.
+            Assert.True(HostPlayer.RunUntil(() => !(bool)handler.Get("isRunning"), 600));
+            string code = null;
+            PointAt(SignInPage());
+            Assert.True(handler.SendData("user/login", Save.serverDataSecret, Save.serverDataUser.user_id, time, Application.version, "and", "{}", (c, m, j) => code = c));
+            Assert.True(HostPlayer.RunUntil(() => code != null, 600));
+            Assert.Equal("0", code);
+            PointAt(Instance.Port);
+            Assert.True(handler.SendData("user/login", Save.serverDataSecret, Save.serverDataUser.user_id, time, Application.version, "and", "{}"));
         }
 
         [Theory]

@@ -18,7 +18,7 @@ namespace LORBEVIA.Tests
             Assert.True(HostPlayer.RunUntil(bgm.IsPlaying, 10));
             HostPlayer.Step(25);
             Assert.InRange(a.volume, 0.1f, 0.3f);
-            HostPlayer.Step(30);
+            HostPlayer.Step(40);
             Assert.Equal(("title", true, 0.4f), (a.clip.name, a.loop, a.volume));
 
             bgm.Play("battle", 0.5f, 0.5f, 0.5f, false);
@@ -35,12 +35,24 @@ namespace LORBEVIA.Tests
             Assert.True(bgm.IsPlaying());
             HostPlayer.Step(30);
             Assert.False(bgm.IsPlaying());
+
+            // Played while its preload is under way, a clip plays once loaded; a track still loading when another is played is dropped.
+            bgm.LoadAudioClip("home");
+            bgm.Play("home");
+            Assert.True(HostPlayer.RunUntil(bgm.IsPlaying, 10));
+            Assert.Equal("home", a.clip.name);
+            bgm.Stop(0f);
+            bgm.Play("stage");
+            bgm.Play("title");
+            HostPlayer.Step(90);
+            Assert.Equal((true, "title", false), (a.isPlaying, a.clip.name, b.isPlaying));
+            Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
         public void SE_plays_one_shots_voices_and_labelled_sounds_and_loops_and_stops_them_at_their_master_volumes()
         {
-            TestData.Common(TestData.NewFolder());
+            TestData.Common(TestData.NewFolder(), title: true);    // no scene change stops a fade midway
             var se = SEPlayer.Instance;
             se.SEMasterVolume = 0.5f;
             se.VoiceMasterVolume = 0.6f;
@@ -48,7 +60,7 @@ namespace LORBEVIA.Tests
             AudioSource free = TestData.Channel(se, "SEPlayerAudioSource_2");
             se.PlayOneShot("se002");
             se.PlayVoice("v01");
-            Assert.Equal(("se002", 0.4f, "v01", 0.6f), (oneShot.oneShots.Single().name, oneShot.volume, voice.oneShots.Single().name, voice.volume));
+            Assert.Equal(("se002", 0.4f, "v_first_boot v01", 0.6f), (oneShot.oneShots.Single().name, oneShot.volume, string.Join(" ", voice.oneShots.Select(c => c.name)), voice.volume));
 
             se.PlayOneShot("se003", "hit");
             Assert.Equal(("se003", false, true), (free.clip.name, free.loop, se.IsPlaying("hit")));
@@ -65,6 +77,9 @@ namespace LORBEVIA.Tests
             Assert.True(se.IsPlaying("rain"));
             HostPlayer.Step(30);
             Assert.False(free.isPlaying);
+            se.PlayOneShot("se003", "hit");    // the faded channel's next sound is heard
+            HostPlayer.Step();
+            Assert.Equal(("se003", 0.4f), (free.clip.name, free.volume));
             Assert.Empty(HostPlayer.Exceptions);
         }
 

@@ -56,7 +56,10 @@ namespace LORBEVIA.Tests
             sequencer.Set("titleSceneRateTableData", Scenes.TitleTable(("TitleA", 0f), ("TitleB", 1f)));
 
             sequencer.StartTitle();
+            HostPlayer.Step();
+            sequencer.StartChangeScene(Inspector.SceneList("TitleB"));    // refused while the title loads: the load goes on to its own scene
             Assert.True(HostPlayer.RunUntil(() => TestServer.Active("TitleA"), 3600));
+            Assert.False(SceneManager.GetSceneByName("TitleB").isLoaded);
 
             var save = GameData.Instance.GetSaveLoadManager().GetSaveData;
             save.serverDataUser.user_id = "user-1";
@@ -80,9 +83,14 @@ namespace LORBEVIA.Tests
                 Random.InitState(8);    // the title lottery's draw, the first of this start, falls at 0.906: the splash row
                 Assert.True(HostPlayer.RunUntil(() => BGMPlayer.Instance != null && BGMPlayer.Instance.CurrentClipName == "title_splash", 3600));
                 Assert.True(BattleTests.Loaded(TitleScenes.Splash) && !BattleTests.Loaded(Scenes.Title));
-                if (tap) Assert.True(HostPlayer.Press(TitleScenes.SplashButton));
+                if (tap)
+                {
+                    Assert.True(HostPlayer.Press(TitleScenes.SplashButton));
+                    Assert.True(HostPlayer.Press(TitleScenes.SplashButton));    // a second tap changes nothing
+                }
                 else Assert.True(HostPlayer.RunUntil(() => !BGMPlayer.Instance.IsPlaying() && GameObject.Find("Splash") != null, 120));    // the song once, then the picture
                 Assert.True(HostPlayer.RunUntil(() => BattleTests.Loaded(Scenes.Title) && !BattleTests.Loaded(TitleScenes.Splash) && !SceneSequencer.Instance.IsLoading, tap ? 30 : 180));
+                Assert.Equal((TitleScenes.Splash, Scenes.Title), (SceneSequencer.Instance.PrevSceneNames.Single(), SceneSequencer.Instance.CurrentSceneNames.Single()));    // one handover
             }
             Assert.Empty(HostPlayer.Exceptions);
         }

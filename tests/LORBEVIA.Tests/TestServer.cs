@@ -27,6 +27,30 @@ namespace LORBEVIA.Tests
             }
         }
 
+        private static int signInPage;
+
+        /// <summary>The port of a page that answers every request 200 with html, as a network's sign-in page does.</summary>
+        public static int SignInPage()
+        {
+            if (signInPage == 0)
+            {
+                var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                probe.Start();
+                signInPage = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                var page = new System.Net.HttpListener();
+                page.Prefixes.Add("http://127.0.0.1:" + signInPage + "/");
+                page.Start();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    byte[] html = System.Text.Encoding.UTF8.GetBytes("<html>sign in</html>");
+                    while (true)
+                        using (var response = page.GetContext().Response) response.OutputStream.Write(html, 0, html.Length);
+                });
+            }
+            return signInPage;
+        }
+
         /// <summary>Maps the host names that the code names to a port on this machine.</summary>
         public static void PointAt(int port)
         {
