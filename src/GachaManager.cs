@@ -351,6 +351,7 @@ namespace LORBEVIA
 				if (!isService && count > maxResumeCount)
 				{
 					// 所持数以上のガチャを引くことはできない
+					isCompleteSendUnitGacha = true;
 					onShortageResume.Invoke();
 					return;
 				}
@@ -372,6 +373,7 @@ namespace LORBEVIA
 				if (!isService && (count * SingletonMonoBehaviour<GameData>.Instance.GetRequiredGachaGoldCount()) > maxGoldCount)
 				{
 					// 所持数以上のガチャを引くことはできない
+					isCompleteSendUnitGacha = true;
 					onShortageGold.Invoke();
 					return;
 				}

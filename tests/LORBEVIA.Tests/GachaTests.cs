@@ -146,6 +146,28 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
+        public void Paid_draw_whose_server_price_exceeds_the_gold_offers_the_shop_and_ends_the_connecting()
+        {
+            var server = Instance;
+            var cost = server.Master.gachas.Single(g => g.gacha_id == "1").cost;
+            lock (server.SyncRoot) cost.count = GachaScenes.PaidGold + 100;    // the player's 300 gold pass the Button's check, not the price
+            try
+            {
+                ToGacha(server);
+                Press("PaidGachaButton");
+                Assert.Equal("金竹400個で1回まわします", Text(Dialog(), "body"));
+                ClickDialog(1);
+                HostPlayer.Step(10);
+                Assert.Equal("金竹が足りません。ショップへ移動しますか？", Text(Dialog(), "body"));
+                Assert.False(InteractableCanvasController.Instance.IsConnecting);
+            }
+            finally
+            {
+                lock (server.SyncRoot) cost.count = GachaScenes.PaidGold;
+            }
+        }
+
+        [Fact]
         public void Global_menu_leads_from_the_gacha_home()
         {
             ToGacha(Instance);
