@@ -100,7 +100,7 @@ namespace LORBEVIA
 
 			this.isRunning = true;
 
-			this.sendRewardAdState = SendState.NotNeed;
+			this.sendRewardAdState = SendState.Idle;
 
 			this.adEyeCatchManager.InstantiateAnim(eyeCatchIndex);
 			if (onStartCallback != null)

@@ -249,5 +249,23 @@ namespace LORBEVIA.Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.Empty(HostPlayer.Exceptions);
         }
+
+        [Fact]
+        public void Ad_that_fails_to_play_gives_no_reward()
+        {
+            BattleAdvCreator creator = AdIcon("三倍精神MAX");
+            int point = Find<FeverPointCondition>().CurrentPoint;
+            Assert.True(HostPlayer.Press("AdvIcon(Clone)"));
+            HostPlayer.Step();
+            Assert.True(HostPlayer.Press("AdvPlay"));
+            MovieReward.Instance.Finish();   // the ad is gone by the time it should play
+            Assert.True(HostPlayer.RunUntil(() => creator.AdvIcons.Length == 0, 3600));
+            Assert.Contains("#OnFailedPlaying", MovieReward.Instance.GetLog());
+            HostPlayer.Step();
+            Assert.Null(Dialog());
+            Assert.Equal(point, Find<FeverPointCondition>().CurrentPoint);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Empty(HostPlayer.Exceptions);
+        }
     }
 }
