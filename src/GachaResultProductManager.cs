@@ -45,6 +45,7 @@ namespace LORBEVIA {
             }
             playableDirector.Stop();
             endEvent.Invoke();
+            enabled = false;
         }
         
         void Start() {
@@ -70,6 +71,7 @@ namespace LORBEVIA {
             if ( !playableDirector.playableGraph.IsValid() || playableDirector.playableGraph.IsDone() ) {
                 playableDirector.Stop();
                 endEvent.Invoke();
+                enabled = false;
             }
         }
 
