@@ -38,7 +38,7 @@ namespace LORBEVIA
         public void RewardRandom()
         {
 
-            switch (Random.Range(0,4))
+            switch (Random.Range(2,4))
             {
                 case 2:
                     RewardMaxFeverGauge();
