@@ -31,7 +31,7 @@ namespace LORBEVIA
 				return;
 			}
 			var currentStageinfo = SingletonMonoBehaviour<BattleStageHolder>.Instance.GetCurrentStageinfo();
-			if(string.IsNullOrEmpty(currentStageinfo.backGroundPrefabName))
+			if(currentStageinfo == null || string.IsNullOrEmpty(currentStageinfo.backGroundPrefabName))
 			{
 				return;
 			}
