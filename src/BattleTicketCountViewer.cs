@@ -29,6 +29,10 @@ namespace LORBEVIA
 
 		void UpdateCount()
 		{
+			if(SingletonMonoBehaviour<GachaTicketHolder>.IsNullInstance)
+			{
+				return;
+			}
 			var number = 0;
 			if(isFreeTickets)
 			{

@@ -23,6 +23,10 @@ namespace LORBEVIA {
         }
 
         private void UpdateCount() {
+            if (SingletonMonoBehaviour<GachaTicketHolder>.IsNullInstance) {
+                return;
+            }
+
             var count = 0;
 
             if (isFreeTickets) {
