@@ -55,6 +55,7 @@ namespace LORBEVIA {
             }
 
             isOnDischargedAnimation = false;
+            StopCoroutine("DischargeAnimation");
             director.Play();
         }
 
