@@ -53,8 +53,11 @@ namespace LORBEVIA
 			// ボタン表示
 			SetBroadcastButton();
 
-			// ステージを反転
-			SetStageContentsFlag( stagePanels );
+			// ステージを反転(章の選択前はパネルが無い)
+			if ( stagePanels != null )
+			{
+				SetStageContentsFlag( stagePanels );
+			}
 		}
 		
 		/// <summary>

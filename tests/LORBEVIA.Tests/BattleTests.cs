@@ -137,6 +137,15 @@ namespace LORBEVIA.Tests
         }
 
         [Fact]
+        public void Stage_select_s_broadcast_button_pressed_before_an_area_shows_that_area_s_re_air_stages()
+        {
+            AtStageSelect(p => p.GetStage(1, 1).status = (int)StageStatus.FrontCleared, false);
+            Assert.True(HostPlayer.Press("Broadcast"));    // on the area list: no stage panels yet
+            Assert.All(SelectArea(1), p => Assert.True(((Image)p.Get("reAirIcon")).enabled));
+            Assert.Empty(HostPlayer.Exceptions);
+        }
+
+        [Fact]
         public void Won_battle_says_the_enemy_lines_keeps_the_drops_and_adds_the_win_result()
         {
             var manager = Fight(1, "Unit00001", "Unit00002", "Unit00003");
