@@ -44,7 +44,7 @@ namespace LORBEVIA
 
             float speed = lenX / time;
 
-            for (float x = 0; x <= goal; x += speed * Time.deltaTime)
+            for (float x = 0; x < goal; x += speed * Time.deltaTime)
             {
                 float y = a * x * x + r * x;
 

@@ -193,6 +193,8 @@ namespace LORBEVIA.Tests
         {
             BattleAdvCreator creator = AdIcon("金竹(中)");
             Assert.False(Drops(creator));    // one icon at a time
+            HostPlayer.Step(60);    // its throw's time: it falls straight down, the enemy being above the drop point
+            Assert.Equal(((Transform)creator.Get("dropPos")).position, creator.AdvIcons[0].transform.position);
 
             Assert.True(HostPlayer.Press("AdvIcon(Clone)"));
             HostPlayer.Step();
