@@ -193,13 +193,14 @@ namespace LORBEVIA.Host
 
         // ---------------- the boot and Common scenes' part ----------------
 
-        /// <summary>The eye-catch transition on the boot scene's TransitionScreen: an animation to play and its table.</summary>
+        /// <summary>The eye-catch transition on the boot scene's TransitionScreen: an animation to play (its picture set upright as it starts) and its table.</summary>
         public static void EyeCatch(TransitionScreen screen)
         {
             var table = Inspector.Asset<TransitionEyeCatchTableData>("TransitionEyeCatchTableData");
             table.table = new[] { new TransitionEyeCatchTableData.Table { frontAnimStateName = "Front", backAnimStateName = "Back", frontVoiceName = "v_front", backVoiceName = "v_back" } };
             screen.gameObject.AddComponent<TransitionEyeCatch>().Set("transitionEyeCatchTableData", table).Set("targetParent", screen.transform)
-                .Set("animPrefab", Inspector.Prefab<Animator>("EyeCatch", a => a.gameObject.AddComponent<EyeCatchInitializer>()).gameObject);
+                .Set("animPrefab", Inspector.Prefab<Animator>("EyeCatch", a => a.gameObject.AddComponent<EyeCatchInitializer>()
+                    .Set("targetObject", new[] { Inspector.Create<RectTransform>("Picture", a.transform).gameObject })).gameObject);
         }
 
         /// <summary>The Common scene's battle singletons: the stage holder, the battle's ticket counts, pause, the unit data.</summary>

@@ -16,7 +16,7 @@ namespace LORBEVIA
 		{
 			for (int i = 0; i < this.targetObject.Length; i++)
 			{
-				this.targetObject[i].GetComponent<RectTransform>().localRotation = new Quaternion();
+				this.targetObject[i].GetComponent<RectTransform>().localRotation = Quaternion.identity;
 			}
 		}
 	}

@@ -117,6 +117,7 @@ namespace LORBEVIA.Tests
             Assert.Equal((1, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
             var eyeCatch = Find<TransitionScreen>().GetComponentsInChildren<EyeCatchInitializer>(true).Single();
             Assert.Equal("Front", eyeCatch.GetComponent<Animator>().currentState);
+            Assert.Equal(Quaternion.identity, eyeCatch.transform.Find("Picture").localRotation);
             Assert.Empty(HostPlayer.Exceptions);
         }
 
