@@ -24,8 +24,8 @@ namespace LORBEVIA
 
         private static System.Comparison<CollectionUnitButton> comparisonByAtkAscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
-            if (a.IsLocked) { return 1; }
-            if (b.IsLocked) { return -1; }
+            if (a.IsLocked && !b.IsLocked) { return 1; }
+            if (b.IsLocked && !a.IsLocked) { return -1; }
 
             int comparisonResult = CharacterUnitConditionComparator.CompareToAtk(b.Condition, a.Condition);
 
@@ -39,8 +39,8 @@ namespace LORBEVIA
 
         private static System.Comparison<CollectionUnitButton> comparisonByAtkDscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
-            if (a.IsLocked) { return 1; }
-            if (b.IsLocked) { return -1; }
+            if (a.IsLocked && !b.IsLocked) { return 1; }
+            if (b.IsLocked && !a.IsLocked) { return -1; }
 
             int comparisonResult = CharacterUnitConditionComparator.CompareToAtk(a.Condition, b.Condition);
 
@@ -64,8 +64,8 @@ namespace LORBEVIA
 
         private static System.Comparison<CollectionUnitButton> comparisonByCountAscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
-            if (a.IsLocked) { return 1; }
-            if (b.IsLocked) { return -1; }
+            if (a.IsLocked && !b.IsLocked) { return 1; }
+            if (b.IsLocked && !a.IsLocked) { return -1; }
 
             int comparisonResult = CharacterUnitConditionComparator.CompareToCount(b.Condition, a.Condition);
 
@@ -79,8 +79,8 @@ namespace LORBEVIA
 
         private static System.Comparison<CollectionUnitButton> comparisonByCountDscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
-            if (a.IsLocked) { return 1; }
-            if (b.IsLocked) { return -1; }
+            if (a.IsLocked && !b.IsLocked) { return 1; }
+            if (b.IsLocked && !a.IsLocked) { return -1; }
 
             int comparisonResult = CharacterUnitConditionComparator.CompareToCount(a.Condition, b.Condition);
 
@@ -94,8 +94,8 @@ namespace LORBEVIA
 
         private static System.Comparison<CollectionUnitButton> comparisonByRarityAscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
-            if (a.IsLocked) { return 1; }
-            if (b.IsLocked) { return -1; }
+            if (a.IsLocked && !b.IsLocked) { return 1; }
+            if (b.IsLocked && !a.IsLocked) { return -1; }
 
             int comparisonResult = CharacterUnitConditionComparator.CompareToRarity(b.Condition, a.Condition);
 
@@ -109,8 +109,8 @@ namespace LORBEVIA
 
         private static System.Comparison<CollectionUnitButton> comparisonByRarityDscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
-            if (a.IsLocked) { return 1; }
-            if (b.IsLocked) { return -1; }
+            if (a.IsLocked && !b.IsLocked) { return 1; }
+            if (b.IsLocked && !a.IsLocked) { return -1; }
 
             int comparisonResult = CharacterUnitConditionComparator.CompareToRarity(a.Condition, b.Condition);
 
