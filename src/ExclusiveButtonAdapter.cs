@@ -27,10 +27,11 @@ namespace LORBEVIA
     public class ExclusiveButtonAdapter : MonoBehaviour
     {
         /// <summary>
-        /// -1 means no press is held; otherwise it is the pointer id that owns the current press,
-        /// so only that pointer's release ends the lock.
+        /// int.MinValue means no press is held (no pointer has that id; the mouse's left button is
+        /// -1); otherwise it is the pointer id that owns the current press, so only that pointer's
+        /// release ends the lock.
         /// </summary>
-        int selectButtonPointerId = -1;
+        int selectButtonPointerId = int.MinValue;
         /// <summary>
         /// Buttons that were already non-interactable when the lock began, so the release leaves
         /// them off; only the keys are read.
@@ -94,7 +95,7 @@ namespace LORBEVIA
         void OnDestroy()
         {
             RemoveEvent(transform);
-            if (selectButtonPointerId != -1)
+            if (selectButtonPointerId != int.MinValue)
             {
                 //押下中に破棄された場合は他のボタンの操作を戻す
                 ResetInteractableState();
@@ -117,7 +118,7 @@ namespace LORBEVIA
 
             // A second finger is ignored while a press is held, so the first pointer keeps the
             // lock.
-            if (selectButtonPointerId != -1)
+            if (selectButtonPointerId != int.MinValue)
             {
                 return;
             }
@@ -154,7 +155,7 @@ namespace LORBEVIA
 
             //ONにもどす
             ResetInteractableState();
-            selectButtonPointerId = -1;
+            selectButtonPointerId = int.MinValue;
         }
 
         void ResetInteractableState()
