@@ -67,8 +67,8 @@ namespace LORBEVIA
 
 				tf.GetComponent<Text>().GetComponent<RectTransform>().sizeDelta = new Vector2(rt.sizeDelta.x, t.preferredHeight);
 				tf.GetComponent<Text>().GetComponent<RectTransform>().sizeDelta = new Vector2(rt.sizeDelta.x, t.preferredHeight);
+				Debug.LogFormat("### Child : {0} {1}", tf.GetComponent<Text>().preferredWidth, tf.GetComponent<Text>().preferredHeight);
 			}
-			Debug.LogFormat("### Child : {0} {1}", tf.GetComponent<Text>().preferredWidth, tf.GetComponent<Text>().preferredHeight);
 		}
 
 
