@@ -24,7 +24,11 @@ namespace LORBEVIA
 
 			if(IsPoolMax())
 			{
-				return effectPool[0];
+				recycleObj = effectPool[0];
+				recycleObj.SetActive(false);
+				recycleObj.transform.SetParent(parent);
+				recycleObj.SetActive(true);
+				return recycleObj;
 			}
 
 			var effect = Instantiate(effectPrefab, parent, false);
