@@ -41,6 +41,14 @@ namespace LORBEVIA
             image.material = mat;
         }
 
+        void OnDestroy()
+        {
+            if (mat != null)
+            {
+                Destroy(mat);
+            }
+        }
+
         void Update()
         {
             // Every entry of a type gets the same value, so two FloatValue entries both receive
