@@ -44,8 +44,8 @@ namespace LORBEVIA
 				renderer.sortingOrder = this.effectSortOrder;
 			}
 
-			StopCoroutine(Follow());
-			StartCoroutine(Follow());
+			StopCoroutine("Follow");
+			StartCoroutine("Follow");
 		}
 
 		private IEnumerator Follow()
@@ -75,7 +75,7 @@ namespace LORBEVIA
 
 		private void OnDestroy()
 		{
-			StopCoroutine(Follow());
+			StopCoroutine("Follow");
 			if (this.backEffect != null)
 			{
 				UnityEngine.Object.Destroy(this.backEffect);
