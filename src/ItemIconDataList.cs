@@ -14,7 +14,7 @@ namespace LORBEVIA
 		{
 			foreach (ItemIconData data in list)
 			{
-				if (data.itemID == itemID)
+				if (data != null && data.itemID == itemID)
 				{
 					return data;
 				}
