@@ -56,7 +56,7 @@ namespace LORBEVIA
 
 		private void ConstantMove()
 		{
-			this.transform.position = this.from + this.moveVec * (this.time / this.duration);
+			this.transform.localPosition = this.from + this.moveVec * (this.time / this.duration);
 		}
 	}
 }
