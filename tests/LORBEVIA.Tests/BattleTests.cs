@@ -117,6 +117,7 @@ namespace LORBEVIA.Tests
             Assert.Equal((1, 1, 1), OnServer(p => (p.StageStatus.area_id, p.StageStatus.stage_id, p.StageStatus.status)));
             var eyeCatch = Find<TransitionScreen>().GetComponentsInChildren<EyeCatchInitializer>(true).Single();
             Assert.Equal("Front", eyeCatch.GetComponent<Animator>().currentState);
+            Assert.Equal(Quaternion.identity, eyeCatch.transform.Find("Picture").localRotation);
             Assert.Empty(HostPlayer.Exceptions);
         }
 
@@ -134,6 +135,15 @@ namespace LORBEVIA.Tests
             Assert.Equal(0, OnServer(p => p.StageStatus.area_id));
             ClickDialog(0);    // error code 0 leads back to the title
             Assert.True(HostPlayer.RunUntil(() => Active(Scenes.Title), 3600));
+        }
+
+        [Fact]
+        public void Stage_select_s_broadcast_button_pressed_before_an_area_shows_that_area_s_re_air_stages()
+        {
+            AtStageSelect(p => p.GetStage(1, 1).status = (int)StageStatus.FrontCleared, false);
+            Assert.True(HostPlayer.Press("Broadcast"));    // on the area list: no stage panels yet
+            Assert.All(SelectArea(1), p => Assert.True(((Image)p.Get("reAirIcon")).enabled));
+            Assert.Empty(HostPlayer.Exceptions);
         }
 
         [Fact]
