@@ -228,6 +228,7 @@ namespace UnityEngine
 
         internal static void StopCoroutine(MonoBehaviour owner, Coroutine c) { if (c != null) c.done = true; }
         internal static void StopCoroutine(MonoBehaviour owner, IEnumerator e) { foreach (var c in coroutines.Where(x => x.owner == owner && x.root == e)) c.done = true; }
+        internal static void StopCoroutine(MonoBehaviour owner, string methodName) { foreach (var c in coroutines.Where(x => ReferenceEquals(x.owner, owner) && x.methodName == methodName)) c.done = true; }
         internal static void StopAllCoroutines(MonoBehaviour owner) { foreach (var c in coroutines.Where(x => ReferenceEquals(x.owner, owner))) c.done = true; }
 
         private static void Advance(Coroutine c)

@@ -296,10 +296,15 @@ namespace UnityEngine
         public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return HostPlayer.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)HostPlayer.InvokeReturn(this, methodName, null)); }
+        public Coroutine StartCoroutine(string methodName)
+        {
+            Coroutine c = StartCoroutine((IEnumerator)HostPlayer.InvokeReturn(this, methodName, null));
+            if (c != null) c.methodName = methodName;
+            return c;
+        }
         public void StopCoroutine(Coroutine routine) { HostPlayer.StopCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { HostPlayer.StopCoroutine(this, routine); }
-        public void StopCoroutine(string methodName) { }
+        public void StopCoroutine(string methodName) { HostPlayer.StopCoroutine(this, methodName); }
         public void StopAllCoroutines() { HostPlayer.StopAllCoroutines(this); }
         public void Invoke(string methodName, float time) { HostPlayer.ScheduleInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { HostPlayer.ScheduleInvoke(this, methodName, time, repeatRate); }
@@ -314,6 +319,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal IEnumerator root;
+        internal string methodName;
         internal object waitingOn;
         internal float waitUntil;
         internal bool realtime;
