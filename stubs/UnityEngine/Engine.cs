@@ -232,9 +232,7 @@ namespace UnityEngine
         {
             // As in Unity, an asynchronous load is done on a later frame.
             var r = new ResourceRequest { asset = Load(path, type) };
-            Action done = null;
-            done = () => { HostPlayer.frameActions.Remove(done); r.Complete(); };
-            HostPlayer.frameActions.Add(done);
+            HostPlayer.Later(r.Complete);
             return r;
         }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }

@@ -37,6 +37,14 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly List<Action> frameActions = new List<Action>();
 
+        /// <summary>Runs the action once, at the start of the next frame.</summary>
+        internal static void Later(Action a)
+        {
+            Action once = null;
+            once = () => { frameActions.Remove(once); a(); };
+            frameActions.Add(once);
+        }
+
         /// <summary>Exceptions that scripts threw during the frame loop (Unity logs them and goes on).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>URLs passed to Application.OpenURL.</summary>

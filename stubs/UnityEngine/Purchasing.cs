@@ -117,7 +117,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId), ""); }
             public void InitiatePurchase(Product product, string payload)
             {
-                Later(() =>
+                HostPlayer.Later(() =>
                 {
                     string receipt = PurchaseAnswer?.Invoke(product);
                     if (receipt == null) { listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled); return; }
@@ -130,13 +130,6 @@ namespace UnityEngine.Purchasing
             public T GetExtension<T>() where T : IStoreExtension { return default(T); }
         }
 
-        private static void Later(Action a)
-        {
-            Action once = null;
-            once = () => { HostPlayer.frameActions.Remove(once); a(); };
-            HostPlayer.frameActions.Add(once);
-        }
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store { listener = listener };
@@ -145,7 +138,7 @@ namespace UnityEngine.Purchasing
                 Prices.TryGetValue(d.id, out decimal price);
                 store.products.list.Add(new Product { definition = d, metadata = new ProductMetadata { localizedPrice = price, localizedPriceString = "¥" + price.ToString("N0") } });
             }
-            Later(() =>
+            HostPlayer.Later(() =>
             {
                 if (store.products.list.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
                 else listener.OnInitialized(store, store);
