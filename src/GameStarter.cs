@@ -46,7 +46,7 @@ namespace LORBEVIA
             if (Debug.isDebugBuild == false)
             {
                 // ゲーム開始
-                StartCoroutine(GameStart(null /* NULL */));
+                StartCoroutine(GameStart(null));
                 return;
             }
 
@@ -89,7 +89,7 @@ namespace LORBEVIA
             if (GUILayout.Button("ゲーム開始", layoutOptions) == true)
             {
                 // ゲーム開始
-                this.StartCoroutine(GameStart(null /* NULL */));
+                this.StartCoroutine(GameStart(null));
                 // The flag takes effect from the next OnGUI call; the rest of this frame's menu is
                 // still drawn.
                 this.gameStarted = true;
@@ -111,7 +111,7 @@ namespace LORBEVIA
                 if (GUILayout.Button(serverStateText, layoutOptions) == true)
                 {
                     // This only toggles the local choice, which is applied when GameStart runs.
-                    this.isDevelopServer = (this.isDevelopServer) ? false : true;
+                    this.isDevelopServer = !this.isDevelopServer;
                 }
             }
             else
@@ -135,7 +135,7 @@ namespace LORBEVIA
 
             GUILayout.EndArea();
 
-            (GUI.matrix) = Matrix4x4.identity;
+            GUI.matrix = Matrix4x4.identity;
         }
                 
 
