@@ -308,9 +308,6 @@ namespace LORBEVIA
                 }
             }
 
-            // 二度と変更無し
-            string key = name;
-
 
             // Filled by the background task. The coroutine reads it only after the task has
             // finished.
@@ -589,11 +586,9 @@ namespace LORBEVIA
         {
             // Only filename and the version suffix are appended. For "bgm","001" the result is
             // SERVER_PATH + "001" + VERSION_STR.
-            string path = AssetBundleManager.SERVER_PATH +
+            return AssetBundleManager.SERVER_PATH +
                       filename +
                       AssetBundleManager.VERSION_STR;
-
-            return path;
         }
 
         //==============================================
