@@ -50,8 +50,7 @@ namespace LORBEVIA
         {
             get
             {
-                string domain = IsDevelopServer() ? domainDevelop : domainMaster;
-                return domain;
+                return IsDevelopServer() ? domainDevelop : domainMaster;
             }
         }
 
@@ -318,7 +317,7 @@ namespace LORBEVIA
             int ret;
             int.TryParse(resultCode, out ret);
             // 結果判定
-            if (ret != 1)
+            if (ret != (int)ResultCode.Success)
             {
                 // 通信エラー
                 CompleteErrorResult(ret.ToString(), msg, onComplete);
@@ -427,7 +426,7 @@ namespace LORBEVIA
 
             if (request.isNetworkError || request.isHttpError)
             {
-                if (resultCode != 1)
+                if (resultCode != (int)ResultCode.Success)
                 {
                     CompleteErrorResult(resultCode.ToString(), String.Empty, onComplete);
                 }
@@ -441,7 +440,7 @@ namespace LORBEVIA
                     ShowNetworkErrorDialog(retryData, String.Empty);
                 }
             }
-            else if (request.isDone && resultCode == 1)
+            else if (request.isDone && resultCode == (int)ResultCode.Success)
             {
                 retryData = null;
                 Complete(request.downloadHandler.text, onComplete);
@@ -464,7 +463,7 @@ namespace LORBEVIA
                 case 503: return RESULT_CODE_MAINTENANCE;
                 case 403: return 6;
                 case 423: return RESULT_CODE_DUPLICATION;
-                default: return 1;
+                default: return (int)ResultCode.Success;
             }
         }
     }
