@@ -27,7 +27,7 @@ namespace LORBEVIA
         }
 
         void SendUserCreate() {
-            var os = "0";
+            var serverId = "0";
             var time = Utility.GetNowUnixTime().ToString();
             var appVer = Application.version;
             var osKey = Utility.GetOSString();
@@ -40,7 +40,7 @@ namespace LORBEVIA
 
             var scHandler = GetComponent<ServerConnectionHandler>();
             scHandler.SendData(
-                "user/create", EncryptUtility.InitEncryptKey, os, time, appVer, osKey, json,
+                "user/create", EncryptUtility.InitEncryptKey, serverId, time, appVer, osKey, json,
                 OnCompleteCreateUser, OnCompleteFailure, ConnectionErrorDialogType.OkReboot,
                 true
             );
@@ -62,11 +62,11 @@ namespace LORBEVIA
             }, true );
 
             var userID = saveData.serverDataUser.user_id;
-            var os = saveData.serverDataSecret;
+            var secret = saveData.serverDataSecret;
 
             var scHandler = GetComponent<ServerConnectionHandler>();
             scHandler.SendData(
-                "user/login", os, userID, time, version, osKey, json,
+                "user/login", secret, userID, time, version, osKey, json,
                 OnCompleteLogin, OnCompleteFailure, ConnectionErrorDialogType.OkReboot,
                 true
             );
@@ -81,7 +81,7 @@ namespace LORBEVIA
         }
 
         void OnComplete( string resultCode, string msg, string json, bool isCreateUser ) {
-            if( int.Parse( resultCode ) == 1 ) {
+            if( int.Parse( resultCode ) == ( int )ServerConnectionHandler.ResultCode.Success ) {
                 if( json == null ) {
                     ShowNetworkErrorDialog();
                 }
