@@ -82,7 +82,7 @@ namespace LORBEVIA
         {
             int resultCodeValue = int.Parse(resultCode);
 
-            if (resultCodeValue != 1)
+            if (resultCodeValue != (int)ServerConnectionHandler.ResultCode.Success)
             {
                 isCompleteFailure = true;
                 ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode));
