@@ -83,7 +83,7 @@ namespace LORBEVIA
 
 
         private LoginState loginState;
-        private int loginErrorCode = 1;
+        private int loginErrorCode = (int)ServerConnectionHandler.ResultCode.Success;
 
 
         public static string ToSceneFullName(string scenePath)
@@ -100,9 +100,9 @@ namespace LORBEVIA
             return tmp.Substring(tmp.LastIndexOf('/') + 1);
         }
 
-        public static void AddScene(string scenePaht)
+        public static void AddScene(string scenePath)
         {
-            Instance.StartLoadAddScene(ToSceneName(scenePaht));
+            Instance.StartLoadAddScene(ToSceneName(scenePath));
         }
 
         public static void RemoveScene(string scenePath)
@@ -284,7 +284,7 @@ namespace LORBEVIA
         private void StartLoginRequest()
         {
             loginState = LoginState.Request;
-            loginErrorCode = 1;
+            loginErrorCode = (int)ServerConnectionHandler.ResultCode.Success;
             StartCoroutine(ExecLogin());
         }
 
@@ -337,7 +337,7 @@ namespace LORBEVIA
         private void OnCompleteSendUserLogin(string resultCode, string msg, string json)
         {
             int code = int.Parse(resultCode);
-            if (code != 1)
+            if (code != (int)ServerConnectionHandler.ResultCode.Success)
             {
                 loginState = LoginState.ErrorServer;
                 loginErrorCode = int.Parse(resultCode);
@@ -628,7 +628,6 @@ namespace LORBEVIA
                     || AssetBundleManager.Instance.LoadStatus == AssetBundleManager.LoadState.ErrorCopy)
                 {
                     DialogElement element = new DialogElement();
-                    StringBuilder stringBuilder = new StringBuilder();
 
                     // ヘッダ
                     element.header = MenuMsgTextHolder.Instance.GetMsgText("DownloadErrorMsgHeader");
