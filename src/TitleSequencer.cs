@@ -73,10 +73,10 @@ namespace LORBEVIA
 
             SingletonMonoBehaviour<InteractableCanvasController>.Instance.Connecting(true);
 
-            bool isTutorial = SingletonMonoBehaviour<UserDataHolder>.Instance.IsFinishedTutorial;
+            bool isFinishedTutorial = SingletonMonoBehaviour<UserDataHolder>.Instance.IsFinishedTutorial;
             bool isAgree = SingletonMonoBehaviour<UserDataHolder>.Instance.IsAgreeTermsOfServics;
 
-            if(!isTutorial && !isAgree) {
+            if(!isFinishedTutorial && !isAgree) {
                 SingletonMonoBehaviour<InteractableCanvasController>.Instance.Connecting(false);
                 termsOfServiceDialogLoader.AddScene();
                 isRunning = false;
@@ -139,7 +139,7 @@ namespace LORBEVIA
 
             SingletonMonoBehaviour<InteractableCanvasController>.Instance.Connecting(false);
 
-            if(isTutorial) {
+            if(isFinishedTutorial) {
                 homeSceneLoader.LoadSceneList();
             }
             else {
