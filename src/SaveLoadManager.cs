@@ -292,12 +292,12 @@ namespace LORBEVIA
                     var key = System.Text.Encoding.UTF8.GetBytes(EncryptKey);
                     var vec = System.Text.Encoding.UTF8.GetBytes(iv);
 
-                    using(var encryptor = aes.CreateDecryptor(key, vec))
+                    using(var decryptor = aes.CreateDecryptor(key, vec))
                     {
 
                         using(var stream = new System.IO.MemoryStream(src))
                         {
-                            using(var crypto = new System.Security.Cryptography.CryptoStream(stream, encryptor, System.Security.Cryptography.CryptoStreamMode.Read))
+                            using(var crypto = new System.Security.Cryptography.CryptoStream(stream, decryptor, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 int read = 0, count;
                                 while((count = crypto.Read(dst, read, dst.Length - read)) > 0) { read += count; }
