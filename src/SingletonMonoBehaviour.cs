@@ -39,8 +39,8 @@ namespace LORBEVIA
             // 他のGameObjectにアタッチされているか調べる
             if (instance != null)
             {
-                T test = this as T;
-                if (instance != test)
+                T self = this as T;
+                if (instance != self)
                 {
                     // Destroys the duplicate's whole GameObject, including every other component
                     // on it.
