@@ -84,11 +84,11 @@ public class BGMPlayer : SingletonMonoBehaviour<BGMPlayer> {
 		//次に再生するチャンネル
 		int channel 		= nextChannel;
 		//次に再生するチャンネルの裏（停止するチャンネル）
-		int backtimeChannel = 1 - nextChannel;
+		int backChannel = 1 - nextChannel;
 
 		// A cross-fade happens only when the other channel is sounding. Otherwise the new track
 		// starts without the fade-in delay.
-		if (audioSources[backtimeChannel] != null && audioSources[backtimeChannel].isPlaying) {
+		if (audioSources[backChannel] != null && audioSources[backChannel].isPlaying) {
 			// A fade-out still running from the last switch is on the channel about to be reused.
 			// That channel is stopped at once and the old coroutine is cancelled before the new
 			// fade-out starts.
@@ -100,7 +100,7 @@ public class BGMPlayer : SingletonMonoBehaviour<BGMPlayer> {
 			}
 
 			//停止するチャンネルのフェードアウト開始
-			this.fadeOutCoroutine = StartCoroutine(Fadeout(fadeoutDuration, backtimeChannel));
+			this.fadeOutCoroutine = StartCoroutine(Fadeout(fadeoutDuration, backChannel));
 		} else {
 			fadeinDelay = 0f;
 		}
