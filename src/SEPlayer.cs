@@ -176,14 +176,7 @@ namespace LORBEVIA
         {
             StartCoroutine(SyncLoadAudioClip(dir, fileName));
 
-            if (audioClips.ContainsKey(fileName))
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
+            return audioClips.ContainsKey(fileName);
         }
 
         public void StopAndUnloadAudioClip()
