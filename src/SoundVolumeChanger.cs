@@ -3,7 +3,7 @@ using UnityEngine;
 namespace LORBEVIA
 {
     /// <summary>
-    /// Música y SE
+    /// BGMとSE
     /// </summary>
     public class SoundVolumeChanger : MonoBehaviour
     {
