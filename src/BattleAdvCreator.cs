@@ -430,7 +430,7 @@ namespace LORBEVIA
             }
 
             // アイコンの上限値確認
-            return advIconList.Count < AdvIconMax ? true : false;
+            return advIconList.Count < AdvIconMax;
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace LORBEVIA
         private bool LotteryDrop()
         {
             float val = Random.Range(0f, 100f);
-            return val < dropRatio ? true : false;
+            return val < dropRatio;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace LORBEVIA
 
 		public bool IsDead()
 		{
-			return (currentHP <= 0) ? true : false;
+			return (currentHP <= 0);
 		}
 
 		public void SetDebugHp()
