@@ -162,7 +162,7 @@ namespace LORBEVIA
 			connectionState = ConnectionState.Error;
 
 			var result = int.Parse(resultCode);
-			if(result != 1)
+			if(result != (int)ServerConnectionHandler.ResultCode.Success)
 			{
 				ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode));
 				return;

@@ -81,7 +81,7 @@ namespace LORBEVIA
             if (resultCondition == BattleManager.Condition.Win)
             {
                 bool isReAir = currentStageInfo.isReAir;
-                isFirstClear = isReAir ? stageStatus == 2 : stageStatus == 1;
+                isFirstClear = isReAir ? stageStatus == (int)StageStatus.FrontCleared : stageStatus == (int)StageStatus.Open;
                 RewardData firstReward = ServerDataBaseUtility.GetFirstTimeReward(
                     currentStageInfo.areaNo, currentStageInfo.stageNo, currentStageInfo.isReAir);
                 if (isFirstClear && firstReward.IsExistsReward())
@@ -275,7 +275,7 @@ namespace LORBEVIA
         public void OnCompleteSendRewardBattleStart(string resultCode, string msg, string json)
         {
             connectionState = ConnectionState.Error;
-            if (int.Parse(resultCode) != 1)
+            if (int.Parse(resultCode) != (int)ServerConnectionHandler.ResultCode.Success)
             {
                 ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode), false);
                 return;
@@ -331,7 +331,7 @@ namespace LORBEVIA
         public void OnCompleteSendRewardBattleEnd(string resultCode, string msg, string json)
         {
             connectionState = ConnectionState.Error;
-            if (int.Parse(resultCode) != 1)
+            if (int.Parse(resultCode) != (int)ServerConnectionHandler.ResultCode.Success)
             {
                 ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode), false);
                 return;
@@ -408,7 +408,7 @@ namespace LORBEVIA
         private void OnCompleteSendUserContinue(string resultCode, string msg, string json)
         {
             connectionState = ConnectionState.Error;
-            if (int.Parse(resultCode) != 1)
+            if (int.Parse(resultCode) != (int)ServerConnectionHandler.ResultCode.Success)
             {
                 ShowContinueErrorDialog();
                 return;

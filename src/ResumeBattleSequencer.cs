@@ -65,7 +65,7 @@ namespace LORBEVIA
         public void OnComplete( string resultCode, string msg, string json ) {
             SingletonMonoBehaviour<InteractableCanvasController>.Instance.Connecting( false );
 
-            if( int.Parse( resultCode ) != 1 ) {
+            if( int.Parse( resultCode ) != (int)ServerConnectionHandler.ResultCode.Success ) {
                 ServerConnectionHandler.ShowServerErrorDialog( int.Parse( resultCode ) );
                 return;
             }
