@@ -61,7 +61,6 @@ namespace LORBEVIA
             if (SingletonMonoBehaviour<BattleConditionHolder>.IsNullInstance) { return; }
             BattleManager battleManager = SingletonMonoBehaviour<BattleConditionHolder>.Instance.Manager;
             if (battleManager == null) { return; }
-            Transform effectLayer = battleManager.BattleUtility.EffectLayer;
             animator = GetComponentInChildren<Animator>();
             srcImage = mainImage.sprite;
             time = 0;

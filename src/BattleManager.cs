@@ -361,7 +361,7 @@ namespace LORBEVIA
 
 			DamageToEnemy(damage);
 
-			var centerPoint = damagedThing.DamageCenter + new Vector3(UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), 0f);;
+			var centerPoint = damagedThing.DamageCenter + new Vector3(UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), 0f);
 
 			if(!isTutorialBattle)
 			{

@@ -22,7 +22,6 @@ namespace LORBEVIA
 
 		public void LoadSceneFirstClear()
 		{
-			var isFirst = resultProc.IsFirstClear;
 			LoadScene();
 		}
 

@@ -49,7 +49,7 @@ namespace LORBEVIA
 			}
 
 			//-- 新バックグラウンドの追加
-			backGroundObj = Instantiate(prefab, parent, false) as GameObject;
+			backGroundObj = Instantiate(prefab, parent, false);
 		}
 	}
 }

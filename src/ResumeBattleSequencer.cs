@@ -36,10 +36,6 @@ namespace LORBEVIA
                 var battleCondition = SingletonMonoBehaviour<BattleConditionHolder>.Instance;
                 var saveData = battleCondition.GetBattleData();
 
-                var areaNo = saveData.areaNo;
-                var stageNo = saveData.stageNo;
-                var isReAir = saveData.isReAir;
-
                 BattleManager.StartSendBattleStart( saveData.areaNo, saveData.stageNo, saveData.isReAir, OnComplete, OnCompleteFailure );
                 // <== サーバー通信
             }
