@@ -63,20 +63,20 @@ namespace LORBEVIA
 
 		void ScaleAnim(Vector2 to, float time, iTween.EaseType easeType, string callback = "")
 		{
-			var iTaweenHash = new Hashtable();
-			iTaweenHash.Add("x", to.x);
-			iTaweenHash.Add("y", to.y);
-			iTaweenHash.Add("time", time);
-			iTaweenHash.Add("islocal", true);
-			iTaweenHash.Add("easetype", easeType);
+			var iTweenHash = new Hashtable();
+			iTweenHash.Add("x", to.x);
+			iTweenHash.Add("y", to.y);
+			iTweenHash.Add("time", time);
+			iTweenHash.Add("islocal", true);
+			iTweenHash.Add("easetype", easeType);
 
 			if(!string.IsNullOrEmpty(callback))
 			{
-				iTaweenHash.Add("oncompletetarget", this.gameObject);
-				iTaweenHash.Add("oncomplete", callback);
+				iTweenHash.Add("oncompletetarget", this.gameObject);
+				iTweenHash.Add("oncomplete", callback);
 			}
 
-			iTween.ScaleTo(this.gameObject, iTaweenHash);
+			iTween.ScaleTo(this.gameObject, iTweenHash);
 		}
 	}
 }
