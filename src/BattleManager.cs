@@ -349,7 +349,7 @@ namespace LORBEVIA
 
 		private void AttackToEnemy(UnitController player, UnitController enemy)
 		{
-			var damagedThing = (EnemyUnitController)enemy;
+			var damagedEnemy = (EnemyUnitController)enemy;
 			var attack = player.UnitParam.Attack;
 			
 			if(IsFeverTime)
@@ -361,7 +361,7 @@ namespace LORBEVIA
 
 			DamageToEnemy(damage);
 
-			var centerPoint = damagedThing.DamageCenter + new Vector3(UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), 0f);
+			var centerPoint = damagedEnemy.DamageCenter + new Vector3(UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), UnityEngine.Random.Range(-DamageRandomRange, DamageRandomRange), 0f);
 
 			if(!isTutorialBattle)
 			{

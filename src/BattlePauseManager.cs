@@ -15,9 +15,9 @@ namespace LORBEVIA
 
 		private void Start()
 		{
-			var player = characterUnitParent.GetComponentsInChildren<UnitController>(true);
+			var players = characterUnitParent.GetComponentsInChildren<UnitController>(true);
 			var enemies = enemyUnitParent.GetComponentsInChildren<UnitController>(true);
-			foreach(var unit in player)
+			foreach(var unit in players)
 			{
 				characters.Add(unit);
 			}

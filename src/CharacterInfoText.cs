@@ -40,8 +40,8 @@ namespace LORBEVIA
 		{
 			unitCondition = unit.UnitParam.UnitCondition;
 			string name = unit.UnitParam.CharacterName;
-			int hp = unit.UnitParam.Attack;
-			infoText.text = string.Format(TextFormat, name, hp);
+			int attack = unit.UnitParam.Attack;
+			infoText.text = string.Format(TextFormat, name, attack);
 		}
 	}
 }

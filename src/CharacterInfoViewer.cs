@@ -21,15 +21,15 @@ namespace LORBEVIA
 
 		void Start()
 		{
-			var unitController = battleManager.Characters;
-			for(int i=0;i<unitController.Length;i++)
+			var characters = battleManager.Characters;
+			for(int i=0;i<characters.Length;i++)
 			{
-				var texts = Instantiate(textPrefab, transform, false);
-				Vector3 worldPoint = unitController[i].transform.position;
-				texts.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, worldPoint + offset);
+				var textObj = Instantiate(textPrefab, transform, false);
+				Vector3 worldPoint = characters[i].transform.position;
+				textObj.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, worldPoint + offset);
 
-				var entry = texts.GetComponent<CharacterInfoText>();
-				entry.SetUnit(unitController[i]);
+				var entry = textObj.GetComponent<CharacterInfoText>();
+				entry.SetUnit(characters[i]);
 			}
 			gameObject.SetActive(isActiveOnStart);
 		}

@@ -12,10 +12,10 @@ namespace LORBEVIA
             base.ResetUnit();
             appearanceAnim = GetComponentInChildren<IAppearanceAnimation>();
 
-            UnitEffectCreator createEffect = GetComponent<UnitEffectCreator>();
-            if (createEffect != null)
+            UnitEffectCreator effectCreator = GetComponent<UnitEffectCreator>();
+            if (effectCreator != null)
             {
-                createEffect.CreateEffect();
+                effectCreator.CreateEffect();
             }
         }
 

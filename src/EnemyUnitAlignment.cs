@@ -35,8 +35,8 @@ namespace LORBEVIA
             }
 
             StageData data = SingletonMonoBehaviour<BattleStageHolder>.Instance.GetCurrentStageinfo();
-            int index = data.enemyData.Length;
-            AlignmentData alignment = alignmentData[index - 1];
+            int enemyCount = data.enemyData.Length;
+            AlignmentData alignment = alignmentData[enemyCount - 1];
 
             for (int i = 0; i < alignment.positions.Length; i++)
             {

@@ -27,10 +27,10 @@ namespace LORBEVIA
             orderSetter.SetRenderer(unitRenderer);
             orderSetter.SetSortOrder();
 
-            Transform g = Utility.FindDeepChild(unitObject.transform, "DamageMarker", false);
-            if (g != null)
+            Transform tf = Utility.FindDeepChild(unitObject.transform, "DamageMarker", false);
+            if (tf != null)
             {
-                damageMarker = g.GetComponent<TargetMarker>();
+                damageMarker = tf.GetComponent<TargetMarker>();
             }
         }
 
@@ -45,10 +45,10 @@ namespace LORBEVIA
                 return;
             }
 
-            int skillCount = unitParam.Skills.Length - 1;
-            bool isLastSkill = (useSkill == unitParam.Skills[skillCount].skill);
+            int lastSkillIndex = unitParam.Skills.Length - 1;
+            bool isLastSkill = (useSkill == unitParam.Skills[lastSkillIndex].skill);
 
-            if ((skillCount > 0) && isLastSkill)
+            if ((lastSkillIndex > 0) && isLastSkill)
             {
                 CutinCreator cutinCreator = manager.BattleUtility.Cutin;
                 cutinCreator.OnFinished += StartPreliminaryOperationOnCutin;
