@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace LORBEVIA
 {
 	/// <summary>
-	/// アドベンチャーシナリオリワード確認画面処理
+	/// 動画広告リワード確認画面処理
 	/// </summary>
 	public class AdvRewardWindow : MonoBehaviour
 	{
@@ -26,7 +26,7 @@ namespace LORBEVIA
 		private BattleAdvCreator.RewardInfo reward;
 
 		/// <summary>
-		/// バトルアドベンチャークリエイター
+		/// バトル広告クリエイター
 		/// </summary>
 		private BattleAdvCreator battleAdvCreator;
 
@@ -69,7 +69,7 @@ namespace LORBEVIA
 		/// </summary>
 		/// <param name="windowInfo">ウインドウ情報</param>
 		/// <param name="reward">リワード情報</param>
-		/// <param name="creator">バトルアドベンチャークリエイター</param>
+		/// <param name="creator">バトル広告クリエイター</param>
 		public void SetRewardInfo(BattleAdvCreator.RewardWindowStruct windowInfo, BattleAdvCreator.RewardInfo reward, BattleAdvCreator creator)
 		{
 			rewardsIcon.sprite										= windowInfo.icon;
