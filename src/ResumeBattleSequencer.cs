@@ -36,10 +36,6 @@ namespace LORBEVIA
                 var battleCondition = SingletonMonoBehaviour<BattleConditionHolder>.Instance;
                 var saveData = battleCondition.GetBattleData();
 
-                var areaNo = saveData.areaNo;
-                var stageNo = saveData.stageNo;
-                var isReAir = saveData.isReAir;
-
                 BattleManager.StartSendBattleStart( saveData.areaNo, saveData.stageNo, saveData.isReAir, OnComplete, OnCompleteFailure );
                 // <== サーバー通信
             }
@@ -65,7 +61,7 @@ namespace LORBEVIA
         public void OnComplete( string resultCode, string msg, string json ) {
             SingletonMonoBehaviour<InteractableCanvasController>.Instance.Connecting( false );
 
-            if( int.Parse( resultCode ) != 1 ) {
+            if( int.Parse( resultCode ) != (int)ServerConnectionHandler.ResultCode.Success ) {
                 ServerConnectionHandler.ShowServerErrorDialog( int.Parse( resultCode ) );
                 return;
             }
