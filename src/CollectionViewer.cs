@@ -133,8 +133,8 @@ namespace LORBEVIA
         /// </summary>
         private void SetTotalAtkText()
         {
-            string fomat = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(TotalAtkFormat);
-            totalAtkView.text = string.Format(fomat, CalcTotalAtk());
+            string format = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(TotalAtkFormat);
+            totalAtkView.text = string.Format(format, CalcTotalAtk());
         }
 
         private void AlignmentList(LevelDispMode dispMode)

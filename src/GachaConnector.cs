@@ -21,8 +21,8 @@ namespace LORBEVIA
 		public void CreateServiceGachaMsg()
 		{
 			DialogElement ele = new DialogElement();
-			string hrederMsg = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(PaidGachaHeader);
-			ele.header = hrederMsg;
+			string headerMsg = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(PaidGachaHeader);
+			ele.header = headerMsg;
 			string bodyMsg = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(ServiceGachaMsg);
 			ele.body = bodyMsg;
 			ele.callback = this.OnClickedServiceGachaMsg;
@@ -74,8 +74,8 @@ namespace LORBEVIA
 		public void CreatePaidGachaMsg()
 		{
 			DialogElement ele = new DialogElement();
-			string hrederMsg = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(PaidGachaHeader);
-			ele.header = hrederMsg;
+			string headerMsg = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(PaidGachaHeader);
+			ele.header = headerMsg;
 			string bodyMsg = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(PaidGachaMsg);
 			int needGold = SingletonMonoBehaviour<GameData>.Instance.GetRequiredGachaGoldCount() * lotteryCount;
 			ele.body = string.Format(bodyMsg, needGold, lotteryCount);

@@ -37,7 +37,7 @@ namespace LORBEVIA {
             var lotCount = SingletonMonoBehaviour<GachaResultHolder>.Instance.LotteryCount;
             var maxRarity = GetMaxRarity();
 
-            var directorTable = SelectRatityTable(lotCount, maxRarity);
+            var directorTable = SelectRarityTable(lotCount, maxRarity);
 
             return (directorTable != null) ? LotSceneFromTable(directorTable) : normalScene;
         }
@@ -45,20 +45,20 @@ namespace LORBEVIA {
         private SceneList LotSceneFromTable(GachaDirectorTableData table) {
             var denominator = table.CalcDenominator();
             var rand = Random.Range(0.0f, denominator);
-            var currrent = 0.0f;
+            var current = 0.0f;
             foreach (var t in table.table) {
-                if (currrent <= rand && rand < currrent + t.probability) {
+                if (current <= rand && rand < current + t.probability) {
                     return t.scene;
                 }
 
-                currrent += t.probability;
+                current += t.probability;
             }
 
             /* 振り分け値に問題があるとここに落ち着く. */
             return table.table.Last().scene;
         }
 
-        private GachaDirectorTableData SelectRatityTable(int lotCount, int maxRarity) {
+        private GachaDirectorTableData SelectRarityTable(int lotCount, int maxRarity) {
             foreach (var r in rarityTable) {
                 if (r.position.rarity == maxRarity) {
                     return r.GetTable(lotCount);

@@ -6,9 +6,9 @@ namespace LORBEVIA {
         protected SceneList resultScene;
 
         protected override void ChangeScene() {
-            var isExit = SingletonMonoBehaviour<GachaResultHolder>.Instance.IsExistUnitData();
+            var isExist = SingletonMonoBehaviour<GachaResultHolder>.Instance.IsExistUnitData();
 
-            if (isExit) {
+            if (isExist) {
                 base.ChangeScene();
             } else {
                 SingletonMonoBehaviour<SceneSequencer>.Instance.StartChangeScene(resultScene);

@@ -14,11 +14,11 @@ namespace LORBEVIA
         public string GetMsgText(string importName)
         {
             // すごく効率悪いが、これで我慢する
-            foreach (MenuMsgText menuMSgText in menuMsgTextList.list)
+            foreach (MenuMsgText menuMsgText in menuMsgTextList.list)
             {
-                if (menuMSgText.importName.Equals(importName))
+                if (menuMsgText.importName.Equals(importName))
                 {
-                    return menuMSgText.msgText;
+                    return menuMsgText.msgText;
                 }
             }
             return null;
