@@ -104,7 +104,7 @@ namespace LORBEVIA
 		/// </summary>
 		public void Lottery(int count)
 		{
-			if (!HasNormalTickes(count * NormalTicketConsumeCount) || count <= 0)
+			if (!HasNormalTickets(count * NormalTicketConsumeCount) || count <= 0)
 			{
 				onShortageResume.Invoke();
 				return;
@@ -120,7 +120,7 @@ namespace LORBEVIA
 		/// </summary>
 		public void LotteryPurchase(int count)
 		{
-			if (!HasPaidTickes(count * PaidTicketConsumeCount))
+			if (!HasPaidTickets(count * PaidTicketConsumeCount))
 			{
 				onShortageGold.Invoke();
 				return;
@@ -144,7 +144,7 @@ namespace LORBEVIA
 		/// <summary>
 		/// 指定枚以上のノーマルガチャチケットを所持しているかどうかチェック
 		/// </summary>
-		private bool HasNormalTickes(int count)
+		private bool HasNormalTickets(int count)
 		{
 			// ノーマルガチャチケットが所持している枚数を返却
 			return SingletonMonoBehaviour<GachaTicketHolder>.Instance.NormalTicketCount >= count;
@@ -154,7 +154,7 @@ namespace LORBEVIA
 		/// <summary>
 		/// 指定枚以上の有料ガチャチケットを所持しているかどうかチェック
 		/// </summary>
-		private bool HasPaidTickes(int count)
+		private bool HasPaidTickets(int count)
 		{
 			// プレミアムガチャチケットが所持している枚数を返却
 			return SingletonMonoBehaviour<GachaTicketHolder>.Instance.PaidTicketCount >= count;
@@ -486,14 +486,14 @@ namespace LORBEVIA
 			}
 			SingletonMonoBehaviour<GachaResultHolder>.Instance.PreviousTotalAtk = prevTotalAtk;
 
-			foreach (ServerDataBaseFormat.GetData ggdata in units)
+			foreach (ServerDataBaseFormat.GetData getData in units)
 			{
 				bool isExists = false;
 				foreach (ServerDataBaseFormat.UnitData udata in unitDataList)
 				{
-					if (udata.unit_id == ggdata.unit_id)
+					if (udata.unit_id == getData.unit_id)
 					{
-						udata.count = ggdata.count;
+						udata.count = getData.count;
 						isExists = true;
 						break;
 					}
@@ -501,8 +501,8 @@ namespace LORBEVIA
 				if (!isExists)
 				{
 					ServerDataBaseFormat.UnitData u = new ServerDataBaseFormat.UnitData();
-					u.unit_id = ggdata.unit_id;
-					u.count = ggdata.count;
+					u.unit_id = getData.unit_id;
+					u.count = getData.count;
 					unitDataList.Add(u);
 				}
 			}
