@@ -37,7 +37,7 @@ namespace LORBEVIA
             return comparisonResult;
         };
 
-        private static System.Comparison<CollectionUnitButton> comparisonByAtkDscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
+        private static System.Comparison<CollectionUnitButton> comparisonByAtkDescendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
             if (a.IsLocked && !b.IsLocked) { return 1; }
             if (b.IsLocked && !a.IsLocked) { return -1; }
@@ -57,7 +57,7 @@ namespace LORBEVIA
             return CharacterUnitConditionComparator.CompareToUnitID(b.Condition, a.Condition);
         };
 
-        private static System.Comparison<CollectionUnitButton> comparisonByIdDscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
+        private static System.Comparison<CollectionUnitButton> comparisonByIdDescendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
             return CharacterUnitConditionComparator.CompareToUnitID(a.Condition, b.Condition);
         };
@@ -77,7 +77,7 @@ namespace LORBEVIA
             return comparisonResult;
         };
 
-        private static System.Comparison<CollectionUnitButton> comparisonByCountDscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
+        private static System.Comparison<CollectionUnitButton> comparisonByCountDescendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
             if (a.IsLocked && !b.IsLocked) { return 1; }
             if (b.IsLocked && !a.IsLocked) { return -1; }
@@ -107,7 +107,7 @@ namespace LORBEVIA
             return comparisonResult;
         };
 
-        private static System.Comparison<CollectionUnitButton> comparisonByRarityDscendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
+        private static System.Comparison<CollectionUnitButton> comparisonByRarityDescendingOrder = (CollectionUnitButton a, CollectionUnitButton b) =>
         {
             if (a.IsLocked && !b.IsLocked) { return 1; }
             if (b.IsLocked && !a.IsLocked) { return -1; }
@@ -135,7 +135,7 @@ namespace LORBEVIA
         /// </summary>
         public static void SortByAtkInDescendingOrder(List<CollectionUnitButton> unitButtonList)
         {
-            unitButtonList.Sort(comparisonByAtkDscendingOrder);
+            unitButtonList.Sort(comparisonByAtkDescendingOrder);
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace LORBEVIA
         /// </summary>
         public static void SortByIDInDescendingOrder(List<CollectionUnitButton> unitButtonList)
         {
-            unitButtonList.Sort(comparisonByIdDscendingOrder);
+            unitButtonList.Sort(comparisonByIdDescendingOrder);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace LORBEVIA
         /// </summary>
         public static void SortByCountInDescendingOrder(List<CollectionUnitButton> unitButtonList)
         {
-            unitButtonList.Sort(comparisonByCountDscendingOrder);
+            unitButtonList.Sort(comparisonByCountDescendingOrder);
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace LORBEVIA
         /// </summary>
         public static void SortByRarityInDescendingOrder(List<CollectionUnitButton> unitButtonList)
         {
-            unitButtonList.Sort(comparisonByRarityDscendingOrder);
+            unitButtonList.Sort(comparisonByRarityDescendingOrder);
         }
     }
 }
