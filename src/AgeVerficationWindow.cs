@@ -103,7 +103,7 @@ namespace LORBEVIA
         {
             connectionState = ConnectionState.Error;
 
-            if (int.Parse(resultCode) != 1)
+            if (int.Parse(resultCode) != (int)ServerConnectionHandler.ResultCode.Success)
             {
                 ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode), false);
                 return;

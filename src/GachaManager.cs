@@ -417,7 +417,7 @@ namespace LORBEVIA
 			isCompleteSendUnitGacha = true;
 
 			int resultCodeValue = int.Parse(resultCode);
-			if (resultCodeValue != 1)
+			if (resultCodeValue != (int)ServerConnectionHandler.ResultCode.Success)
 			{
 				ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode));
 				return;

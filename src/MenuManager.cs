@@ -86,7 +86,7 @@ namespace LORBEVIA
         {
             isCompleteGetInfomation = true;
 
-            if (int.Parse(resultCode) != 1)
+            if (int.Parse(resultCode) != (int)ServerConnectionHandler.ResultCode.Success)
             {
                 ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode), false);
                 return;

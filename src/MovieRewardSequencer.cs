@@ -335,7 +335,7 @@ namespace LORBEVIA
 		{
 			this.sendRewardAdState = SendState.Error;
 
-			if (int.Parse(resultCode) != 1)
+			if (int.Parse(resultCode) != (int)ServerConnectionHandler.ResultCode.Success)
 			{
 				this.sendRewardAdStateError = int.Parse(resultCode);
 				return;

@@ -113,7 +113,7 @@ namespace LORBEVIA
 		private void OnCompleteSendInformationOpen(string resultCode, string msg, string json)
 		{
 			this.isCompleteInformationOpen = true;
-			if (int.Parse(resultCode) != 1)
+			if (int.Parse(resultCode) != (int)ServerConnectionHandler.ResultCode.Success)
 			{
 				ServerConnectionHandler.ShowServerErrorDialog(int.Parse(resultCode));
 				return;
