@@ -306,7 +306,7 @@ namespace LORBEVIA
 			string userId = saveData.serverDataUser.user_id;
 			string timestamp = Utility.GetNowUnixTime().ToString();
 			string appVersion = Application.version;
-			string channel = Utility.GetOSString();
+			string os = Utility.GetOSString();
 
 			ServerDataBaseFormat.SendRewardAd sendRewardAd = new ServerDataBaseFormat.SendRewardAd();
 			sendRewardAd.time = (int)Utility.GetNowUnixTime();
@@ -327,7 +327,7 @@ namespace LORBEVIA
 			string serverSecret = saveData.serverDataSecret;
 
 			ServerConnectionHandler server = GetComponent<ServerConnectionHandler>();
-			server.SendData("reward/ad", serverSecret, userId, timestamp, appVersion, channel,
+			server.SendData("reward/ad", serverSecret, userId, timestamp, appVersion, os,
 								sendString, OnCompleteSendRewardAd, OnCompleteFailure, ConnectionErrorDialogType.None, true);
 		}
 
