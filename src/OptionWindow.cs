@@ -152,7 +152,7 @@ namespace LORBEVIA
 			{
 				DialogElement element = new DialogElement();
 				element.header = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("DownloadErrorMsgHeader");
-				element.body = string.Format(SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("DownloadErrorMsgBody3"), 9);
+				element.body = string.Format(SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("DownloadErrorMsgBody3"), AssetBundleManager.TOTAL_FILESIZE_MB);
 				element.callback = this.DownloadErrorDialogCallback;
 
 				SingletonMonoBehaviour<DialogManager>.Instance.CreateCommonDialog(element);

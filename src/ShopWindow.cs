@@ -310,7 +310,7 @@ namespace LORBEVIA
 		{
 
 			DialogElement dialogElement = new DialogElement();
-			dialogElement.body = string.Format(SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("PruchaseSpecialCompletedMsg"), 9);
+			dialogElement.body = string.Format(SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("PruchaseSpecialCompletedMsg"), AssetBundleManager.TOTAL_FILESIZE_MB);
 			dialogElement.callback = (val) =>
 			  {
 				  this.StartCoroutine(this.DownloadSpecialFiles());
@@ -382,7 +382,7 @@ namespace LORBEVIA
 		{
 			DialogElement element = new DialogElement();
 			element.header = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("PruchaseSpecialConfirmHeader");
-			element.body = string.Format(SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("PruchaseSpecialConfirmMsg"), 9);
+			element.body = string.Format(SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText("PruchaseSpecialConfirmMsg"), AssetBundleManager.TOTAL_FILESIZE_MB);
 			element.callback = (val) =>
 			{
 				if (val == 1)
