@@ -116,8 +116,8 @@ namespace LORBEVIA
 			}
 			
 			// スクロール用パラメータ
-			float count = interval * activeGachaViewList.Length;
-			float loopMargin = count * 0.5f;
+			float loopWidth = interval * activeGachaViewList.Length;
+			float loopMargin = loopWidth * 0.5f;
 			Vector3 dir = new Vector3( -interval, 0, 0 ) * sign;
 
 			// 切り替えビュー
@@ -130,11 +130,11 @@ namespace LORBEVIA
 				float posX = obj.transform.localPosition.x + dir.x;
 				if ( sign > 0 && posX < -loopMargin )
 				{
-					to += new Vector3( count, 0, 0 );
+					to += new Vector3( loopWidth, 0, 0 );
 				}
 				else if ( sign < 0 && posX > loopMargin )
 				{
-					to -= new Vector3( count, 0, 0 );
+					to -= new Vector3( loopWidth, 0, 0 );
 				}
 				
 				obj.ChangeView( dir, to, scrollTime );
@@ -239,7 +239,7 @@ namespace LORBEVIA
 		{
 			for ( int i = 0; i < activeGachaViewList.Length; i++ )
 			{
-				Vector3 pos = center + ( float )( idx ) * new Vector3( -interval, 0, 0 );
+				Vector3 pos = center + idx * new Vector3( -interval, 0, 0 );
 				pos.x += ( i ) * interval;
 				activeGachaViewList[i].transform.localPosition = pos;
 				activeGachaViewList[i].gameObject.SetActive( true );
