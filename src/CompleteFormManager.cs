@@ -90,7 +90,7 @@ namespace LORBEVIA
 
 			// DialogManager から呼び出し
 			DialogElement ele = CreateElement(header, body, callback);
-			GameObject dialog = SingletonMonoBehaviour<DialogManager>.Instance.CreateCommonDialog(ele);
+			SingletonMonoBehaviour<DialogManager>.Instance.CreateCommonDialog(ele);
 		}
 
 
@@ -231,21 +231,19 @@ namespace LORBEVIA
 
 			// DialogManager から呼び出し
 			DialogElement ele = CreateElement(string.Empty, body, callback);
-			GameObject dialog = SingletonMonoBehaviour<DialogManager>.Instance.CreateCommonDialog(ele);
+			SingletonMonoBehaviour<DialogManager>.Instance.CreateCommonDialog(ele);
 		}
 
 
 		// シティポップダイアログのデータ初期化
 		private DialogElement CreateElement(string header, string body, System.Action<int> callback)
 		{
-			DialogElement ele = new DialogElement
+			return new DialogElement
 			{
 				header = header,
 				body = body,
 				callback = callback
 			};
-
-			return ele;
 		}
 	}
 }
