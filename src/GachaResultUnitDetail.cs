@@ -37,7 +37,6 @@ namespace LORBEVIA {
 
         public void SetData(GachaResultData result) {
             unitID = result.unitID;
-            var nameStr = string.Empty;
             var isFirst = result.isNew;
             var before = result.count - result.get_count + result.over_count;
             before = CharacterUnitCondition.ConvertToDuplicatedCount(before);
@@ -45,9 +44,7 @@ namespace LORBEVIA {
             after = CharacterUnitCondition.ConvertToDuplicatedCount(after);
 
             MasterUnitData data = ServerDataBaseUtility.GetMasterUnitData(unitID);
-            nameStr = data.name;
-
-            nameText.text = nameStr;
+            nameText.text = data.name;
 
             var newFlag = isFirst && result.count <= 1;
             levelDeailParent.SetActive(!newFlag);
