@@ -82,8 +82,8 @@ namespace LORBEVIA {
 
             if (refundsDic.Count > 0) {
                 var element = new DialogElement();
-                var body = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(RefundsMsg);
-                element.header = body;
+                var header = SingletonMonoBehaviour<MenuMsgTextHolder>.Instance.GetMsgText(RefundsMsg);
+                element.header = header;
                 var dialog = SingletonMonoBehaviour<DialogManager>.Instance.CreateItemScrollDialog(element);
                 foreach (var refund in refundsDic) {
                     dialog.AddItem(refund.Key, refund.Value, "{0} × {1}");
