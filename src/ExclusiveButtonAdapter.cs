@@ -75,7 +75,7 @@ namespace LORBEVIA
         public void RemoveButton(Button button)
         {
             var trigger = button.gameObject.GetComponent<ExclusiveButtonTrigger>();
-            if ((bool)trigger)
+            if (trigger)
             {
                 Destroy(trigger);
             }

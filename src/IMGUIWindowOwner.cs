@@ -139,7 +139,7 @@ namespace LORBEVIA
                     var entry = entries[windowID];
                     if (entry.visible)
                     {
-                        entry.rect = GUILayout.Window((int)windowID, entry.rect, entry.func, entry.name);
+                        entry.rect = GUILayout.Window(windowID, entry.rect, entry.func, entry.name);
                     }
                 }
                 EndDrawGUI();

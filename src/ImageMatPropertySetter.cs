@@ -37,7 +37,7 @@ namespace LORBEVIA
         {
             // Needs an Image on the same GameObject; Update relies on mat, which only Start sets.
             var image = GetComponent<Image>();
-            mat = Instantiate(image.material) as Material;
+            mat = Instantiate(image.material);
             image.material = mat;
         }
 

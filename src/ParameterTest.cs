@@ -79,7 +79,7 @@ namespace LORBEVIA
                 this.condition.Count += 1;
 
                 float x = this.start.x + (length.x / count) * i;
-                float y = this.start.y + ((float)(atk - this.testData.defaultAttack) / (float)atkMax) * length.y;
+                float y = this.start.y + ((float)(atk - this.testData.defaultAttack) / atkMax) * length.y;
 
                 Vector2 pos = new Vector2(x, y);
 
