@@ -12,7 +12,7 @@ namespace LORBEVIA
             if(serverStageDatas != null) {
                 foreach(var serverStageData in serverStageDatas) {
                     if(serverStageData.area_id == areaNo && serverStageData.stage_id == 1) {
-                        return serverStageData.status != 0;
+                        return serverStageData.status != (int)StageStatus.Locked;
                     }
                 }
             }
@@ -23,10 +23,10 @@ namespace LORBEVIA
         public bool IsStageUnlocked(ServerDataBaseFormat.StageData serverStageData, bool isReAir)
         {
             if(isReAir) {
-                return serverStageData.status != 0 && serverStageData.status != (int)StageStatus.Open;
+                return serverStageData.status != (int)StageStatus.Locked && serverStageData.status != (int)StageStatus.Open;
             }
             else {
-                return serverStageData.status != 0;
+                return serverStageData.status != (int)StageStatus.Locked;
             }
         }
 
@@ -37,7 +37,7 @@ namespace LORBEVIA
                 return serverStageData.status == (int)StageStatus.Cleared;
             }
             else {
-                return serverStageData.status != 0 && serverStageData.status != (int)StageStatus.Open;
+                return serverStageData.status != (int)StageStatus.Locked && serverStageData.status != (int)StageStatus.Open;
             }
         }
     }
