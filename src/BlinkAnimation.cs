@@ -56,10 +56,10 @@ namespace LORBEVIA
             UnityEngine.Color blinkColor  = UnityEngine.Color.yellow;
 
             //指定値時間間隔毎に0～1から指定数点滅するため、調整
-            float tmpIconTransparent = 1f / blinkCount;
+            float blinkInterval = 1f / blinkCount;
 
             //取得したトランスペアレント値を元に偶奇点滅
-            int num = Mathf.CeilToInt(value / tmpIconTransparent);
+            int num = Mathf.CeilToInt(value / blinkInterval);
 
             unitIcon.color =
                 (num % 2 == 0 ?

@@ -53,17 +53,17 @@ namespace LORBEVIA
         /// <param name="defaultLevel">Default level value.</param>
         /// <param name="maxLevel">Max level value.</param>
         public static int CalcAttackOfLate( int defaultAtk, int maxAtk, int currentLevel, int defaultLevel, int maxLevel ) {
-            float prespective = ( float )( currentLevel - defaultLevel ) / ( maxLevel - defaultLevel );
+            float levelRatio = ( float )( currentLevel - defaultLevel ) / ( maxLevel - defaultLevel );
 
-            float calcedValue = Mathf.Pow( prespective, LatePOW );
+            float calcedValue = Mathf.Pow( levelRatio, LatePOW );
             calcedValue *= ( maxAtk - defaultAtk );
 
             return Mathf.RoundToInt( defaultAtk + calcedValue );
         }
 
         static int CalcAttack( int defaultAtk, int maxAtk, int currentLevel, int defaultLevel, int maxLevel, float pow ) {
-            float prespective = ( ( float )( currentLevel - maxLevel ) / ( defaultLevel - maxLevel ) );
-            float calcedValue = Mathf.Pow( prespective, pow );
+            float levelRatio = ( ( float )( currentLevel - maxLevel ) / ( defaultLevel - maxLevel ) );
+            float calcedValue = Mathf.Pow( levelRatio, pow );
             calcedValue *= ( maxAtk - defaultAtk );
 
             return Mathf.RoundToInt( maxAtk - calcedValue );

@@ -52,8 +52,8 @@ namespace LORBEVIA
 				Vector3 rand = new Vector3(UnityEngine.Random.Range(-damageTextPosRange.x, damageTextPosRange.x), UnityEngine.Random.Range(-damageTextPosRange.y, damageTextPosRange.y), 0.0f);
 
 				//damageTextを指定した座標に発生させる
-				GameObject gj = Instantiate(damageText, transform.position + damageTextPos + rand, Quaternion.identity, transform);
-				gj.GetComponent<Text>().text = "" + UnityEngine.Random.Range(1, 10000);
+				GameObject damageTextObj = Instantiate(damageText, transform.position + damageTextPos + rand, Quaternion.identity, transform);
+				damageTextObj.GetComponent<Text>().text = "" + UnityEngine.Random.Range(1, 10000);
 			}
 
 		}

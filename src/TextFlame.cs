@@ -9,7 +9,7 @@ namespace LORBEVIA
 		private Text flameText;
 		private float timer;
 
-		public void SetText(string name, float visibleTime, TextAnchor anchor = TextAnchor.MiddleCenter)
+		public void SetText(string text, float visibleTime, TextAnchor anchor = TextAnchor.MiddleCenter)
 		{
 			gameObject.SetActive(true);
 
@@ -19,7 +19,7 @@ namespace LORBEVIA
 			}
 
 			flameText.alignment = anchor;
-			flameText.text = name;
+			flameText.text = text;
 			timer = visibleTime;
 			StartExpansion();
 		}
