@@ -35,10 +35,10 @@ namespace LORBEVIA
                 rate = 1.0f;
             }
 
-            // Destroying "this" removes only this component, not its GameObject.
             UnityEngine.Screen.SetResolution((int)(width * rate), (int)(height * rate), isFullScreen);
 
             // 役目が終わったら削除
+            // Destroying "this" removes only this component, not its GameObject.
             UnityEngine.Object.Destroy(this);
         }
     }
